@@ -1,0 +1,17 @@
+using Autodesk.Revit.UI;
+using CloudWorx.Properties;
+using CloudWorx.UI;
+using CloudWorx.Services;
+
+namespace CloudWorx.RevitApplication.RibbonPanelInitializer;
+
+internal partial class PointDataManagementRibbonPanel : BaseRibbonPanelInitializer
+{
+    /// <summary>
+    /// Builds no panel in the code shown; CreateRibbonPanel lives in another part of this partial
+    /// class, which provides the panel override.
+    /// </summary>
+    public PointDataManagementRibbonPanel(RibbonPanelInitializerInputData inputData) : base(inputData)
+    {
+    }
+}

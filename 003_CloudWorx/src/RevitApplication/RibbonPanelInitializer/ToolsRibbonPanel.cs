@@ -1,0 +1,17 @@
+using Autodesk.Revit.UI;
+using CloudWorx.Properties;
+using CloudWorx.UI;
+using CloudWorx.Services;
+
+namespace CloudWorx.RevitApplication.RibbonPanelInitializer;
+
+internal partial class ToolsRibbonPanel : BaseRibbonPanelInitializer
+{
+    /// <summary>
+    /// Builds no panel in the code shown; CreateRibbonPanel lives in another part of this partial
+    /// class.
+    /// </summary>
+    public ToolsRibbonPanel(RibbonPanelInitializerInputData inputData) : base(inputData)
+    {
+    }
+}

@@ -1,0 +1,13 @@
+namespace SelviZa.CloudWorx.CoClass
+{
+    /// <summary>
+    /// Class for ICwClippingFactory, created only by the SDK.
+    /// </summary>
+    public class CwClippingFactory : Interface.ICwClippingFactory
+    {
+        /// <summary>
+        /// SDK class constructor
+        /// </summary>
+        private CwClippingFactory() : base() { }
+    }
+}

@@ -1,0 +1,8 @@
+namespace SelviZa.CloudWorx.CoClass {
+    /// <summary>
+    /// Private constructor: no code outside this class can create instances with new.
+    /// </summary>
+    public class CwNode : Interface.ICwNode {
+        private CwNode() { }
+    }
+}

@@ -1,0 +1,10 @@
+using System.Reflection;
+
+namespace SelviZa.Licensing
+{
+    [Obfuscation(Exclude = true)]
+    public interface IModuleLicensing
+    {
+        string LicenseModuleName { get; }
+    }
+}
