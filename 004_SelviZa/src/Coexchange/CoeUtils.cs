@@ -123,7 +123,7 @@ namespace SelviZa.Coexchange
         public static extern IntPtr CoerReadNamedObject(
             IntPtr pRdr,
             string name,
-            uint n);
+            uint n = 0);
 
         /// <summary>
         /// Reads from the reader's current position rather than by index.
@@ -269,7 +269,7 @@ namespace SelviZa.Coexchange
         public static extern IntPtr CoeoGetNamedParam(
             IntPtr pObject,
             string name,
-            uint pos);
+            uint pos = 0);
 
         // parameter
         [DllImport(CoeUtils.TelvevelCoe, CallingConvention = CCvt, CharSet = CharSet.Ansi, EntryPoint = "CoepCreateFromBool")]

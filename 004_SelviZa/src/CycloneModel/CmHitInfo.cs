@@ -1,5 +1,6 @@
 using System.Reflection;
 using SelviZa.LinearAlgebra;
+using SelviZa.CycloneModel.GeomFacet;
 
 namespace SelviZa.CycloneModel
 {

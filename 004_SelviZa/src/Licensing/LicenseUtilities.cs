@@ -11,6 +11,7 @@ using SelviZa.Exceptions;
 
 namespace SelviZa.Licensing
 {
+	using CloudWorx = global::CloudWorx;
 	/// <summary>
 	/// Helper methods for working with Pce licenses.
 	/// </summary>

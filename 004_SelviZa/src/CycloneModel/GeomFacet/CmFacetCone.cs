@@ -9,7 +9,7 @@ namespace SelviZa.CycloneModel.GeomFacet {
   /// </summary>
   internal class CmFacetCone {
     private readonly CmCone Element = null;
-    private readonly Vector3D Offset = null;
+    private readonly Vector3D Offset;
     private readonly int StepCount = 0;
     private Point3D[] _Vertexs = null;
     private Vector3DFloat[] _Normals = null;

@@ -7,7 +7,7 @@ namespace SelviZa.CycloneModel.GeomFacet {
 
     private readonly bool IsReducingElbow;
     private readonly CmElbow Element = null;
-    private readonly Vector3D Offset = null;
+    private readonly Vector3D Offset;
     private readonly int stepCount = 0, sweepStepCount = 0;
     private readonly bool mitered;
     private Point3D[] _Vertexs = null;

@@ -11,7 +11,7 @@ namespace SelviZa.CycloneModel.GeomFacet {
   internal class CmFacetLine3d {
 
     private readonly CmLine3d Element = null;
-    private readonly Vector3D Offset = null;
+    private readonly Vector3D Offset;
     private List<Point3D> _Vertexs = null;
     private List<Vector3DFloat> _Normals = null;
 

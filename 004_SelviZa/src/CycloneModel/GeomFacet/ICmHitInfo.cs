@@ -8,6 +8,10 @@ namespace SelviZa.CycloneModel.GeomFacet {
         POINT = 1,
         VERTEX = 2,
         EDGE = 3,
+        /// <summary>
+        /// First type whose hits carry a direction (edges and later).
+        /// </summary>
+        INTERSECT = EDGE,
         CIRCLE = 4,
         PLANE = 5,
         CYLINDER = 6,

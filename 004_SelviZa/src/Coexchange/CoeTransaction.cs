@@ -1,14 +1,14 @@
 using System;
 using System.Collections.Generic;
-using SelviZa.Coexchange;
+using SelviZa.CycloneModel.Geometry.Exchange;
 
-namespace Garrolor.Coe.API
+namespace SelviZa.Coexchange
 {
     /// <summary>
     /// Tracks exchange-file object handles and releases every one still tracked when disposed, so a
     /// using block frees what it created or read.
     /// </summary>
-    public class CoeTransaction: CmDisposable
+    public class CoeTransaction: CoeDisposable
     {
         #region Fields
 
