@@ -56,7 +56,7 @@ namespace CloudWorx
             string[] fenceTypes = { "Polygon", "Rect", "Circle", "Unspecified" };
             // Any other fence state falls through as polygon, code 0.
             int clipType = 0;
-            if (fenceType == FenceToolState.Box)
+            if (fenceType == FenceToolState.Rectangle)
                 clipType = 1;
             else if (fenceType == FenceToolState.Polygon)
                 clipType = 0;

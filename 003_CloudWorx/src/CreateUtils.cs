@@ -15,7 +15,7 @@ namespace CloudWorx
         /// fails, the fallback recolours the whole category, which affects every element of that
         /// category.
         /// </summary>
-        public static void SetColor(Document document, Element element, Color color)
+        public static void SetColor(this Document document, Element element, Color color)
         {
             if (!SafeTransaction.GetShareModelViolation(document))
             {

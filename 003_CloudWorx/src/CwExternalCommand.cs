@@ -39,7 +39,7 @@ namespace CloudWorx
         {
             return this.GetType().Name;
         }
-        protected bool PointCloudVisible(bool verbose)
+        protected bool PointCloudVisible(bool verbose = false)
         {
             var uidoc = this._CommandData.Application.ActiveUIDocument;
             var rscInstance = CloudWorx.PointCloudInstanceMaintain.GetCurrentPointCloudInstance(uidoc.Document);

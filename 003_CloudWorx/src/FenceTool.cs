@@ -562,7 +562,7 @@ namespace CloudWorx
                 do
                 {
                     pt = border;
-                    using (new LocalSwitchSketchPlane(_UIDoc, LocalSwitchSketchPlanEnum.AlignView, preferPoint: center))
+                    using (new LocalSwitchSketchPlane(_UIDoc, LocalSwitchSketchPlanEnum.AlignView, sketchPlaneOrigin: center))
                     {
                         border = PickTool.PickPointInView(_UIDoc, ResManager.GetString(Resources.FenceCirPonCircle));
                     }
@@ -628,7 +628,7 @@ namespace CloudWorx
         private ModelCurve DrawCircle(XYZ center, XYZ border)
         {
             ModelCurve curve;
-            using (new LocalSwitchSketchPlane(_UIDoc, LocalSwitchSketchPlanEnum.AlignView, preferPoint: center))
+            using (new LocalSwitchSketchPlane(_UIDoc, LocalSwitchSketchPlanEnum.AlignView, sketchPlaneOrigin: center))
             {
                 ActiveWorkPlane wp = ActiveWorkPlane.GetCurrent(_document);
                 // The border is projected onto the view-aligned sketch plane so the arc's radius

@@ -58,7 +58,7 @@ namespace CloudWorx
 
                 switch (_settings.FitProfileType)
                 {
-                    case FitProfileType.Circular: element = CreateConduit(); break;
+                    case FitProfileType.Round: element = CreateConduit(); break;
                     case FitProfileType.Rectangular: element = CreateCableTray(); break;
                 }
 
@@ -155,7 +155,7 @@ namespace CloudWorx
             CableTraySizes cableTraySizes = null;
             PNT2D originalSize;
 
-            if (_settings.FitProfileType == FitProfileType.Circular)
+            if (_settings.FitProfileType == FitProfileType.Round)
             {
                 // The second coordinate is -1 for both the fitted and the catalogue sizes, so it
                 // cancels and the error is just the diameter difference; for example a 0.12 fit
@@ -242,7 +242,7 @@ namespace CloudWorx
             {
                 Util.DoTransaction(_document, "Cable holder sizes adding", () =>
                 {
-                    if (_settings.FitProfileType == FitProfileType.Circular)
+                    if (_settings.FitProfileType == FitProfileType.Round)
                     {
                         _diameter = form.ObjectDiameter;
 
@@ -271,7 +271,7 @@ namespace CloudWorx
 
             switch (_settings.FitProfileType)
             {
-                case FitProfileType.Circular:
+                case FitProfileType.Round:
                     var conduitSize = (ConduitSize)form.SelectedType;
                     _diameter = conduitSize.NominalDiameter;
                     break;
@@ -317,7 +317,7 @@ namespace CloudWorx
 
                 switch (_settings.FitProfileType)
                 {
-                    case FitProfileType.Circular:
+                    case FitProfileType.Round:
                     {
                         var input = new[] { Util.ToPNT3D(startPoint) };
 

@@ -6,7 +6,6 @@ using Autodesk.Revit.Attributes;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Structure;
 using Autodesk.Revit.UI;
-using CloudWorx.Extensions;
 using CloudWorx.UI;
 using CloudWorx.UIDialog;
 using CloudWorx.UIDialog.Helpers;

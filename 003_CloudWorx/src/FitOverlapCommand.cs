@@ -222,7 +222,7 @@ namespace CloudWorx
           // Outer placement hangs the whole vertical thickness below the patch; inner adds back
           // the plain layer width, not the slope-scaled one.
           var offset = _overlapZ - thickness;
-          if (_settings.Orientation == OverlapOrientation.Inner)
+          if (_settings.Orientation == OverlapOrientation.AlongBottoms)
           {
             offset += GetThickness();
           }
@@ -438,7 +438,7 @@ namespace CloudWorx
         offset = _settings.HeightOffset;
       }
 
-      if (_settings.Orientation == OverlapOrientation.Inner)
+      if (_settings.Orientation == OverlapOrientation.AlongBottoms)
       {
         offset += GetThickness();
       }
@@ -466,7 +466,7 @@ namespace CloudWorx
         return Result.Failed;
       }
 
-      if (_settings.Orientation == OverlapOrientation.Inner)
+      if (_settings.Orientation == OverlapOrientation.AlongBottoms)
       {
         SetFloorHeightOffset(floor, GetThickness());
       }

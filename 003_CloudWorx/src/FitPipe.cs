@@ -18,6 +18,7 @@ using System.Windows.Forms;
 using System.Linq;
 using CloudWorx.Utils.CatalogUtils;
 using Level = Autodesk.Revit.DB.Level;
+using CatalogUtility = CloudWorx.Utils.CatalogUtils.CatalogUtility;
 
 namespace CloudWorx
 {

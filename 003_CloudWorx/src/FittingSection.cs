@@ -9,8 +9,6 @@ using CloudWorx.UIDialog;
 using SelviZa.CloudWorx;
 using SelviZa.CloudWorx.Interface;
 using SelviZa.LinearAlgebra;
-using FactoryCreator = CloudWorx.Interface.FactoryCreator;
-using CloudWorx.Interface;
 using CloudWorx.UIDialog.Helpers;
 using CloudWorx.UI;
 

@@ -25,7 +25,6 @@ using System.Runtime.InteropServices.ComTypes;
 using System.Windows;
 using System.Windows.Controls;
 using Garrolor.Coe.Exceptions;
-using UIBase = CloudWorx.UIDialog.Helpers.UIBase;
 using Autodesk.Revit.Attributes;
 using Window = System.Windows.Window;
 

@@ -40,7 +40,7 @@ namespace CloudWorx
 			InitializeComponent();
 			Localize();
 			Init();
-			Colors.ColorsManager.ChangeTheme(this);
+			UIDialog.Colors.ColorsManager.ChangeTheme(this);
 		}
 
 		public View View

@@ -10,6 +10,7 @@ using System.IO;
 using System.Windows.Forms;
 using CloudWorx.UI;
 using Garrolor.Coe.API;
+using File = System.IO.File;
 using Garrolor.Coe.Tools;
 using SelviZa.RuntimeClass.CloudWorx;
 using SelviZa.RuntimeTypes.CloudWorx;
@@ -33,7 +34,7 @@ namespace CloudWorx
             var uiDoc = app.ActiveUIDocument;
             var doc = uiDoc.Document;
             // Units and the project transform must be set before the controller reads the file.
-            Garrolor.Coe.API.Extensions.SetUSSurveyFeet(CloudWorxProj.UseUSSurveyFeet(false) == (int)LicenseState.CwEnabled);
+            Garrolor.Coe.API.Extensions.SetUSSurveyFeet(CloudWorxProj.UseUSSurveyFeet(false) == 1);
             Garrolor.Coe.API.Extensions.SetProjectTransform(doc);
 
             using (var transactionGroup = new TransactionGroup(doc))
@@ -110,6 +111,7 @@ namespace CloudWorx
                         transactionGroup.RollBack();
                         return Autodesk.Revit.UI.Result.Failed;
                     }
+                    return Autodesk.Revit.UI.Result.Failed;
                 }
             }
             return Autodesk.Revit.UI.Result.Succeeded;

@@ -5,6 +5,7 @@ using System.Linq;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 using Garrolor.Coe.API;
+using File = System.IO.File;
 using Garrolor.Coe.Models;
 using SelviZa.CloudWorx;
 using SelviZa.LinearAlgebra;

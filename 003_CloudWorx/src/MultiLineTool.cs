@@ -5,7 +5,6 @@ using CloudWorx.UI;
 using Coe4Revit;
 using SelviZa.CloudWorx;
 using SelviZa.CloudWorx.Interface;
-using Point3D = Garrolor.Coe.Models.Point3D;
 
 namespace CloudWorx
 {

@@ -91,7 +91,7 @@ namespace CloudWorx
         }
         private void SetSketchPlane()
         {
-            if (_mode == LocalSwitchSketchPlanEnum.AlignViewOnly)
+            if (_mode == LocalSwitchSketchPlanEnum.AlignView)
             {
                 SetSketchPlaneAlignView();
                 return;

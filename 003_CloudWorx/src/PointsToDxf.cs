@@ -212,7 +212,7 @@ namespace CloudWorx
 				propertyTypes |= (int)CwApi.eQueryPusher.RGB;
 			if (hasIntensity)
 				propertyTypes |= (int)CwApi.eQueryPusher.Intensity;
-			nint handleQuery = CwApi.QueryCreate(0, propertyTypes, true, 0.001, maxPoints);
+			nint handleQuery = CwApi.QueryCreate(IntPtr.Zero, propertyTypes, true, 0.001, maxPoints);
             if (handleQuery != IntPtr.Zero)
             {
 	            // The buffer holds 81920 points per fetch; bgra takes 4 bytes per point, laid out

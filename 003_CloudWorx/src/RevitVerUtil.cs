@@ -449,7 +449,7 @@ namespace CloudWorx
         /// </summary>
         private const double feetToMeters = 0.30480061;
 
-        public static string FormatLength(Units units, double footLength, FormatValueOptions formatValueOptions = null)
+        public static string FormatLength(this Units units, double footLength, FormatValueOptions formatValueOptions = null)
         {
             string result = FormatUnits(units, SpecTypeId.Length, footLength, formatValueOptions);
             // When display rounding shows zero, the raw length is converted and printed with up to
@@ -481,7 +481,7 @@ namespace CloudWorx
             return FormatUnits(units, SpecTypeId.Angle, angle, formatValueOptions);
         }
 
-        public static bool TryParseLength(Units units, string text, out double value)
+        public static bool TryParseLength(this Units units, string text, out double value)
         {
             return UnitFormatUtils.TryParse(units, SpecTypeId.Length, text, out value);
         }

@@ -50,7 +50,7 @@ namespace CloudWorx
         /// Failures are swallowed, so labelling never blocks element creation. The element must be
         /// modifiable inside an open transaction, or the write silently does nothing.
         /// </summary>
-        public static void SetEntityName(Element element, string value)
+        public static void SetEntityName(this Element element, string value)
         {
             try
             {

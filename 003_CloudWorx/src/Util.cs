@@ -677,7 +677,7 @@ namespace CloudWorx
                 return newValue.ToString();
         }
 
-        public static string GetFormatedLength(Units units, double value, bool forEditing = false)
+        public static string GetFormatedLength(this Units units, double value, bool forEditing = false)
         {
             return UnitFormatUtils.Format(units, SpecTypeId.Length, value, forEditing);
         }

@@ -102,7 +102,7 @@ public abstract partial class BaseFamilySymbolChooseForm : Form, IChooseFamilySy
       var heightDeviationFormatedLength = units.GetFormatedLength(_data.OriginalSize.y - type.Size.y, false);
       TypesDataGridView.Rows.Add(type.Name, SizeToString(type.Size), widthDeviationFormatedLength, heightDeviationFormatedLength, index == 1 ? "*" : "");
       var indexStr = (index++).ToString();
-      TypesDataGridView.Rows[^1].HeaderCell.Value = indexStr;
+      TypesDataGridView.Rows[TypesDataGridView.Rows.Count - 1].HeaderCell.Value = indexStr;
     }
 
     if (TypesDataGridView.Rows.Count >= 1)

@@ -179,7 +179,7 @@ public class FitPipeForm : BaseFittingForm
 		CreateInsulationCheckBox_CheckedChanged(null, null);
 		// The selected standard is returned as text through SelectedItem.ToString() in
 		// FitPipeOutput.
-		StandartsCombobox.DataSource = CatalogUtility.GetPipeStandards();
+		StandartsCombobox.DataSource = CloudWorx.Utils.CatalogUtils.CatalogUtility.GetPipeStandards();
 	}
 
 	protected override IEnumerable<Control> GetControls()

@@ -3,7 +3,7 @@ using CloudWorx.UI;
 using CloudWorx.UIDialog.Colors;
 using CloudWorx.UIDialog.EventHandlers;
 using SelviZa.CloudWorx;
-using Util = CloudWorx.UIDialog.Util;
+using Util = CloudWorx.Util;
 
 namespace CloudWorx.UIDialog
 {

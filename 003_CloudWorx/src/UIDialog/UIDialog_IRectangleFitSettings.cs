@@ -1,3 +1,4 @@
+using System;
 using Autodesk.Revit.DB;
 using CloudWorx.Utils;
 using System.Windows.Forms;

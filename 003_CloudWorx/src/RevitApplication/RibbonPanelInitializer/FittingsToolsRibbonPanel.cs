@@ -29,7 +29,7 @@ internal class FittingsToolsRibbonPanel : BaseRibbonPanelInitializer
             "Connect Systems",
             ResManager.GetString( Resources.MenuItem_Text_ConnectSystems ),
             ResManager.GetString( Resources.MenuItem_ToolTip_ConnectSystems ),
-            "ConnectPipes", "connectpipes", typeof( ConnectSystems ) );
+            "ConnectPipes", "connectpipes", typeof( CloudWorx.Tools.ConnectMepCurves.ConnectSystems ) );
 
         PushButtonData fitFlangeButtonData = CreatePushButtonData(
             "Fit Flange",

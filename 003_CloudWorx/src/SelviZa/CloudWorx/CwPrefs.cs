@@ -43,7 +43,7 @@ namespace SelviZa.CloudWorx
 			 Double
 		GetValueAsDouble(
 			[In] String value,
-			[In] Boolean unitless
+			[In] Boolean unConvert
 		);
 
 
@@ -132,7 +132,7 @@ namespace SelviZa.CloudWorx
 		SetValueAsDouble(
 			[In] String name,
 			[In] Double value,
-			[In] Boolean unitless
+			[In] Boolean unConvert
 		);
 
 

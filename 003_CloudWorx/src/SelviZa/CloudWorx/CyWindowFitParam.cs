@@ -1,3 +1,5 @@
+using System;
+
 namespace SelviZa.CloudWorx
 {
     public struct CYWINDOWFITPARAM

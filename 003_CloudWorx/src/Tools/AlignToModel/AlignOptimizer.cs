@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using Garrolor.Coe.API;
+using File = System.IO.File;
 using Garrolor.Coe.Models;
 using System.IO;
 using SelviZa.CloudWorx;

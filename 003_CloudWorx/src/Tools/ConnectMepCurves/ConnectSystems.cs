@@ -17,7 +17,6 @@ using CloudWorx.Tools.ConnectMepCurves.Utils.PickTool;
 using CloudWorx.UI;
 using CloudWorx.UIDialog;
 using CloudWorx.UIDialog.Helpers;
-using CloudWorx.UIDialog.Resources;
 using static CloudWorx.Properties.Resources;
 using static System.Math;
 

@@ -7,7 +7,6 @@ using Autodesk.Revit.UI.Selection;
 using CloudWorx.Properties;
 using CloudWorx.UI;
 using CloudWorx.UIDialog.Helpers;
-using PickTool;
 using System;
 using System.Collections.Generic;
 using System.Windows.Forms;

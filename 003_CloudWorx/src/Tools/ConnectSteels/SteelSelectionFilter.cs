@@ -1,6 +1,6 @@
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Structure;
-using PickTool;
+using static CloudWorx.PickTool;
 using System.Collections.Generic;
 
 namespace CloudWorx.Tools.ConnectSteels

@@ -1,11 +1,11 @@
 namespace CloudWorx.Tools.FitOverlap
 {
     /// <summary>
-    /// Implicit values: Top is 0 and Bottom is 1.
+    /// Implicit values: AlongTops is 0 and AlongBottoms is 1.
     /// </summary>
     public enum OverlapOrientation
     {
-        Top,
-        Bottom
+        AlongTops,
+        AlongBottoms
     }
 }

@@ -19,7 +19,7 @@ internal static class UITool
     /// Wraps the raw handle so it can be passed where WinForms expects an IWin32Window, such as
     /// ShowDialog.
     /// </summary>
-    public static WindowHandle GetRevitWindowHandle(UIDocument uiDoc)
+    public static WindowHandle GetRevitWindowHandle(this UIDocument uiDoc)
     {
         IntPtr revitHandle = GetRevitWindowHandleIntPtr(uiDoc);
         WindowHandle wrapper = new WindowHandle(revitHandle);

@@ -1,3 +1,4 @@
+using System;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 using CloudWorx.Diagnostics;

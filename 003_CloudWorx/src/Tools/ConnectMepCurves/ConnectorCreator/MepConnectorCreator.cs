@@ -1,3 +1,4 @@
+using System;
 using Autodesk.Revit.DB;
 using CloudWorx.Diagnostics;
 using CloudWorx.Tools.ConnectMepCurves.DataStructures;

@@ -37,7 +37,7 @@ namespace CloudWorx.Tools.ConnectMepCurves.Utils
                 .First().Point;
         }
 
-        public static void DisconnectConnector(FamilyInstance familyInstance, Connector connectedConnector)
+        public static void DisconnectConnector(this FamilyInstance familyInstance, Connector connectedConnector)
         {
             // The ?. does not protect the loop, because foreach over a null collection still
             // throws.
@@ -48,7 +48,7 @@ namespace CloudWorx.Tools.ConnectMepCurves.Utils
                 }
         }
 
-        public static Connector GetConnectorConnectedTo(FamilyInstance familyInstance, Connector connectedConnector)
+        public static Connector GetConnectorConnectedTo(this FamilyInstance familyInstance, Connector connectedConnector)
         {
             foreach (Connector connector in GetConnectorManager(familyInstance)?.Connectors)
                 if (connector.IsConnectedTo(connectedConnector))
@@ -63,7 +63,7 @@ namespace CloudWorx.Tools.ConnectMepCurves.Utils
         /// With ignoreConnected set, connectors already joined are skipped, so a free connector is
         /// returned even when a joined one is nearer.
         /// </summary>
-        public static Connector GetNearConnector(FamilyInstance familyInstance, XYZ point, bool ignoreConnected = false)
+        public static Connector GetNearConnector(this FamilyInstance familyInstance, XYZ point, bool ignoreConnected = false)
         {
             return GetNearConnectorTo(GetConnectorManager(familyInstance).Connectors, point, ignoreConnected);
         }

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using Autodesk.Revit.DB;
 using CloudWorx.Tools.ConnectMepCurves.Connectors.ConnectorIntefaces;
 using CloudWorx.Tools.ConnectMepCurves.DataStructures;

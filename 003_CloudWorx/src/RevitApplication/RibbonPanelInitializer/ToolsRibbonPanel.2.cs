@@ -1,0 +1,120 @@
+using Autodesk.Revit.UI;
+using CloudWorx.Properties;
+using CloudWorx.UI;
+
+namespace CloudWorx.RevitApplication.RibbonPanelInitializer;
+
+/// <summary>
+/// Panel of general tools: alignment, work plane (UCS) and measuring, with the rarer tools in a
+/// last pulldown.
+/// </summary>
+internal partial class ToolsRibbonPanel
+{
+    public override void CreateRibbonPanel()
+    {
+        RibbonPanel ribbonPanel = _inputData.Application.CreateRibbonPanel( _inputData.TabName, ResManager.GetString( Resources.Tools ) );
+
+        PulldownButton alignObjectButton = ribbonPanel.AddItem( CreatePulldownButtonData(
+            "Align Object Tools",
+            ResManager.GetString( Resources.ButtonItem_Text_AlignObjectTools ),
+            ResManager.GetString( Resources.ButtonItem_Text_AlignObjectTools ),
+            "AlignObjectTools" ) ) as PulldownButton;
+
+        alignObjectButton.AddPushButton( CreatePushButtonData(
+            "Align Object",
+            ResManager.GetString( Resources.MenuItem_Text_AlignObject ),
+            ResManager.GetString( Resources.MenuItem_ToolTip_AlignObject ),
+            "AlignObject", "", typeof( AlignObjectCommand ) ) );
+
+        alignObjectButton.AddPushButton( CreatePushButtonData(
+            "Move Object",
+            ResManager.GetString( Resources.MenuItem_Text_MoveObject ),
+            ResManager.GetString( Resources.MenuItem_ToolTip_MoveObject ),
+            "MoveObject", "", typeof( MoveObjectCommand ) ) );
+
+        PushButtonData alignToModelAutoButtonData = CreatePushButtonData(
+            "Align To Model Auto",
+            ResManager.GetString( Resources.MenuItem_Text_AlignToModelAuto ),
+            ResManager.GetString( Resources.MenuItem_ToolTip_AlignToModelAuto ),
+            "AlignToModelAuto", "", typeof( AutoTransformationsCommand ) );
+
+        PushButtonData alignToModelManualButtonData = CreatePushButtonData(
+            "Align To Model Manual",
+            ResManager.GetString( Resources.MenuItem_Text_AlignToModelManual ),
+            ResManager.GetString( Resources.MenuItem_ToolTip_AlignToModelManual ),
+            "AlignToModelManual", "", typeof( ManualTransformationsCommand ) );
+
+        // Aligning the cloud to the model: automatic above manual.
+        ribbonPanel.AddStackedItems( alignToModelAutoButtonData, alignToModelManualButtonData );
+
+        PulldownButton ucsToolsButton = ribbonPanel.AddItem( CreatePulldownButtonData(
+            "UCS Tools",
+            ResManager.GetString( Resources.ButtonItem_Text_UcsTools ),
+            ResManager.GetString( Resources.ButtonItem_Text_UcsTools ),
+            "UcsTools" ) ) as PulldownButton;
+
+        ucsToolsButton.AddPushButton( CreatePushButtonData(
+            "UCS Floor Wall",
+            ResManager.GetString( Resources.MenuItem_Text_Ucs_FloorWall ),
+            ResManager.GetString( Resources.MenuItem_ToolTip_Ucs_FloorWall ),
+            "Ucs_FloorWall", "", typeof( WorkPlaneFloorWallCommand ) ) );
+
+        ucsToolsButton.AddPushButton( CreatePushButtonData(
+            "UCS Wall Wall",
+            ResManager.GetString( Resources.MenuItem_Text_Ucs_WallWall ),
+            ResManager.GetString( Resources.MenuItem_ToolTip_Ucs_WallWall ),
+            "Ucs_WallWall", "", typeof( WorkPlaneWallWallCommand ) ) );
+
+        ucsToolsButton.AddPushButton( CreatePushButtonData(
+            "UCS Wall",
+            ResManager.GetString( Resources.MenuItem_Text_Ucs_Wall ),
+            ResManager.GetString( Resources.MenuItem_ToolTip_Ucs_Wall ),
+            "Ucs_Wall", "", typeof( WorkPlaneWallCommand ) ) );
+
+        // The tooltip of this button is the resource MenuItem_Text_MeasureDistanceTooltip.
+        PushButtonData measureDistanceButtonData = CreatePushButtonData(
+            "Measure Distance",
+            ResManager.GetString( Resources.MenuItem_Text_MeasureDistance ),
+            ResManager.GetString( Resources.MenuItem_Text_MeasureDistanceTooltip ),
+            "MeasureDistance", "", typeof( MeasureDistance ) );
+
+        PushButtonData zoomToFaceButtonData = CreatePushButtonData(
+            "Zoom To Face",
+            ResManager.GetString( Resources.MenuItem_Text_ZoomToFace ),
+            ResManager.GetString( Resources.MenuItem_ToolTip_ZoomToFace ),
+            "ZoomToFace", "", typeof( ZoomToFace ) );
+
+        PushButtonData backgroundColorButtonData = CreatePushButtonData(
+            "Change Background Color",
+            ResManager.GetString( Resources.MenuItem_Text_ChangeBackgroundColor ),
+            ResManager.GetString( Resources.MenuItem_ToolTip_ChangeBackgroundColor ),
+            "ChangeBackgroundColor", "", typeof( ChangeBackgroundColorToggler ) );
+
+        // View column: measure, zoom, background.
+        ribbonPanel.AddStackedItems( measureDistanceButtonData, zoomToFaceButtonData, backgroundColorButtonData );
+
+        PulldownButton toolsButton = ribbonPanel.AddItem( CreatePulldownButtonData(
+            "More Tools",
+            ResManager.GetString( Resources.ButtonItem_Text_Tools ),
+            ResManager.GetString( Resources.ButtonItem_Text_Tools ),
+            "Tools" ) ) as PulldownButton;
+
+        toolsButton.AddPushButton( CreatePushButtonData(
+            "Ortho Image",
+            ResManager.GetString( Resources.MenuItem_Text_OrthoImage ),
+            ResManager.GetString( Resources.MenuItem_ToolTip_OrthoImage ),
+            "OrthoImage", "", typeof( OrthoImageCommand ) ) );
+
+        toolsButton.AddPushButton( CreatePushButtonData(
+            "Floor Flatness",
+            ResManager.GetString( Resources.MenuItem_Text_FloorFlatness ),
+            ResManager.GetString( Resources.MenuItem_ToolTip_FloorFlatness ),
+            "FloorFlatness", "", typeof( FloorFlatnessCommand ) ) );
+
+        toolsButton.AddPushButton( CreatePushButtonData(
+            "Points On Grid",
+            ResManager.GetString( Resources.MenuItem_Text_PointsOnGrid ),
+            ResManager.GetString( Resources.MenuItem_ToolTip_PointsOnGrid ),
+            "PointsOnGrid", "", typeof( PointsOnGridCommand ) ) );
+    }
+}
