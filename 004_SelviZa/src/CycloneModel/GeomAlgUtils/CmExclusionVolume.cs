@@ -6,8 +6,9 @@ namespace SelviZa.CycloneModel.GeomAlgUtils
 {
     /// <summary>
     /// Oriented box around a point set. Minimize tries the world axes and the principal axes of
-    /// the points and keeps the frame whose box has the smaller volume; GetFrame places the box
-    /// centre, Width, Height and Depth are its extents along the frame's X, Y and Z.
+    /// the points and keeps the frame whose box is smaller (volume, then surface, then edge
+    /// length, so flat and straight point sets still choose); GetFrame places the box centre,
+    /// Width, Height and Depth are its extents along the frame's X, Y and Z.
     /// </summary>
     public class CmExclusionVolume
     {
@@ -28,14 +29,13 @@ namespace SelviZa.CycloneModel.GeomAlgUtils
                 return;
             }
 
-            Matrix3x3 world = Matrix3x3.IdentityMatrix;
-            double volume = Fit(points, world, out Point3D center, out Vector3D size);
+            Vector3D measure = Fit(points, Matrix3x3.IdentityMatrix, out Point3D center, out Vector3D size);
             _Rotation = new Quaternion();
             _Center = center;
             _Size = size;
 
             Matrix3x3 principal = PrincipalAxes(points);
-            if (principal != null && Fit(points, principal, out center, out size) < volume)
+            if (principal != null && Smaller(Fit(points, principal, out center, out size), measure))
             {
                 _Rotation = new Quaternion(principal.Transpose());
                 _Center = center;
@@ -52,10 +52,26 @@ namespace SelviZa.CycloneModel.GeomAlgUtils
         }
 
         /// <summary>
-        /// Extents of the points along the rows of axes (a right-handed orthonormal frame);
-        /// returns the box volume.
+        /// Volume, then surface, then edge length decide, each within a rounding tolerance
+        /// scaled to the box.
         /// </summary>
-        private static double Fit(IList<Point3D> points, Matrix3x3 axes, out Point3D center, out Vector3D size)
+        private static bool Smaller(Vector3D a, Vector3D b)
+        {
+            double length = Math.Max(a.Z, b.Z);
+            for (int i = 0; i < 3; i++)
+            {
+                double tolerance = 1e-9 * Math.Pow(length, 3 - i);
+                if (a[i] < b[i] - tolerance) return true;
+                if (a[i] > b[i] + tolerance) return false;
+            }
+            return false;
+        }
+
+        /// <summary>
+        /// Extents of the points along the rows of axes (a right-handed orthonormal frame);
+        /// returns the box's volume, surface and edge length, compared in that order.
+        /// </summary>
+        private static Vector3D Fit(IList<Point3D> points, Matrix3x3 axes, out Point3D center, out Vector3D size)
         {
             Vector3D min = new Vector3D(double.MaxValue), max = new Vector3D(-double.MaxValue);
             foreach (Point3D point in points)
@@ -69,7 +85,9 @@ namespace SelviZa.CycloneModel.GeomAlgUtils
             }
             size = max - min;
             center = (Point3D)(axes.Transpose() * (0.5 * (min + max)));
-            return size.X * size.Y * size.Z;
+            return new Vector3D(size.X * size.Y * size.Z,
+                                size.X * size.Y + size.Y * size.Z + size.Z * size.X,
+                                size.X + size.Y + size.Z);
         }
 
         /// <summary>

@@ -395,8 +395,7 @@ namespace SelviZa.CycloneModel.Geometry
         /// <returns>sucd</returns>
         public override bool GetBoundingBox(out CmBbox3d pBbox)
         {
-            // Returns a copy of the cached box, so transforms applied after the first call are not
-            // reflected in it.
+            // Returns a copy of the cached box; the base TransformBy drops the cache.
             if (_BoundingBox != null)
             {
                 pBbox = new CmBbox3d(_BoundingBox);
