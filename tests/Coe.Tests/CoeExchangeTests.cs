@@ -48,7 +48,8 @@ namespace Coe.Tests
 
         private static void Near(Point3D expected, Point3D actual)
         {
-            Assert.True(expected.EqualsWithinAbsoluteTolerance(actual), $"expected {expected}, got {actual}");
+            if (!expected.EqualsWithinAbsoluteTolerance(actual))
+                Assert.Fail($"expected {expected}, got {actual}");
         }
 
         [Fact]
