@@ -17,6 +17,8 @@ namespace SelviZa.Tests
             Assert.Equal(Vector3D.ZAxis, Vector3D.XAxis.Cross(Vector3D.YAxis));
             Assert.Equal(new Vector3D(0.6, 0.8, 0), d.UnitVector());
             Assert.Equal(Math.PI / 2, Vector3D.XAxis.AngleWith(Vector3D.YAxis), 12);
+            // Native code receives Point3D arrays as packed x, y, z doubles.
+            Assert.Equal(24, System.Runtime.InteropServices.Marshal.SizeOf(typeof(Point3D)));
         }
 
         [Fact]

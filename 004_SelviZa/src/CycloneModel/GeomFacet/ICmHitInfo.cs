@@ -8,9 +8,6 @@ namespace SelviZa.CycloneModel.GeomFacet {
         POINT = 1,
         VERTEX = 2,
         EDGE = 3,
-        /// <summary>
-        /// First type whose hits carry a direction (edges and later).
-        /// </summary>
         INTERSECT = EDGE,
         CIRCLE = 4,
         PLANE = 5,
