@@ -35,7 +35,7 @@ namespace SelviZa.CycloneModel.Geometry
         }
 
         public CmPlanarPolylineExtrusion(CmPlanarPatch profile, double height, Vector3D direction)
-            : base(profile.Origin, profile.Rotation)
+            : base(profile.Origin, new Quaternion(profile.Rotation))
         {
             _Profile = new CmPlanarPatch(profile);
             _Height = height;
