@@ -4,6 +4,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Autodesk.Revit.DB;
+using Autodesk.Revit.DB.Structure;
 
 namespace Autodesk.Revit.Creation
 {
@@ -51,6 +52,24 @@ namespace Autodesk.Revit.Creation
     public partial class Document : ItemFactoryBase
     {
         internal Document(DB.Document document) : base(document) { }
+
+        public FamilyInstance NewFamilyInstance(XYZ location, FamilySymbol symbol, StructuralType structuralType) =>
+            FamilyInstance.Place(m_document, symbol, location, null, null, null, (int)structuralType);
+
+        public FamilyInstance NewFamilyInstance(XYZ location, FamilySymbol symbol, Level level, StructuralType structuralType) =>
+            FamilyInstance.Place(m_document, symbol, location, null, null, level, (int)structuralType);
+
+        /// <summary>An instance hosted by the element (a wall for doors and windows), or unhosted when host is null.</summary>
+        public FamilyInstance NewFamilyInstance(XYZ location, FamilySymbol symbol, Element host, Level level, StructuralType structuralType) =>
+            FamilyInstance.Place(m_document, symbol, location, null, host, level, (int)structuralType);
+
+        /// <summary>A curve-based instance (beam, slanted column) along the curve.</summary>
+        public FamilyInstance NewFamilyInstance(Curve curve, FamilySymbol symbol, Level level, StructuralType structuralType)
+        {
+            if (curve == null || !curve.IsBound)
+                throw new ArgumentException("The curve must be bound.", nameof(curve));
+            return FamilyInstance.Place(m_document, symbol, null, curve, null, level, (int)structuralType);
+        }
 
         /// <summary>A footprint roof on the level; its sketch lines come back as model curves, one per footprint curve.</summary>
         public FootPrintRoof NewFootPrintRoof(CurveArray footPrint, Level level, RoofType roofType, out ModelCurveArray footPrintToModelCurvesMapping)

@@ -2,6 +2,7 @@
 // Rollback restores the document snapshot taken at Start (see Document.cs).
 using System;
 using System.Collections.Generic;
+using System.Linq;
 
 namespace Autodesk.Revit.DB
 {
@@ -61,6 +62,9 @@ namespace Autodesk.Revit.DB
                 throw new InvalidOperationException("The transaction has not been started.");
             if (m_document.m_openSubTransaction != null)
                 throw new InvalidOperationException("A sub-transaction is still open.");
+
+            if (m_document.m_added.Count + m_document.m_modified.Count + m_document.m_deleted.Count > 0)
+                UpdaterRegistry.Run(m_document, m_document.m_added.ToList(), m_document.m_modified.ToList(), m_document.m_deleted.ToList());
 
             var accessor = new FailuresAccessor(m_document, m_name);
             FailureProcessingResult result = FailureProcessingResult.Continue;
