@@ -9,8 +9,9 @@
 //   - Selection.PickBox takes an XYZ[] of two corners, or two XYZ items in a row;
 //   - TaskDialog.Show takes a TaskDialogResult when one is at the head, and answers with its
 //     default button otherwise.
-// A pick that finds the queue empty (or an item of another kind at the head, which it drops) throws
-// Autodesk.Revit.Exceptions.OperationCanceledException, as pressing Esc does in the host.
+// A pick that finds the queue empty, HostInput.Escape at its head (taken), or an item of another
+// kind at its head (left for a later call) throws Autodesk.Revit.Exceptions.OperationCanceledException,
+// as pressing Esc does in the host.
 using System;
 using System.Collections.Generic;
 
@@ -20,6 +21,9 @@ namespace Autodesk.Revit.UI
     public static class HostInput
     {
         private static readonly Queue<object> s_items = new Queue<object>();
+
+        /// <summary>The Esc key: cancels the pick that takes it.</summary>
+        public static readonly object Escape = new object();
 
         public static void Enqueue(object item)
         {

@@ -2,6 +2,7 @@
 // picks take the user's clicks from HostInput (see HostInput.cs); an empty queue is Esc.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using Autodesk.Revit.DB;
 using OperationCanceledException = Autodesk.Revit.Exceptions.OperationCanceledException;
 
@@ -88,7 +89,7 @@ namespace Autodesk.Revit.UI.Selection
         public XYZ PickPoint(ObjectSnapTypes snapSettings, string statusPrompt)
         {
             Prompt(statusPrompt);
-            XYZ point = TakeItem<XYZ>("a point");
+            XYZ point = (XYZ)TakeItem(o => o is XYZ, "a point");
             Plane plane = m_uiDocument.ActiveView?.SketchPlane?.GetPlane();
             if (plane != null)
                 point = point - plane.Normal.DotProduct(point - plane.Origin) * plane.Normal;
@@ -121,17 +122,14 @@ namespace Autodesk.Revit.UI.Selection
             Document doc = m_uiDocument.Document;
             while (true)
             {
-                object item = HostInput.Take();
-                if (item == null)
-                    throw new OperationCanceledException("The user cancelled the pick.");
-                Reference reference = item as Reference;
-                if (reference == null && item is ElementId id && doc.GetElement(id) != null)
-                    reference = new Reference(doc.GetElement(id));
-                if (reference == null)
-                    throw new OperationCanceledException("The pick got " + item + " instead of an element.");
-                Element element = doc.GetElement(reference);
+                object item = TakeItem(o => o is Reference || o is ElementId, "an element");
+                Element element = item is Reference r ? doc.GetElement(r) : doc.GetElement((ElementId)item);
                 if (element == null)
-                    throw new OperationCanceledException("The picked element is not in the document.");
+                {
+                    Console.WriteLine("[Selection] not in the document: " + item);
+                    continue;
+                }
+                Reference reference = item as Reference ?? new Reference(element);
                 if (selectionFilter != null
                     && (!selectionFilter.AllowElement(element)
                         || (objectType != ObjectType.Element && !selectionFilter.AllowReference(reference, reference.GlobalPoint))))
@@ -139,7 +137,7 @@ namespace Autodesk.Revit.UI.Selection
                     Console.WriteLine("[Selection] refused: " + element);
                     continue;
                 }
-                return reference;
+                return objectType == ObjectType.Element ? reference : OnGeometry(element, reference, objectType);
             }
         }
 
@@ -147,16 +145,93 @@ namespace Autodesk.Revit.UI.Selection
         public PickedBox PickBox(PickBoxStyle style, string statusPrompt)
         {
             Prompt(statusPrompt);
-            if (HostInput.Peek() is XYZ[] corners)
-            {
-                HostInput.Take();
-                if (corners.Length != 2 || corners[0] == null || corners[1] == null)
-                    throw new OperationCanceledException("The box pick got " + corners.Length + " corners instead of 2.");
+            object item = TakeItem(o => o is XYZ || (o is XYZ[] c && c.Length == 2 && c[0] != null && c[1] != null), "a box");
+            if (item is XYZ[] corners)
                 return new PickedBox(corners[0], corners[1]);
+            XYZ second = (XYZ)TakeItem(o => o is XYZ, "a box corner");
+            return new PickedBox((XYZ)item, second);
+        }
+
+        /// <summary>
+        /// A click on an element hits what is under it: for a reference with a point and no
+        /// geometry yet, the element's face nearest the point (or, for a point pick, its nearest
+        /// face or curve). The reference keeps the clicked point.
+        /// </summary>
+        private static Reference OnGeometry(Element element, Reference reference, ObjectType objectType)
+        {
+            XYZ point = reference.GlobalPoint;
+            if (point == null || reference.GeometryObject != null)
+                return reference;
+            GeometryObject best = null;
+            double bestDistance = double.MaxValue;
+            foreach (GeometryObject g in Flatten(element.get_Geometry(new Options { ComputeReferences = true })))
+            {
+                double d;
+                if (g is Face face)
+                    d = face.Triangles.Min(t => DistanceToTriangle(point, t[0], t[1], t[2]));
+                else if (g is Curve curve && objectType == ObjectType.PointOnElement)
+                    d = curve.Project(point)?.Distance ?? double.MaxValue;
+                else
+                    continue;
+                if (d < bestDistance)
+                {
+                    best = g;
+                    bestDistance = d;
+                }
             }
-            XYZ first = TakeItem<XYZ>("a box corner");
-            XYZ second = TakeItem<XYZ>("a box corner");
-            return new PickedBox(first, second);
+            Reference hit = (best as Face)?.Reference ?? (best as Curve)?.Reference;
+            if (hit == null)
+                return reference;
+            return new Reference(element.Id, best, best.m_stableIndex) { GlobalPoint = point };
+        }
+
+        private static IEnumerable<GeometryObject> Flatten(IEnumerable<GeometryObject> geometry)
+        {
+            if (geometry == null)
+                yield break;
+            foreach (GeometryObject g in geometry)
+            {
+                if (g is Solid solid)
+                {
+                    foreach (Face f in solid.Faces)
+                        yield return f;
+                }
+                else if (g is GeometryInstance instance)
+                {
+                    foreach (GeometryObject inner in Flatten(instance.GetInstanceGeometry()))
+                        yield return inner;
+                }
+                else
+                {
+                    yield return g;
+                }
+            }
+        }
+
+        // Distance from p to the triangle abc: to its plane when p projects inside it, else to
+        // its nearest edge.
+        private static double DistanceToTriangle(XYZ p, XYZ a, XYZ b, XYZ c)
+        {
+            XYZ n = (b - a).CrossProduct(c - a);
+            if (!n.IsZeroLength())
+            {
+                n = n.Normalize();
+                double h = (p - a).DotProduct(n);
+                XYZ q = p - h * n;
+                if ((b - a).CrossProduct(q - a).DotProduct(n) >= 0
+                    && (c - b).CrossProduct(q - b).DotProduct(n) >= 0
+                    && (a - c).CrossProduct(q - c).DotProduct(n) >= 0)
+                    return Math.Abs(h);
+            }
+            return Math.Min(DistanceToSegment(p, a, b), Math.Min(DistanceToSegment(p, b, c), DistanceToSegment(p, c, a)));
+        }
+
+        private static double DistanceToSegment(XYZ p, XYZ a, XYZ b)
+        {
+            XYZ ab = b - a;
+            double len2 = ab.DotProduct(ab);
+            double t = len2 == 0 ? 0 : Math.Max(0, Math.Min(1, (p - a).DotProduct(ab) / len2));
+            return p.DistanceTo(a + t * ab);
         }
 
         private static void Prompt(string statusPrompt)
@@ -165,14 +240,19 @@ namespace Autodesk.Revit.UI.Selection
                 Console.WriteLine("[Pick] " + statusPrompt);
         }
 
-        private static T TakeItem<T>(string what) where T : class
+        // The head of the queue when it is what the pick wants; Esc otherwise (an item of another
+        // kind stays in the queue).
+        private static object TakeItem(Func<object, bool> wanted, string what)
         {
-            object item = HostInput.Take();
-            if (item == null)
+            object item = HostInput.Peek();
+            if (item == null || item == HostInput.Escape)
+            {
+                HostInput.Take();
                 throw new OperationCanceledException("The user cancelled the pick.");
-            if (!(item is T value))
-                throw new OperationCanceledException("The pick got " + item + " instead of " + what + ".");
-            return value;
+            }
+            if (!wanted(item))
+                throw new OperationCanceledException("The pick wants " + what + " but the input holds " + item + ".");
+            return HostInput.Take();
         }
     }
 }
