@@ -197,7 +197,7 @@ namespace Autodesk.Revit.Creation
         internal FamilyItemFactory(DB.Document document) : base(document) { }
 
         /// <summary>An extrusion form of a family document: the closed profile (model-curve references) swept along direction.</summary>
-        public Form NewExtrusionForm(bool isSolid, ReferenceArray profile, XYZ direction)
+        public GenericForm NewExtrusionForm(bool isSolid, ReferenceArray profile, XYZ direction)
         {
             if (!m_document.IsFamilyDocument)
                 throw new InvalidOperationException("Forms can only be made in a family document.");
@@ -215,7 +215,7 @@ namespace Autodesk.Revit.Creation
             foreach (Curve c in ordered)
                 loop.Append(c);
             Solid solid = GeometryOps.Extrude(new List<CurveLoop> { loop }, direction, direction.GetLength());
-            var form = new Form(solid)
+            var form = new GenericForm(solid)
             {
                 m_extrusion = Tuple.Create(ordered.Select(c => c.GetEndPoint(0)).ToList(), direction)
             };
@@ -231,12 +231,12 @@ namespace Autodesk.Revit.Creation
             while (left.Count > 0)
             {
                 XYZ end = result[result.Count - 1].GetEndPoint(1);
-                int i = left.FindIndex(c => c.GetEndPoint(0).IsAlmostEqualTo(end, 1e-6) || c.GetEndPoint(1).IsAlmostEqualTo(end, 1e-6));
+                int i = left.FindIndex(c => c.GetEndPoint(0).IsAlmostEqualTo(end, 5e-4) || c.GetEndPoint(1).IsAlmostEqualTo(end, 5e-4));
                 if (i < 0)
                     throw new ArgumentException("The profile is not a closed chain of curves.");
                 Curve next = left[i];
                 left.RemoveAt(i);
-                result.Add(next.GetEndPoint(0).IsAlmostEqualTo(end, 1e-6) ? next : GeometryOps.Reverse(next));
+                result.Add(next.GetEndPoint(0).IsAlmostEqualTo(end, 5e-4) ? next : GeometryOps.Reverse(next));
             }
             return result;
         }

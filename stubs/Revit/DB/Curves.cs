@@ -393,6 +393,9 @@ namespace Autodesk.Revit.DB
     {
         private readonly List<Curve> m_curves = new List<Curve>();
 
+        // Distance under which two curve ends count as joined, in feet.
+        internal const double VertexTolerance = 5e-4;
+
         public CurveLoop() { }
 
         public static CurveLoop Create(IList<Curve> curves)
@@ -405,14 +408,14 @@ namespace Autodesk.Revit.DB
 
         public void Append(Curve curve)
         {
-            if (m_curves.Count > 0 && !m_curves[m_curves.Count - 1].GetEndPoint(1).IsAlmostEqualTo(curve.GetEndPoint(0), 1e-6))
+            if (m_curves.Count > 0 && !m_curves[m_curves.Count - 1].GetEndPoint(1).IsAlmostEqualTo(curve.GetEndPoint(0), VertexTolerance))
                 throw new ArgumentException("The curve is not contiguous with the loop.");
             m_curves.Add(curve);
         }
 
         public int NumberOfCurves() => m_curves.Count;
 
-        public bool IsOpen() => m_curves.Count == 0 || !m_curves[0].GetEndPoint(0).IsAlmostEqualTo(m_curves[m_curves.Count - 1].GetEndPoint(1), 1e-6);
+        public bool IsOpen() => m_curves.Count == 0 || !m_curves[0].GetEndPoint(0).IsAlmostEqualTo(m_curves[m_curves.Count - 1].GetEndPoint(1), VertexTolerance);
 
         /// <summary>Counterclockwise seen from the tip of normal (signed area of the tessellated loop).</summary>
         public bool IsCounterclockwise(XYZ normal)

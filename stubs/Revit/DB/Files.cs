@@ -190,7 +190,7 @@ namespace Autodesk.Revit.DB
             if (doc.IsFamilyDocument)
             {
                 sb.AppendLine("category=" + (doc.m_familyCategoryId == HostCategories.Mass ? HostCategories.Mass.ToString(Inv) : ((BuiltInCategory)(int)doc.m_familyCategoryId).ToString()));
-                foreach (Form form in doc.ElementsOf<Form>())
+                foreach (GenericForm form in doc.ElementsOf<GenericForm>())
                     if (form.m_extrusion != null)
                         sb.AppendLine("extrusion=" + string.Join(";", form.m_extrusion.Item1.Select(Fmt)) + "|" + Fmt(form.m_extrusion.Item2));
             }

@@ -295,19 +295,23 @@ namespace Autodesk.Revit.DB
             return new BoundingBoxUV(uvs.Min(p => p.U), uvs.Min(p => p.V), uvs.Max(p => p.U), uvs.Max(p => p.V));
         }
 
-        /// <summary>Overlap when the curve crosses one of the face's triangles.</summary>
+        /// <summary>Overlap when the curve meets the face away from its boundary (touching an edge or corner is not enough).</summary>
         public SetComparisonResult Intersect(Curve curve)
         {
-            IList<XYZ> pts = curve.IsBound ? curve.Tessellate() : null;
-            IEnumerable<(XYZ a, XYZ b, bool infinite)> segments;
+            List<(XYZ a, XYZ b, bool infinite)> segments;
             if (curve is Line line && !line.IsBound)
-                segments = new[] { (line.Origin, line.Origin + line.Direction, true) };
+                segments = new List<(XYZ, XYZ, bool)> { (line.Origin, line.Origin + line.Direction, true) };
             else
-                segments = Enumerable.Range(0, pts.Count - 1).Select(i => (pts[i], pts[i + 1], false));
+            {
+                IList<XYZ> pts = curve.Tessellate();
+                segments = Enumerable.Range(0, pts.Count - 1).Select(i => (pts[i], pts[i + 1], false)).ToList();
+            }
+            List<Curve> boundary = Loops.SelectMany(l => l).ToList();
             foreach (var s in segments)
                 foreach (XYZ[] t in Triangles)
-                    if (GeometryOps.SegmentHitsTriangle(s.a, s.b, s.infinite, t))
-                        return SetComparisonResult.Overlap;
+                    foreach (XYZ hit in GeometryOps.SegmentTriangleHits(s.a, s.b, s.infinite, t))
+                        if (boundary.All(c => c.Project(hit).Distance > 1e-6))
+                            return SetComparisonResult.Overlap;
             return SetComparisonResult.Disjoint;
         }
 
@@ -563,23 +567,53 @@ namespace Autodesk.Revit.DB
             (c - b).CrossProduct(p - b).DotProduct(n) >= 0 &&
             (a - c).CrossProduct(p - c).DotProduct(n) >= 0;
 
-        // Moller-Trumbore.
-        public static bool SegmentHitsTriangle(XYZ a, XYZ b, bool infinite, XYZ[] t)
+        // Points where a segment (or line) meets a triangle: the piercing point, or sample points of a coplanar
+        // segment inside the triangle (Moller-Trumbore for the piercing case).
+        public static IEnumerable<XYZ> SegmentTriangleHits(XYZ a, XYZ b, bool infinite, XYZ[] t)
         {
             XYZ dir = b - a;
             XYZ e1 = t[1] - t[0], e2 = t[2] - t[0];
             XYZ pv = dir.CrossProduct(e2);
             double det = e1.DotProduct(pv);
             if (Math.Abs(det) < 1e-12)
-                return false;
+            {
+                foreach (XYZ p in CoplanarHits(a, b, infinite, t))
+                    yield return p;
+                yield break;
+            }
             XYZ tv = a - t[0];
             double u = tv.DotProduct(pv) / det;
-            if (u < -1e-9 || u > 1 + 1e-9) return false;
+            if (u < -1e-9 || u > 1 + 1e-9) yield break;
             XYZ qv = tv.CrossProduct(e1);
             double v = dir.DotProduct(qv) / det;
-            if (v < -1e-9 || u + v > 1 + 1e-9) return false;
+            if (v < -1e-9 || u + v > 1 + 1e-9) yield break;
             double s = e2.DotProduct(qv) / det;
-            return infinite || (s >= -1e-9 && s <= 1 + 1e-9);
+            if (infinite || (s >= -1e-9 && s <= 1 + 1e-9))
+                yield return a + dir * s;
+        }
+
+        private static IEnumerable<XYZ> CoplanarHits(XYZ a, XYZ b, bool infinite, XYZ[] t)
+        {
+            XYZ n = (t[1] - t[0]).CrossProduct(t[2] - t[0]);
+            double len = n.GetLength();
+            if (len < 1e-12)
+                yield break;
+            n = n / len;
+            if (Math.Abs(n.DotProduct(a - t[0])) > 1e-6 || Math.Abs(n.DotProduct(b - t[0])) > 1e-6)
+                yield break;
+            double lo = 0, hi = 1;
+            if (infinite)
+            {
+                double size = t.Max(p => p.DistanceTo(a)) / Math.Max(1e-12, (b - a).GetLength());
+                lo = -size; hi = size;
+            }
+            const int samples = 64;
+            for (int i = 0; i <= samples; i++)
+            {
+                XYZ p = a + (b - a) * (lo + (hi - lo) * i / samples);
+                if (InTriangle(p, t[0], t[1], t[2], n))
+                    yield return p;
+            }
         }
 
         // ---- solid builders ----
