@@ -63,6 +63,7 @@ namespace Autodesk.Revit.UI
         }
 
         // Runs the handlers raised so far, each once; a handler that raises again runs next time.
+        // As in the host, a handler's exception is reported and does not stop the others.
         internal static int RunRaised(UIApplication app)
         {
             ExternalEvent[] raised;
@@ -72,7 +73,16 @@ namespace Autodesk.Revit.UI
                 s_raised.Clear();
             }
             foreach (ExternalEvent e in raised)
-                e.m_handler.Execute(app);
+            {
+                try
+                {
+                    e.m_handler.Execute(app);
+                }
+                catch (Exception ex)
+                {
+                    Console.WriteLine("[ExternalEvent] " + e.m_handler.GetName() + " failed: " + ex);
+                }
+            }
             return raised.Length;
         }
     }
