@@ -201,6 +201,9 @@ namespace Autodesk.Revit.DB
         {
             if (m_defaultTypes.TryGetValue(defaultTypeId, out ElementId id) && GetElement(id) != null)
                 return id;
+            // Without an explicit default, the first type of the group.
+            if (defaultTypeId == ElementTypeGroup.PipeInsulationType)
+                return ElementsOf<Plumbing.PipeInsulationType>().FirstOrDefault()?.Id ?? ElementId.InvalidElementId;
             return ElementId.InvalidElementId;
         }
 

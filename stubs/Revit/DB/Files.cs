@@ -4,7 +4,8 @@
 //   category=OST_PipeFitting              the family's category (a BuiltInCategory name)
 //   familyparameter=NAME:VALUE            a family parameter (built-in names like FAMILY_CONTENT_PART_TYPE too)
 //   type=NAME                             a type (symbol); following parameter= lines belong to it
-//   parameter=NAME:VALUE                  a type parameter: integer, number (feet, radians) or text
+//   parameter=NAME:VALUE                  a type parameter: number (feet, radians), text, or an integer under a
+//                                         built-in parameter name
 //   extrusion=x,y,z;x,y,z;...|dx,dy,dz    geometry: a polygon extruded by the vector (family coordinates)
 //   family=PATH                           (project files) a family file to load, relative to the project file
 // Other lines (and binary content) are ignored.
@@ -145,7 +146,8 @@ namespace Autodesk.Revit.DB
             string name = text.Substring(0, colon).Trim();
             string v = text.Substring(colon + 1).Trim();
             ParamValue pv;
-            if (int.TryParse(v, NumberStyles.Integer, Inv, out int i) && !name.EndsWith("Width") && !name.EndsWith("Height") && !name.EndsWith("Diameter"))
+            // Integers are integer parameters only under built-in names (part types, flags); other numbers are lengths.
+            if (Enum.TryParse(name, out BuiltInParameter _) && int.TryParse(v, NumberStyles.Integer, Inv, out int i))
                 pv = ParamValue.Of(i);
             else if (double.TryParse(v, NumberStyles.Float, Inv, out double d))
                 pv = ParamValue.Of(d);
