@@ -3,7 +3,7 @@ namespace SelviZa.CloudWorx.CoClass
     /// <summary>
     /// A 3D circular arc in space, based around start, mid and end points.
     /// </summary>
-    public class CwArc3d : Interface.ICwArc3d
+    public partial class CwArc3d : Interface.ICwArc3d
     {
         /// <summary>
         /// SDK class constructor

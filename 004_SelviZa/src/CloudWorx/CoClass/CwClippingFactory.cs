@@ -3,7 +3,7 @@ namespace SelviZa.CloudWorx.CoClass
     /// <summary>
     /// Class for ICwClippingFactory, created only by the SDK.
     /// </summary>
-    public class CwClippingFactory : Interface.ICwClippingFactory
+    public partial class CwClippingFactory : Interface.ICwClippingFactory
     {
         /// <summary>
         /// SDK class constructor

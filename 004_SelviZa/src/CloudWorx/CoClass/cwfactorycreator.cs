@@ -2,7 +2,7 @@ namespace SelviZa.CloudWorx.CoClass {
     /// <summary>
     /// Private constructor: no code outside this class can create instances with new.
     /// </summary>
-    public class CwFactoryCreator : Interface.ICwFactoryCreator {
+    public partial class CwFactoryCreator : Interface.ICwFactoryCreator {
         private CwFactoryCreator() { }
     }
 }

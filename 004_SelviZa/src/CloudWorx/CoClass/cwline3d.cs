@@ -2,7 +2,7 @@ namespace SelviZa.CloudWorx.CoClass {
     /// <summary>
     /// Private constructor: no code outside this class can create instances with new.
     /// </summary>
-    public class CwLine3d : Interface.ICwLine3d {
+    public partial class CwLine3d : Interface.ICwLine3d {
         private CwLine3d() { }
     }
 }

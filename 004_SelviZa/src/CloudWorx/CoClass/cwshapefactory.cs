@@ -2,7 +2,7 @@ namespace SelviZa.CloudWorx.CoClass {
     /// <summary>
     /// Private constructor: no code outside this class can create instances with new.
     /// </summary>
-    public class CwShapeFactory : Interface.ICwShapeFactory {
+    public partial class CwShapeFactory : Interface.ICwShapeFactory {
         private CwShapeFactory() { }
     }
 }

@@ -2,7 +2,7 @@ namespace SelviZa.CloudWorx.CoClass {
     /// <summary>
     /// Private constructor: no code outside this class can create instances with new.
     /// </summary>
-    public class CwSurface : Interface.ICwSurface {
+    public partial class CwSurface : Interface.ICwSurface {
         private CwSurface() { }
     }
 }

@@ -2,7 +2,7 @@ namespace SelviZa.CloudWorx.CoClass {
     /// <summary>
     /// Private constructor: no code outside this class can create instances with new.
     /// </summary>
-    public class CwViewCamera : Interface.ICwViewCamera {
+    public partial class CwViewCamera : Interface.ICwViewCamera {
         private CwViewCamera() { }
     }
 }

@@ -2,7 +2,7 @@ namespace SelviZa.CloudWorx.CoClass {
     /// <summary>
     /// Private constructor: no code outside this class can create instances with new.
     /// </summary>
-    public class CwViewFactory : Interface.ICwViewFactory {
+    public partial class CwViewFactory : Interface.ICwViewFactory {
         private CwViewFactory() { }
     }
 }
