@@ -12,6 +12,7 @@ using CloudWorx.IFitting;
 using CloudWorx.Properties;
 using CloudWorx.UIDialog;
 using SelviZa.CloudWorx;
+using SelviZa.CloudWorx.Interface;
 using System.Windows.Forms;
 using CloudWorx.Utils.Extensions;
 

@@ -243,7 +243,7 @@ namespace CloudWorx
 
             k = 3 - i - j;
         }
-        public static XYZ PerpendicularVector(XYZ vector)
+        public static XYZ PerpendicularVector(this XYZ vector)
         {
             int i, j, k;
             SortIndexesByAbsValue(vector, out i, out j, out k);

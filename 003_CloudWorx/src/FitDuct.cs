@@ -9,6 +9,7 @@ using CloudWorx.UI;
 using CloudWorx.UIDialog;
 using CloudWorx.UIDialog.Helpers;
 using CloudWorx.Utils;
+using CloudWorx.Utils.Extensions;
 using SelviZa.CloudWorx;
 using SelviZa.LinearAlgebra;
 using CloudWorx.Properties;

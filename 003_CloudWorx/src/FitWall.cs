@@ -18,6 +18,7 @@ namespace CloudWorx
     using SelviZa.CloudWorx.Interface;
     using SelviZa.LinearAlgebra;
     using Properties;
+    using Transform = Autodesk.Revit.DB.Transform;
 
     /// <summary>
     /// The framework calls this class to create patch. Based on the Patch creates Wall

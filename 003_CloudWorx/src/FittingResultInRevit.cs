@@ -419,7 +419,7 @@ namespace CloudWorx
         }
 
         public Wall FitPatchInRevit(
-            ICwPlanarPatch patch, Level level,
+            ICwPlanarPatch patch, Level level = null,
             bool createWall = false,
             Action<Wall> afterWallCreation = null)
         {

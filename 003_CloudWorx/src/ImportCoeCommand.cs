@@ -15,6 +15,7 @@ using Garrolor.Coe.Tools;
 using SelviZa.RuntimeClass.CloudWorx;
 using SelviZa.RuntimeTypes.CloudWorx;
 using CloudWorx.UIDialog.Helpers;
+using UITool = CloudWorx.UIDialog.Helpers.UITool;
 using ICollection = System.Collections.ICollection;
 
 namespace CloudWorx

@@ -1,6 +1,7 @@
 using Autodesk.Revit.DB;
 using SelviZa.CloudWorx;
 using System.Drawing;
+using Point = System.Drawing.Point;
 
 namespace CloudWorx
 {

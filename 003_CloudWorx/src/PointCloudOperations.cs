@@ -4,6 +4,7 @@ using SelviZa.CloudWorx;
 using SelviZa.LinearAlgebra;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
+using Transform = SelviZa.LinearAlgebra.Transform;
 
 namespace CloudWorx
 {
@@ -341,6 +342,11 @@ namespace CloudWorx
             transform.mDz += translation.Z;
             return transform;
         }
+
+        /// <summary>
+        /// Rotation from angles about the world axes.
+        /// </summary>
+        public static SCyRgdBdyTxf GetRotation(XYZ angle) => GetRotation(angle, XYZ.BasisX, XYZ.BasisY, XYZ.BasisZ);
 
         /// <summary>
         /// Composes X, then Y about the X-rotated Y axis, then Z about the doubly rotated Z axis,

@@ -1,4 +1,4 @@
-using System; using System.Collections.Generic; using System.IO; using Autodesk.Revit.DB; using Autodesk.Revit.DB.PointClouds; using SelviZa.CloudWorx; using SelviZa.CloudWorx.Interface; using SelviZa.LinearAlgebra;
+using System; using System.Collections.Generic; using System.IO; using Autodesk.Revit.DB; using Autodesk.Revit.DB.PointClouds; using SelviZa.CloudWorx; using SelviZa.CloudWorx.Interface; using SelviZa.LinearAlgebra; using Rectangle = System.Drawing.Rectangle;
 
 namespace CloudWorx {
 

@@ -2,6 +2,7 @@ using System.Windows.Forms;
 using System.Windows.Controls;
 
 using Autodesk.Revit.DB;
+using View = Autodesk.Revit.DB.View;
 using Autodesk.Revit.UI;
 using Autodesk.Revit.Attributes;
 using SelviZa.CloudWorx;

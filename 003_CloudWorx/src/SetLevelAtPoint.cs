@@ -2,6 +2,7 @@ using System;
 using System.Windows.Forms;
 using Autodesk.Revit.Attributes;
 using Autodesk.Revit.DB;
+using View = Autodesk.Revit.DB.View;
 using Autodesk.Revit.UI;
 using CloudWorx.Properties;
 using CloudWorx.UI;

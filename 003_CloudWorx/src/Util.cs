@@ -18,6 +18,7 @@ using System.Runtime.InteropServices;
 using SelviZa.CloudWorx.Interface;
 using Plane = Autodesk.Revit.DB.Plane;
 using Transaction = Autodesk.Revit.DB.Transaction;
+using Transform = Autodesk.Revit.DB.Transform;
 
 namespace CloudWorx
 {
@@ -936,7 +937,7 @@ namespace CloudWorx
                         try
                         {
                             var connectedElementsOnParticularJoin = locationCurve.get_ElementsAtJoin(i);
-                            foreach (var connectedElement in connectedElementsOnParticularJoin)
+                            foreach (Element connectedElement in connectedElementsOnParticularJoin)
                             {
                                 CheckAndEnqueue(checkedElements, elementsToCheck, connectedElement.Id);
                             }

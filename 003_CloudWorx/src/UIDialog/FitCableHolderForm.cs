@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Drawing;
+using Point = System.Drawing.Point;
 using System.Linq;
 using System.Windows.Forms;
 using Autodesk.Revit.DB;

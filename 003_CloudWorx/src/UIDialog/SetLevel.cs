@@ -5,6 +5,7 @@ using CloudWorx.UIDialog.Colors;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Drawing;
+using Point = System.Drawing.Point;
 using System.Linq;
 using System.Windows.Forms;
 

@@ -5,6 +5,7 @@ using CloudWorx.UIDialog.Colors;
 using System;
 using System.ComponentModel;
 using System.Drawing;
+using Point = System.Drawing.Point;
 using System.Windows.Forms;
 
 namespace CloudWorx.UIDialog
