@@ -278,6 +278,11 @@ namespace Autodesk.Revit.DB
 
         public IList<CurveLoop> GetEdgesAsCurveLoops() => Loops.ToList();
 
+        /// <summary>The face's triangles as a mesh.</summary>
+        public Mesh Triangulate() => new Mesh(Triangles);
+
+        public Mesh Triangulate(double levelOfDetail) => new Mesh(Triangles);
+
         /// <summary>Outward normal at a point given in the face's (u, v) parameters.</summary>
         public abstract XYZ ComputeNormal(UV point);
 

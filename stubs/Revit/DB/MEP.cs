@@ -53,6 +53,39 @@ namespace Autodesk.Revit.DB
             }
         }
 
+        /// <summary>Origin at the connector; Z points out of the owner, X across (horizontal when it can be), Y = Z x X.</summary>
+        public Transform CoordinateSystem
+        {
+            get
+            {
+                XYZ z;
+                if (Owner is MEPCurve c)
+                {
+                    XYZ d = (c.m_curve.GetEndPoint(1) - c.m_curve.GetEndPoint(0)).Normalize();
+                    z = Index == 0 ? -d : d;
+                }
+                else if (Owner is FamilyInstance fi && Index < fi.m_connectorPoints.Count && !(fi.m_connectorPoints[Index] - fi.m_point).IsZeroLength())
+                    z = (fi.m_connectorPoints[Index] - fi.m_point).Normalize();
+                else
+                    z = XYZ.BasisZ;
+                XYZ x = Math.Abs(z.Z) > 1 - 1e-9 ? XYZ.BasisX : XYZ.BasisZ.CrossProduct(z).Normalize();
+                return new Transform(Origin, x, z.CrossProduct(x), z);
+            }
+        }
+
+        /// <summary>Angle of a fitting's connector (radians), kept by the fitting.</summary>
+        public double Angle
+        {
+            get => Owner is FamilyInstance fi && fi.m_connectorAngles.TryGetValue(Index, out double a) ? a : 0.0;
+            set
+            {
+                if (!(Owner is FamilyInstance fi))
+                    throw new InvalidOperationException("Only a fitting's connector has an angle.");
+                fi.m_connectorAngles = new Dictionary<int, double>(fi.m_connectorAngles) { [Index] = value };
+                fi.Touch();
+            }
+        }
+
         public bool IsConnected => Records.Any(r => r.Index == Index);
 
         public bool IsConnectedTo(Connector connector) =>
@@ -215,6 +248,12 @@ namespace Autodesk.Revit.DB
         }
 
         public RoutingPreferenceManager RoutingPreferenceManager => new RoutingPreferenceManager(this);
+
+        /// <summary>Profile of the type's curves: duct types have their own; trays are rectangular, pipes and conduits round.</summary>
+        public ConnectorProfileType Shape =>
+            this is Mechanical.DuctType duct ? duct.Shape
+            : this is Electrical.CableTrayType ? ConnectorProfileType.Rectangular
+            : ConnectorProfileType.Round;
     }
 
     public enum RoutingPreferenceRuleGroupType
