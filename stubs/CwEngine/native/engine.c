@@ -15,6 +15,7 @@
  * Catalogues: CW_CATALOG_DIR names the catalogue root (see CwApi_GetCatalogPath).
  * Recorded calls (native dialogs, servers) are printed to stderr when CW_ENGINE_LOG is set.
  */
+#define _GNU_SOURCE
 #include "cwinternal.h"
 #include <stdio.h>
 #include <stdlib.h>
@@ -24,6 +25,7 @@
 #include <errno.h>
 #include <unistd.h>
 #include <dirent.h>
+#include <dlfcn.h>
 
 CwEngine cw;
 static pthread_once_t cw_once = PTHREAD_ONCE_INIT;
@@ -484,7 +486,7 @@ CW_EXPORT int32_t CwApi_LaunchPipeModeler(int32_t view) { (void)view; NOT_AVAILA
 CW_EXPORT int32_t CwApi_LaunchSmartView(void) { NOT_AVAILABLE("LaunchSmartView"); }
 /* there are no native dialogs to post to */
 CW_EXPORT int32_t CwApi_PostMessageToDialogs(int32_t message) { (void)message; NOT_AVAILABLE("PostMessageToDialogs"); }
-CW_EXPORT int32_t CwUtil_RepeatInformation(const uint16_t *dotcontrol, const uint16_t *format, ...)
+CW_EXPORT int32_t CwUtil_RepeatInformation(const uint16_t *dotcontrol, const uint16_t *format)
 { (void)dotcontrol; (void)format; NOT_AVAILABLE("RepeatInformation"); }
 /* the va_list image is not read: a Windows-style list differs from the native one */
 CW_EXPORT int32_t CwApi_DefectReportV(const uint16_t *extra, void *ap) { (void)extra; (void)ap; NOT_AVAILABLE("DefectReportV"); }
@@ -663,43 +665,57 @@ CW_EXPORT int32_t CwUtil_GetTempFileName(const uint16_t *path, const uint16_t *p
 }
 
 /* ---- catalogues ----
-   Root: CW_CATALOG_DIR. A standard is a sub-folder (or file) of the type's folder:
-   type 0 "Pipe", 4 "Flange - Blind", 5 "Flange - Necked", steel section types under "Steel/<n>".
-   Rows of a standard file: "item,width[,...]" (LastCatalogSpec takes the row nearest in width). */
-static const char *cat_root(void) { const char *e = getenv("CW_CATALOG_DIR"); return e && *e ? e : NULL; }
+   Root: CW_CATALOG_DIR, else the folder "Catalogs" next to libCwControls.so. Standards are the
+   files of a type's folder: type 0 "Pipe", 4 "Flange - Blind", 5 "Flange - Necked", steel
+   section type n "Steel/<n>". A standard file holds rows "item,size" (size in millimetres);
+   CwApi_LastCatalogSpec gives the row nearest to the size of the last fit (the steel catalogue
+   GrowSteel was given, else the standard CatalogSetStandard chose). */
+static const char *cat_root(void)
+{
+    static char lib[2048];
+    const char *e = getenv("CW_CATALOG_DIR");
+    if (e && *e) return e;
+    if (!lib[0]) {
+        Dl_info info;
+        if (dladdr((void *)cat_root, &info) && info.dli_fname) {
+            snprintf(lib, sizeof lib, "%s", info.dli_fname);
+            char *slash = strrchr(lib, '/');
+            if (slash) strcpy(slash, "/Catalogs"); else strcpy(lib, "Catalogs");
+        } else strcpy(lib, "Catalogs");
+    }
+    return lib;
+}
 static void cat_folder(int type, char *out, int cap)
 {
-    const char *root = cat_root();
-    const char *sub = type == 4 ? "Flange - Blind" : type == 5 ? "Flange - Necked" : type == 0 ? "Pipe" : NULL;
-    if (sub) snprintf(out, cap, "%s/%s", root, sub);
-    else snprintf(out, cap, "%s/Steel", root);
+    const char *sub = type == 4 ? "Flange - Blind" : type == 5 ? "Flange - Necked" : "Pipe";
+    snprintf(out, cap, "%s/%s", cat_root(), sub);
 }
 CW_EXPORT int32_t CwApi_GetCatalogPath(uint16_t *path, int32_t maxlen)
 {
-    const char *root = cat_root();
-    if (!root || !path || maxlen <= 0) return CW_FAIL;
-    u16_from_utf8(path, maxlen, root);
+    if (!path || maxlen <= 0) return CW_FAIL;
+    u16_from_utf8(path, maxlen, cat_root());
     return CW_OK;
 }
 CW_EXPORT int32_t CwApi_GetSteelCatalogPath(int32_t secType, uint16_t *path, int32_t maxlen)
 {
-    const char *root = cat_root();
-    if (!root || !path || maxlen <= 0) return CW_FAIL;
-    char p[2048];
-    snprintf(p, sizeof p, "%s/Steel/%d", root, secType);
+    if (!path || maxlen <= 0) return CW_FAIL;
+    char p[2400];
+    snprintf(p, sizeof p, "%s/Steel/%d", cat_root(), secType);
     u16_from_utf8(path, maxlen, p);
     return CW_OK;
 }
+/* the list is always a valid (possibly empty) block: the caller reads it before the result */
 CW_EXPORT int32_t CwApi_CatalogGetStandards(int32_t catType, void **standards)
 {
     char folder[2048];
-    *standards = NULL;
+    size_t cap = 256, len = 0;
+    uint16_t *buf = malloc(cap * 2);
+    buf[0] = buf[1] = 0;
+    *standards = buf;
     if (!cat_root()) return CW_FAIL;
     cat_folder(catType, folder, sizeof folder);
     DIR *d = opendir(folder);
     if (!d) return CW_FAIL;
-    size_t cap = 256, len = 0;
-    uint16_t *buf = malloc(cap * 2);
     struct dirent *e;
     while ((e = readdir(d))) {
         if (e->d_name[0] == '.') continue;
@@ -721,23 +737,23 @@ CW_EXPORT int32_t CwApi_CatalogSetStandard(int32_t catType, const uint16_t *stan
     if (n > 255) n = 255;
     if (n) memcpy(cw.catStandard, standard, n * 2);
     cw.catStandard[n] = 0;
+    cw.lastSteelValid = 0;
     cw_unlock();
     return CW_OK;
 }
 CW_EXPORT int32_t CwApi_LastCatalogSpec(double param, uint16_t *item, uint16_t *standard, int32_t maxName)
 {
-    char folder[2048], std[512], file[2600], best[512] = "";
+    char std[512], file[3000], best[512] = "";
     double bestd = INFINITY;
     if (item && maxName > 0) item[0] = 0;
     if (standard && maxName > 0) standard[0] = 0;
     cw_lock();
-    int type = cw.catType;
-    utf8_from_u16(std, sizeof std, cw.catStandard);
-    double w = param > 0 ? param : (cw.lastSteelValid ? cw.lastSteelWidth : 0);
+    int steel = cw.lastSteelValid;
+    utf8_from_u16(std, sizeof std, steel ? cw.lastSteelCatalog : cw.catStandard);
+    if (steel) snprintf(file, sizeof file, "%s/Steel/%d/%s", cat_root(), cw.lastSteelSecType, std);
+    else { char folder[2200]; cat_folder(cw.catType, folder, sizeof folder); snprintf(file, sizeof file, "%s/%s", folder, std); }
     cw_unlock();
-    if (!cat_root() || !std[0] || !(w > 0)) return CW_FAIL;
-    cat_folder(type < 0 ? 1 : type, folder, sizeof folder);
-    snprintf(file, sizeof file, "%s/%s", folder, std);
+    if (!std[0] || !(param > 0)) return CW_FAIL;
     FILE *f = fopen(file, "r");
     if (!f) return CW_FAIL;
     char line[512];
@@ -745,8 +761,8 @@ CW_EXPORT int32_t CwApi_LastCatalogSpec(double param, uint16_t *item, uint16_t *
         char *c = strchr(line, ',');
         if (!c) continue;
         *c = 0;
-        double v = atof(c + 1) * cw_length_scale() / 1000.0;   /* catalogue widths in mm */
-        if (v > 0 && fabs(v - w) < bestd) { bestd = fabs(v - w); snprintf(best, sizeof best, "%s", line); }
+        double v = atof(c + 1) * cw_length_scale() / 1000.0;
+        if (v > 0 && fabs(v - param) < bestd) { bestd = fabs(v - param); snprintf(best, sizeof best, "%s", line); }
     }
     fclose(f);
     if (!best[0]) return CW_FAIL;

@@ -692,7 +692,7 @@ CW_EXPORT int32_t CwApi_GrowSteel(const uint16_t *catalog, const PNT3D *seeds, i
                                   PNT3D *pStart, PNT3D *pEnd, PNT3D *pRefX, double *width, double *height,
                                   double *flangeThickness, double *webThickness)
 {
-    (void)catalog; (void)rmsError;
+    (void)rmsError;
     if (!seeds || nseed < 1) return CW_FAIL;
     cw_lock();
     double R0 = 0.5 * cw_length_scale();
@@ -753,7 +753,11 @@ CW_EXPORT int32_t CwApi_GrowSteel(const uint16_t *catalog, const PNT3D *seeds, i
                 PNT3D ctr = vadd(o, vadd(vmul(rx, cu), vmul(ry, cv)));
                 *pStart = vadd(ctr, vmul(a, tmin)); *pEnd = vadd(ctr, vmul(a, tmax)); *pRefX = rx;
                 *width = W; *height = H; *flangeThickness = fl; *webThickness = web;
-                cw.lastSteelWidth = W; cw.lastSteelValid = 1;
+                int nc = catalog ? u16_len(catalog) : 0;
+                if (nc > 255) nc = 255;
+                if (nc) memcpy(cw.lastSteelCatalog, catalog, nc * 2);
+                cw.lastSteelCatalog[nc] = 0;
+                cw.lastSteelSecType = secType; cw.lastSteelValid = 1;
                 res = CW_OK;
             }
         }

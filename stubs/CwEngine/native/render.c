@@ -465,9 +465,11 @@ static int bbox(int clipped, CYBBOX *b)
 
 /* vtype 2: box of all points; 3, 7: box of the points passing the clipping (CYBBOX*);
    8: loaded points, 9: points passing the clipping (int32_t*); 13: render cap = display
-   maximum (int64_t*, then int iRef). Unknown ids fail. */
-CW_EXPORT int32_t CwApi_GetVariable(int32_t vtype, void *out, ...)
+   maximum (int64_t*, then int iRef). Unknown ids fail. Not variadic: the callers declare fixed
+   arguments, and iRef (absent in the two-argument forms) is not read. */
+CW_EXPORT int32_t CwApi_GetVariable(int32_t vtype, void *out, int32_t iRef)
 {
+    (void)iRef;
     if (!out) return CW_FAIL;
     cw_lock();
     int r = CW_FAIL;
