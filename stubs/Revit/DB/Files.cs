@@ -4,8 +4,8 @@
 //   category=OST_PipeFitting              the family's category (a BuiltInCategory name)
 //   familyparameter=NAME:VALUE            a family parameter (built-in names like FAMILY_CONTENT_PART_TYPE too)
 //   type=NAME                             a type (symbol); following parameter= lines belong to it
-//   parameter=NAME:VALUE                  a type parameter: number (feet, radians), text, or an integer under a
-//                                         built-in parameter name
+//   parameter=NAME:VALUE                  a type parameter: number (feet, radians), text, or an integer under an
+//                                         integer built-in parameter (FAMILY_CONTENT_PART_TYPE...)
 //   extrusion=x,y,z;x,y,z;...|dx,dy,dz    geometry: a polygon extruded by the vector (family coordinates)
 //   family=PATH                           (project files) a family file to load, relative to the project file
 // Other lines (and binary content) are ignored.
@@ -57,6 +57,14 @@ namespace Autodesk.Revit.DB
     internal static class FamilyFile
     {
         private static readonly CultureInfo Inv = CultureInfo.InvariantCulture;
+
+        // Built-in parameters that hold integers (part types, flags, enumerations).
+        private static readonly HashSet<string> IntegerParameters = new HashSet<string>
+        {
+            nameof(BuiltInParameter.FAMILY_CONTENT_PART_TYPE), nameof(BuiltInParameter.FABRICATION_PART_TYPE_TO_FABRICATE),
+            nameof(BuiltInParameter.STRUCTURAL_ANALYTICAL_MODEL), nameof(BuiltInParameter.WALL_KEY_REF_PARAM),
+            nameof(BuiltInParameter.WALL_CROSS_SECTION),
+        };
 
         /// <summary>Loads (or finds) the family of the file into the document.</summary>
         public static Family Load(Document doc, string path, IFamilyLoadOptions options, out bool loaded)
@@ -147,7 +155,7 @@ namespace Autodesk.Revit.DB
             string v = text.Substring(colon + 1).Trim();
             ParamValue pv;
             // Integers are integer parameters only under built-in names (part types, flags); other numbers are lengths.
-            if (Enum.TryParse(name, out BuiltInParameter _) && int.TryParse(v, NumberStyles.Integer, Inv, out int i))
+            if (IntegerParameters.Contains(name) && int.TryParse(v, NumberStyles.Integer, Inv, out int i))
                 pv = ParamValue.Of(i);
             else if (double.TryParse(v, NumberStyles.Float, Inv, out double d))
                 pv = ParamValue.Of(d);

@@ -191,6 +191,10 @@ namespace Autodesk.Revit.DB
                 ? new Parameter(this, parameterId, () => ParamValue.Of(m_curve.Length, SpecTypeId.Length, true))
                 : null;
 
+        // The curve's diameter is one value under both names.
+        internal override string ParameterKey(BuiltInParameter parameterId) =>
+            parameterId == BuiltInParameter.CURVE_ELEM_DIAMETER ? nameof(BuiltInParameter.RBS_CURVE_DIAMETER_PARAM) : base.ParameterKey(parameterId);
+
         /// <summary>A round curve is a cylinder of its diameter (or a box of width by height) along the location line.</summary>
         internal override GeometryElement BuildGeometry(Options options)
         {
