@@ -9,6 +9,7 @@
 #include <stdlib.h>
 #include <string.h>
 #include <math.h>
+#include <stdint.h>
 
 /* ---- linear algebra ---- */
 void eig_sym3(const double a_in[3][3], double val[3], PNT3D vec[3])
@@ -292,11 +293,32 @@ CW_EXPORT int32_t CwApi_GrowCylinderA(const PNT3D *seeds, int32_t nseed, double 
     return res;
 }
 
+static int cmp_depth(const void *a, const void *b) { double x = ((const double *)a)[0], y = ((const double *)b)[0]; return x < y ? -1 : x > y; }
+
+/* the fenced points of the layer nearest the camera (depth gaps over 0.1 m end it) */
+static void front_layer(int view, PSet *s)
+{
+    CwView *v = cw_view(view, 0);
+    if (!v || !v->hasCam || s->n < 2) return;
+    double *d = malloc(s->n * 2 * sizeof(double));
+    PNT3D dir = vunit(v->cam.viewDir);
+    for (size_t i = 0; i < s->n; i++) { d[2 * i] = vdot(vsub(s->p[i], v->cam.eye), dir); d[2 * i + 1] = (double)i; }
+    qsort(d, s->n, 2 * sizeof(double), cmp_depth);
+    size_t k = 1;
+    while (k < s->n && d[2 * k] - d[2 * (k - 1)] <= 0.1 * cw_length_scale()) k++;
+    double lim = d[2 * (k - 1)];
+    size_t m = 0;
+    for (size_t i = 0; i < s->n; i++) if (vdot(vsub(s->p[i], v->cam.eye), dir) <= lim) s->p[m++] = s->p[i];
+    s->n = m;
+    free(d);
+}
+
 CW_EXPORT int32_t CwApi_FitFenceCylinder(int32_t view, int32_t npoint, const int32_t *ptlist, double rmsError,
                                          PNT3D *pStart, PNT3D *pEnd, double *pRadius, double *deviation)
 {
     cw_lock();
     PSet s = gather_fence(view, npoint, ptlist);
+    front_layer(view, &s);
     int res = CW_FAIL;
     PNT3D ap, a; double r, e;
     if (s.n >= 20) {
@@ -417,9 +439,32 @@ static int patch_boundary(const PNT3D *p, size_t n, PNT3D c, PNT3D nrm, int resS
     return k >= 3 ? CW_OK : CW_FAIL;
 }
 
-/* fit, then keep |d| <= max(thr, 2.5 rms) and refit, a few rounds */
+/* the plane through three of the points with the most points within thr (fixed pseudo-random
+   samples, so the same points give the same answer) */
+static int plane_consensus(const PSet *s, double thr, PNT3D *c, PNT3D *n)
+{
+    uint32_t st = 12345u;
+    size_t best = 0;
+    for (int it = 0; it < 200 && s->n >= 3; it++) {
+        size_t i[3];
+        for (int k = 0; k < 3; k++) { st = st * 1664525u + 1013904223u; i[k] = (st >> 8) % s->n; }
+        PNT3D nn = vunit(vcross(vsub(s->p[i[1]], s->p[i[0]]), vsub(s->p[i[2]], s->p[i[0]])));
+        if (vlen(nn) == 0) continue;
+        size_t k = 0;
+        for (size_t j = 0; j < s->n; j++) if (fabs(vdot(vsub(s->p[j], s->p[i[0]]), nn)) <= thr) k++;
+        if (k > best) { best = k; *c = s->p[i[0]]; *n = nn; }
+    }
+    return best >= 3 ? CW_OK : CW_FAIL;
+}
+
+/* the dominant plane: consensus, then keep |d| <= max(thr, 2.5 rms) and refit, a few rounds */
 static int plane_inliers(PSet *s, double thr, PNT3D *c, PNT3D *n, double *rms)
 {
+    if (plane_consensus(s, thr, c, n) == CW_OK) {
+        size_t k = 0;
+        for (size_t i = 0; i < s->n; i++) if (fabs(vdot(vsub(s->p[i], *c), *n)) <= thr) s->p[k++] = s->p[i];
+        s->n = k;
+    }
     if (fit_plane(s->p, s->n, c, n, rms) != CW_OK) return CW_FAIL;
     for (int it = 0; it < 5; it++) {
         double lim = fmax(thr, 2.5 * *rms);
