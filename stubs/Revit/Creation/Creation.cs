@@ -31,11 +31,31 @@ namespace Autodesk.Revit.Creation
             IList<XYZ> pts = geometryCurve.IsBound ? geometryCurve.Tessellate() : new List<XYZ> { geometryCurve.Evaluate(0, false) };
             if (pts.Any(p => Math.Abs(plane.SignedDistance(p)) > 1e-6))
                 throw new ArgumentException("Curve must be in the plane.", nameof(geometryCurve));
-            if (geometryCurve is Line)
+            if (geometryCurve is Line line)
+            {
+                WarnIfSlightlyOffAxis(line);
                 return CurveElement.Make<ModelLine>(m_document, geometryCurve, sketchPlane.Id);
+            }
             if (geometryCurve is Arc)
                 return CurveElement.Make<ModelArc>(m_document, geometryCurve, sketchPlane.Id);
             return CurveElement.Make<ModelCurve>(m_document, geometryCurve, sketchPlane.Id);
+        }
+
+        // The host warns about a line within a fraction of a degree of an axis, but not on it.
+        private void WarnIfSlightlyOffAxis(Line line)
+        {
+            const double limit = 0.2 * Math.PI / 180.0;
+            foreach (XYZ axis in new[] { XYZ.BasisX, XYZ.BasisY, XYZ.BasisZ })
+            {
+                double a = line.Direction.AngleTo(axis);
+                a = Math.Min(a, Math.PI - a);
+                if (a > 1e-9 && a < limit)
+                {
+                    m_document.PostFailure(BuiltInFailures.InaccurateFailures.InaccurateLine, FailureSeverity.Warning,
+                        "Line is slightly off axis and may cause inaccuracies.");
+                    return;
+                }
+            }
         }
 
         /// <summary>A detail curve drawn in the view.</summary>

@@ -639,12 +639,18 @@ namespace Autodesk.Revit.DB
             faces.Add(new PlanarFace(origin, xv, -n, loops));
             faces.Add(new PlanarFace(origin + offset, xv, n, loops.Select(l => l.TransformedBy(Transform.CreateTranslation(offset))).ToList()));
             foreach (CurveLoop loop in loops)
+            {
+                // Side normals point out of the material: the outer loop's sense about the extrusion decides, holes the other way.
+                double sense = LoopNormal(loop).DotProduct(d) >= 0 ? 1 : -1;
+                if (loop != outer)
+                    sense = -sense;
                 foreach (Curve c in loop)
-                    faces.Add(SideFace(c, offset, loop == outer, n));
+                    faces.Add(SideFace(c, offset, sense));
+            }
             return new Solid(faces);
         }
 
-        private static Face SideFace(Curve c, XYZ offset, bool outerLoop, XYZ profileNormal)
+        private static Face SideFace(Curve c, XYZ offset, double sense)
         {
             XYZ p0 = c.GetEndPoint(0), p1 = c.GetEndPoint(1);
             var loop = new CurveLoop();
@@ -655,7 +661,7 @@ namespace Autodesk.Revit.DB
             loop.Append(Line.CreateBound(p0 + offset, p0));
             if (c is Line line)
             {
-                XYZ normal = line.Direction.CrossProduct(offset.Normalize()).Normalize();
+                XYZ normal = line.Direction.CrossProduct(offset.Normalize()).Normalize() * sense;
                 return new PlanarFace(p0, line.Direction, normal, new List<CurveLoop> { loop });
             }
             IList<XYZ> pts = c.Tessellate();
