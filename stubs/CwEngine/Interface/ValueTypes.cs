@@ -68,6 +68,8 @@ namespace SelviZa.CloudWorx.Interface
 
         public Point3D ToPoint3D() => new Point3D(X, Y, Z);
 
+        public static implicit operator CwDouble3D(Vector3D v) => new CwDouble3D(v.X, v.Y, v.Z);
+
         public static CwDouble3D operator +(CwDouble3D a, CwDouble3D b) => new CwDouble3D(a.X + b.X, a.Y + b.Y, a.Z + b.Z);
         public static CwDouble3D operator -(CwDouble3D a, CwDouble3D b) => new CwDouble3D(a.X - b.X, a.Y - b.Y, a.Z - b.Z);
         public static CwDouble3D operator -(CwDouble3D a) => new CwDouble3D(-a.X, -a.Y, -a.Z);
