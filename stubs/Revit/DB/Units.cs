@@ -143,7 +143,8 @@ namespace Autodesk.Revit.DB
         {
             FormatOptions fo = units.GetFormatOptions(specTypeId);
             ForgeTypeId unit = fo.GetUnitTypeId();
-            bool symbol = formatValueOptions?.AppendUnitSymbol ?? false;
+            // Degrees always show their symbol (as the default format options of angles do); other units on request.
+            bool symbol = (formatValueOptions?.AppendUnitSymbol ?? false) || unit == UnitTypeId.Degrees;
             CultureInfo ci = CultureInfo.InvariantCulture;
             if (unit == UnitTypeId.FeetFractionalInches || unit == UnitTypeId.FractionalInches)
             {
