@@ -251,44 +251,74 @@ static void extent_from(double *t, size_t n, double t0, double gap, double *tmin
 
 static PNT3D orient(PNT3D a) { return (a.z < -1e-9 || (fabs(a.z) <= 1e-9 && (a.x < 0 || (a.x == 0 && a.y < 0)))) ? vmul(a, -1) : a; }
 
+/* cylinder through the seed: fits on spheres of growing size around it (so nearby floors or walls
+   do not dominate), each trimmed to its inliers; the one explaining most points near the seed wins */
+static int cyl_from_seed(PNT3D seed, double rmsError, PNT3D *apOut, PNT3D *aOut, double *rOut)
+{
+    static const double scales[] = { 0.1, 0.2, 0.35, 0.5 };
+    double R0 = 0.5 * cw_length_scale();
+    PSet big = gather_sphere(seed, R0);
+    size_t bestScore = 0;
+    for (int k = 0; k < 4; k++) {
+        double R = scales[k] * cw_length_scale();
+        PSet nb = gather_sphere(seed, R);
+        PNT3D ap, a; double r, e;
+        if (nb.n >= 20 && cyl_fit(nb.p, nb.n, 4 * R, &ap, &a, &r, &e) == CW_OK) {
+            for (int round = 0; round < 2; round++) {
+                double lim = fmax(tol_from_rms(rmsError, 0.05 * r), 2 * e);
+                size_t m = 0;
+                for (size_t i = 0; i < nb.n; i++) if (fabs(radial(nb.p[i], ap, a, NULL) - r) <= lim) nb.p[m++] = nb.p[i];
+                if (m < 20 || m == nb.n) { nb.n = m; break; }
+                nb.n = m;
+                if (cyl_fit(nb.p, nb.n, 4 * R, &ap, &a, &r, &e) != CW_OK) { nb.n = 0; break; }
+            }
+            double thr = tol_from_rms(rmsError, 0.05 * r);
+            if (nb.n >= 20 && fabs(radial(seed, ap, a, NULL) - r) <= fmax(3 * thr, 0.1 * r)) {
+                size_t score = 0;
+                for (size_t i = 0; i < big.n; i++) if (fabs(radial(big.p[i], ap, a, NULL) - r) <= thr) score++;
+                if (score > bestScore) { bestScore = score; *apOut = ap; *aOut = a; *rOut = r; }
+            }
+        }
+        free(nb.p);
+    }
+    free(big.p);
+    return bestScore >= 20 ? CW_OK : CW_FAIL;
+}
+
 CW_EXPORT int32_t CwApi_GrowCylinderA(const PNT3D *seeds, int32_t nseed, double rmsError, PNT3D *pStart, PNT3D *pEnd, double *pRadius)
 {
     if (!seeds || nseed < 1) return CW_FAIL;
     cw_lock();
     double R0 = 0.5 * cw_length_scale();
-    PSet nb = gather_sphere(seeds[0], R0);
     PNT3D ap, a; double r, e;
     int res = CW_SILENT_FAIL;
-    if (nb.n >= 20 && cyl_fit(nb.p, nb.n, 4 * R0, &ap, &a, &r, &e) == CW_OK) {
+    if (cyl_from_seed(seeds[0], rmsError, &ap, &a, &r) == CW_OK) {
         double thr = tol_from_rms(rmsError, 0.05 * r);
-        size_t in0 = 0;
-        for (size_t i = 0; i < nb.n; i++) if (fabs(radial(nb.p[i], ap, a, NULL) - r) <= thr) in0++;
-        if (in0 >= 20 && in0 * 2 >= nb.n) {
-            /* grow along the axis over the whole cloud */
-            PSet in = { 0 };
-            double *t = malloc((cw.n ? cw.n : 1) * sizeof(double)), t0, tmin, tmax;
-            size_t k = 0;
-            radial(seeds[0], ap, a, &t0);
-            for (size_t i = 0; i < cw.n; i++) {
-                double tt;
-                if (cw_passes(i) && fabs(radial(cw_pt(i), ap, a, &tt) - r) <= thr) t[k++] = tt;
-            }
+        /* grow along the axis over the whole cloud */
+        PSet in = { 0 };
+        double *t = malloc((cw.n ? cw.n : 1) * sizeof(double)), t0, tmin, tmax;
+        size_t k = 0;
+        radial(seeds[0], ap, a, &t0);
+        for (size_t i = 0; i < cw.n; i++) {
+            double tt;
+            if (cw_passes(i) && fabs(radial(cw_pt(i), ap, a, &tt) - r) <= thr) t[k++] = tt;
+        }
+        if (k) {
             extent_from(t, k, t0, fmax(r, 0.1 * R0), &tmin, &tmax);
             for (size_t i = 0; i < cw.n; i++) {
                 double tt;
                 if (cw_passes(i) && fabs(radial(cw_pt(i), ap, a, &tt) - r) <= thr && tt >= tmin && tt <= tmax) ps_add(&in, cw_pt(i));
             }
-            if (in.n >= 20 && cyl_fit(in.p, in.n, 4 * r + R0, &ap, &a, &r, &e) == CW_OK) {
-                a = orient(a);
-                tmin = INFINITY; tmax = -INFINITY;
-                for (size_t i = 0; i < in.n; i++) { double tt; radial(in.p[i], ap, a, &tt); if (tt < tmin) tmin = tt; if (tt > tmax) tmax = tt; }
-                *pStart = vadd(ap, vmul(a, tmin)); *pEnd = vadd(ap, vmul(a, tmax)); *pRadius = r;
-                res = CW_OK;
-            }
-            free(in.p); free(t);
         }
+        if (in.n >= 20 && cyl_fit(in.p, in.n, 4 * r + R0, &ap, &a, &r, &e) == CW_OK) {
+            a = orient(a);
+            tmin = INFINITY; tmax = -INFINITY;
+            for (size_t i = 0; i < in.n; i++) { double tt; radial(in.p[i], ap, a, &tt); if (tt < tmin) tmin = tt; if (tt > tmax) tmax = tt; }
+            *pStart = vadd(ap, vmul(a, tmin)); *pEnd = vadd(ap, vmul(a, tmax)); *pRadius = r;
+            res = CW_OK;
+        }
+        free(in.p); free(t);
     }
-    free(nb.p);
     cw_unlock();
     return res;
 }
