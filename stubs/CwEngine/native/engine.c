@@ -219,7 +219,7 @@ static uint16_t lastError[600];
 static void set_error(const char *msg, const char *arg)
 {
     char buf[600];
-    snprintf(buf, sizeof buf, "%s%s", msg, arg ? arg : "");
+    snprintf(buf, sizeof buf, "%.80s%.500s", msg, arg ? arg : "");
     u16_from_utf8(lastError, 600, buf);
 }
 CW_EXPORT void *CwApi_GetLastError(void) { return lastError; }

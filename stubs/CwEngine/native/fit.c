@@ -843,8 +843,9 @@ CW_EXPORT int32_t CwApi_GrowSteel(const uint16_t *catalog, const PNT3D *seeds, i
 }
 
 /* ---- flanges ----
-   Axis through the seed along axisEstimate, centred by a circle fit of the nearby points; the hub
-   is the dense band at the fitted radius, the flange the points beyond 1.2 hub radii. */
+   Axis along axisEstimate, centred by a circle fit of the nearby points (hub and flange are
+   concentric); the hub is the band at the seed's radius (refit), its axial extent the connected
+   run around the seed; the flange is the points beyond 1.2 hub radii: outer radius and thickness. */
 CW_EXPORT int32_t CwApi_GrowFlangeA(const PNT3D *seeds, int32_t nseed, PNT3D *axisEstimate, double rmsError,
                                     PNT3D *pStart, PNT3D *pEnd, double *pRadius, double *pFlangeRadius, double *pFlangeHeight)
 {
@@ -856,26 +857,28 @@ CW_EXPORT int32_t CwApi_GrowFlangeA(const PNT3D *seeds, int32_t nseed, PNT3D *ax
     PNT3D ap; double r, e;
     int res = CW_SILENT_FAIL;
     if (nb.n >= 20 && circle_along(nb.p, nb.n, seeds[0], a, &ap, &r, &e) == CW_OK) {
-        /* refit the hub circle with the points near the first radius */
-        PSet hub = { 0 };
+        r = radial(seeds[0], ap, a, NULL);
         double thr = tol_from_rms(rmsError, 0.05 * r);
-        for (size_t i = 0; i < nb.n; i++) if (fabs(radial(nb.p[i], ap, a, NULL) - r) <= fmax(thr, 2 * e)) ps_add(&hub, nb.p[i]);
-        if (hub.n >= 10) circle_along(hub.p, hub.n, ap, a, &ap, &r, &e);
+        PSet hub = { 0 };
+        for (size_t i = 0; i < nb.n; i++) if (fabs(radial(nb.p[i], ap, a, NULL) - r) <= fmax(thr, 0.05 * r)) ps_add(&hub, nb.p[i]);
+        if (hub.n >= 10 && circle_along(hub.p, hub.n, ap, a, &ap, &r, &e) == CW_OK && r > 0) {
+            double *t = malloc(nb.n * sizeof(double)), t0, hmin, hmax, fmin_t = INFINITY, fmax_t = -INFINITY, fr = 0;
+            size_t nh = 0, nf = 0;
+            radial(seeds[0], ap, a, &t0);
+            for (size_t i = 0; i < nb.n; i++) {
+                double tt, rr = radial(nb.p[i], ap, a, &tt);
+                if (fabs(rr - r) <= fmax(thr, 2 * e)) t[nh++] = tt;
+                else if (rr > 1.2 * r && rr < 3 * r) { fmin_t = fmin(fmin_t, tt); fmax_t = fmax(fmax_t, tt); fr = fmax(fr, rr); nf++; }
+            }
+            if (nh >= 10 && nf >= 5) {
+                extent_from(t, nh, t0, fmax(0.5 * r, 0.05 * R0), &hmin, &hmax);
+                *pStart = vadd(ap, vmul(a, hmin)); *pEnd = vadd(ap, vmul(a, hmax));
+                *pRadius = r; *pFlangeRadius = fr; *pFlangeHeight = fmax_t - fmin_t;
+                res = CW_OK;
+            }
+            free(t);
+        }
         free(hub.p);
-        double hmin = INFINITY, hmax = -INFINITY, fmin_t = INFINITY, fmax_t = -INFINITY, fr = 0;
-        size_t nh = 0, nf = 0;
-        PSet wide = gather_sphere(seeds[0], fmax(3 * r, R0));
-        for (size_t i = 0; i < wide.n; i++) {
-            double t, rr = radial(wide.p[i], ap, a, &t);
-            if (fabs(rr - r) <= fmax(thr, 2 * e)) { hmin = fmin(hmin, t); hmax = fmax(hmax, t); nh++; }
-            else if (rr > 1.2 * r && rr < 3 * r) { fmin_t = fmin(fmin_t, t); fmax_t = fmax(fmax_t, t); fr = fmax(fr, rr); nf++; }
-        }
-        free(wide.p);
-        if (nh >= 10 && nf >= 5) {
-            *pStart = vadd(ap, vmul(a, hmin)); *pEnd = vadd(ap, vmul(a, hmax));
-            *pRadius = r; *pFlangeRadius = fr; *pFlangeHeight = fmax_t - fmin_t;
-            res = CW_OK;
-        }
     }
     free(nb.p);
     cw_unlock();
