@@ -760,9 +760,10 @@ CW_EXPORT int32_t CwApi_FitWindowFence(int32_t view, int32_t npoint, const int32
 }
 
 /* ---- steel sections ----
-   Axis seed0 -> seed1; points within 0.5 m of the axis; section frame from the principal direction
-   of the projected points; width/height = section extents; web = extent across the middle band,
-   flange = depth of the outer bands (I, T, C, L; 0 when not measurable). */
+   Axis seed0 -> seed1; points within 0.5 m of the axis; section frame: refX horizontal across a
+   lying member (height upwards), the section's principal direction for a column; width/height =
+   section extents; web = extent across the middle band, flange = depth of the outer bands
+   (I, T, C, L; 0 when not measurable). */
 CW_EXPORT int32_t CwApi_GrowSteel(const uint16_t *catalog, const PNT3D *seeds, int32_t nseed, double rmsError, int32_t secType,
                                   PNT3D *pStart, PNT3D *pEnd, PNT3D *pRefX, double *width, double *height,
                                   double *flangeThickness, double *webThickness)
@@ -804,8 +805,15 @@ CW_EXPORT int32_t CwApi_GrowSteel(const uint16_t *catalog, const PNT3D *seeds, i
             for (size_t i = 0; i < s.n; i++) { PNT3D q = vsub(s.p[i], o); u[i] = vdot(q, e1); v[i] = vdot(q, e2); mx += u[i]; my += v[i]; }
             mx /= s.n; my /= s.n;
             for (size_t i = 0; i < s.n; i++) { double x = u[i] - mx, y = v[i] - my; sxx += x * x; sxy += x * y; syy += y * y; }
+            /* width across, height up for lying members; a column's width along its section's
+               principal direction */
             double ang = 0.5 * atan2(2 * sxy, sxx - syy);
-            PNT3D rx = vunit(vadd(vmul(e1, cos(ang)), vmul(e2, sin(ang)))), ry = vcross(a, rx);
+            PNT3D rx = vunit(vadd(vmul(e1, cos(ang)), vmul(e2, sin(ang))));
+            if (fabs(a.z) < 0.9) {
+                rx = vunit(vcross(v3(0, 0, 1), a));
+                if (vcross(a, rx).z < 0) rx = vmul(rx, -1);
+            }
+            PNT3D ry = vcross(a, rx);
             double umin = INFINITY, umax = -INFINITY, vmin = INFINITY, vmax = -INFINITY;
             for (size_t i = 0; i < s.n; i++) {
                 PNT3D q = vsub(s.p[i], o);
