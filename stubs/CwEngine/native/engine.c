@@ -8,12 +8,14 @@
  * intensity and/or "r g b" (3 numbers: xyz; 4: xyz + intensity; 6: xyz + rgb; 7: xyz + intensity
  * + rgb). Coordinates are in the engine's internal length unit, feet (GetLengthScale gives feet
  * per metre). Blank lines and lines starting with '#' are skipped.
- * Where the real engine would show a file dialog (CwApi_LoadProjectEx/LoadProject/
- * ImportModelSpaceView with an empty name, SaveProjectAs with an empty default name) the file name
+ * Where the real engine would show a file dialog (CwApi_LoadProjectEx/LoadProject with an empty
+ * name, ImportModelSpaceView with a name that is no file, SaveProjectAs with an empty name) the file name
  * comes from the environment variable CW_PROJECT_FILE (open/import) or CW_PROJECT_SAVE_FILE
  * (save as); with neither, the call answers CW_NOT_AVAILABLE (the "cancelled" answer).
- * Catalogues: CW_CATALOG_DIR names the catalogue root (see CwApi_GetCatalogPath).
- * Recorded calls (native dialogs, servers) are printed to stderr when CW_ENGINE_LOG is set.
+ * An open project is a local one: CwApi_ViewIsActive answers 1 (ActivePointCloudState.Cyclone),
+ * CwApi_GetDetailedProjectType 5 (DProjectType.Cyclone); both answer 0 with no project.
+ * Catalogues: CW_CATALOG_DIR names the catalogue root, else "Catalogs" next to the library.
+ * Recorded calls (native dialogs, viewers, servers) are printed to stderr when CW_ENGINE_LOG is set.
  */
 #define _GNU_SOURCE
 #include "cwinternal.h"
