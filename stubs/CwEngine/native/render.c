@@ -489,7 +489,7 @@ CW_EXPORT int32_t CwApi_GetVariable(int32_t vtype, void *out, int32_t iRef)
 }
 
 /* ---- point queries ---- */
-typedef struct { size_t pos, served; int desired, visibleOnly, cap; } CwQuery;
+typedef struct { size_t pos, served; int desired, visibleOnly, cap; unsigned char *keep; } CwQuery;
 
 CW_EXPORT int32_t CwApi_QueryPropertyTypes(void)
 {
@@ -498,15 +498,37 @@ CW_EXPORT int32_t CwApi_QueryPropertyTypes(void)
     cw_unlock();
     return r;
 }
-/* minSpacing is not applied: every point passing the clipping is served (up to cap) */
+
+/* points at least minSpacing apart: the first point of each minSpacing cube is kept */
+static unsigned char *thin(double spacing, int visibleOnly)
+{
+    size_t cap = 16;
+    while (cap < 2 * cw.n) cap *= 2;
+    uint64_t *table = calloc(cap, sizeof(uint64_t));
+    unsigned char *keep = calloc(cw.n ? cw.n : 1, 1);
+    for (size_t i = 0; i < cw.n; i++) {
+        if (visibleOnly && !cw_passes(i)) continue;
+        PNT3D p = cw_pt(i);
+        uint64_t kx = (uint64_t)(int64_t)floor(p.x / spacing), ky = (uint64_t)(int64_t)floor(p.y / spacing), kz = (uint64_t)(int64_t)floor(p.z / spacing);
+        uint64_t key = (kx * 73856093u) ^ (ky * 19349663u * 1000003u) ^ (kz * 83492791u * 998244353u);
+        key = key ? key : 1;
+        size_t h = (size_t)(key * 11400714819323198485ull) & (cap - 1);
+        while (table[h] && table[h] != key) h = (h + 1) & (cap - 1);
+        if (!table[h]) { table[h] = key; keep[i] = 1; }
+    }
+    free(table);
+    return keep;
+}
+
 CW_EXPORT void *CwApi_QueryCreate(void *filter, int32_t desiredTypes, CWBOOL visibleOnly, double minSpacing, int32_t cap)
 {
-    (void)filter; (void)minSpacing;
+    (void)filter;
     cw_lock();
     CwQuery *q = NULL;
     if (cw.loaded) {
         q = calloc(1, sizeof *q);
         q->desired = desiredTypes; q->visibleOnly = visibleOnly; q->cap = cap;
+        if (minSpacing > 0) q->keep = thin(minSpacing, visibleOnly);
     }
     cw_unlock();
     return q;
@@ -521,7 +543,7 @@ CW_EXPORT int32_t CwApi_QueryMoveNext(void *handle, int32_t chunkSize, int32_t b
     size_t i = q->pos;
     for (; i < cw.n && k < chunkSize; i++) {
         if (q->cap > 0 && q->served >= (size_t)q->cap) { i = cw.n; break; }
-        if (q->visibleOnly && !cw_passes(i)) continue;
+        if (q->keep ? !q->keep[i] : (q->visibleOnly && !cw_passes(i))) continue;
         if (points) points[k] = cw_pt(i);
         if (intens) intens[k] = cw.hasInt ? (float)intensity01(i) : 0.0f;
         if (colors) {
@@ -536,7 +558,7 @@ CW_EXPORT int32_t CwApi_QueryMoveNext(void *handle, int32_t chunkSize, int32_t b
     cw_unlock();
     return k;
 }
-CW_EXPORT void CwApi_FreeHandle(void *handle) { free(handle); }
+CW_EXPORT void CwApi_FreeHandle(void *handle) { if (handle) free(((CwQuery *)handle)->keep); free(handle); }
 /* no clash detection here: nothing is highlighted */
 CW_EXPORT int32_t CwApi_GetHilitPoints(int32_t *numPoint, void **vertices) { *numPoint = 0; *vertices = NULL; return CW_OK; }
 
