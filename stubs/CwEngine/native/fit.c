@@ -470,8 +470,8 @@ static int patch_boundary(const PNT3D *p, size_t n, PNT3D c, PNT3D nrm, int resS
 }
 
 /* the plane through three of the points with the most points within thr (fixed pseudo-random
-   samples, so the same points give the same answer) */
-static int plane_consensus(const PSet *s, double thr, PNT3D *c, PNT3D *n)
+   samples, so the same points give the same answer); with a seed, only planes through it */
+static int plane_consensus(const PSet *s, double thr, const PNT3D *seed, PNT3D *c, PNT3D *n)
 {
     uint32_t st = 12345u;
     size_t best = 0;
@@ -479,7 +479,7 @@ static int plane_consensus(const PSet *s, double thr, PNT3D *c, PNT3D *n)
         size_t i[3];
         for (int k = 0; k < 3; k++) { st = st * 1664525u + 1013904223u; i[k] = (st >> 8) % s->n; }
         PNT3D nn = vunit(vcross(vsub(s->p[i[1]], s->p[i[0]]), vsub(s->p[i[2]], s->p[i[0]])));
-        if (vlen(nn) == 0) continue;
+        if (vlen(nn) == 0 || (seed && fabs(vdot(vsub(*seed, s->p[i[0]]), nn)) > 3 * thr)) continue;
         size_t k = 0;
         for (size_t j = 0; j < s->n; j++) if (fabs(vdot(vsub(s->p[j], s->p[i[0]]), nn)) <= thr) k++;
         if (k > best) { best = k; *c = s->p[i[0]]; *n = nn; }
@@ -488,9 +488,9 @@ static int plane_consensus(const PSet *s, double thr, PNT3D *c, PNT3D *n)
 }
 
 /* the dominant plane: consensus, then keep |d| <= max(thr, 2.5 rms) and refit, a few rounds */
-static int plane_inliers(PSet *s, double thr, PNT3D *c, PNT3D *n, double *rms)
+static int plane_inliers(PSet *s, double thr, const PNT3D *seed, PNT3D *c, PNT3D *n, double *rms)
 {
-    if (plane_consensus(s, thr, c, n) == CW_OK) {
+    if (plane_consensus(s, thr, seed, c, n) == CW_OK) {
         size_t k = 0;
         for (size_t i = 0; i < s->n; i++) if (fabs(vdot(vsub(s->p[i], *c), *n)) <= thr) s->p[k++] = s->p[i];
         s->n = k;
@@ -550,10 +550,10 @@ static PSet grow_plane(PNT3D seed, PNT3D c, PNT3D n, double thr, double cell)
 
 static double spacing(size_t n, double area) { return n ? sqrt(area / n) : 0; }
 
-static int patch_result(PSet *s, double rmsError, int resShape, int32_t *nVertex, void **pVertices, PNT3D *origin, PNT3D *normal, double *dev)
+static int patch_result(PSet *s, double rmsError, const PNT3D *seed, int resShape, int32_t *nVertex, void **pVertices, PNT3D *origin, PNT3D *normal, double *dev)
 {
     PNT3D c, n; double rms;
-    if (plane_inliers(s, tol_from_rms(rmsError, 0.02), &c, &n, &rms) != CW_OK) return CW_SILENT_FAIL;
+    if (plane_inliers(s, tol_from_rms(rmsError, 0.02), seed, &c, &n, &rms) != CW_OK) return CW_SILENT_FAIL;
     n = orient_normal(n, c);
     if (patch_boundary(s->p, s->n, c, n, resShape, nVertex, pVertices) != CW_OK) { free(*pVertices); *pVertices = NULL; *nVertex = 0; return CW_SILENT_FAIL; }
     *origin = c; *normal = n;
@@ -571,10 +571,10 @@ CW_EXPORT int32_t CwApi_GrowPatchA(const PNT3D *seeds, int32_t nseed, double rms
     PSet nb = gather_sphere(seeds[0], R0);
     PNT3D c, n; double rms;
     int res = CW_SILENT_FAIL;
-    if (nb.n >= 10 && plane_inliers(&nb, tol_from_rms(rmsError, 0.02), &c, &n, &rms) == CW_OK) {
+    if (nb.n >= 10 && plane_inliers(&nb, tol_from_rms(rmsError, 0.02), &seeds[0], &c, &n, &rms) == CW_OK) {
         double cell = fmax(3 * spacing(nb.n, M_PI * R0 * R0), 0.05);
         PSet g = grow_plane(seeds[0], c, n, fmax(tol_from_rms(rmsError, 0.02), 2.5 * rms), cell);
-        if (g.n >= 10) res = patch_result(&g, rmsError, resShape, nVertex, pVertices, origin, normal, NULL);
+        if (g.n >= 10) res = patch_result(&g, rmsError, &seeds[0], resShape, nVertex, pVertices, origin, normal, NULL);
         free(g.p);
     }
     free(nb.p);
@@ -589,7 +589,7 @@ CW_EXPORT int32_t CwApi_GrowPatchInRangeA(const PNT3D *seeds, int32_t nseed, dou
     if (!seeds || nseed < 1 || !(searchRange > 0)) return CW_FAIL;
     cw_lock();
     PSet nb = gather_sphere(seeds[0], searchRange);
-    int res = nb.n >= 10 ? patch_result(&nb, rmsError, resShape, nVertex, pVertices, origin, normal, NULL) : CW_SILENT_FAIL;
+    int res = nb.n >= 10 ? patch_result(&nb, rmsError, &seeds[0], resShape, nVertex, pVertices, origin, normal, NULL) : CW_SILENT_FAIL;
     free(nb.p);
     cw_unlock();
     return res;
@@ -601,7 +601,7 @@ CW_EXPORT int32_t CwApi_FitFencePatch(int32_t view, int32_t npoint, const int32_
     *nVertex = 0; *pVertices = NULL;
     cw_lock();
     PSet s = gather_fence(view, npoint, ptlist);
-    int res = s.n >= 10 ? patch_result(&s, rmsError, resShape, nVertex, pVertices, origin, normal, deviation) : CW_FAIL;
+    int res = s.n >= 10 ? patch_result(&s, rmsError, NULL, resShape, nVertex, pVertices, origin, normal, deviation) : CW_FAIL;
     free(s.p);
     cw_unlock();
     return res;
