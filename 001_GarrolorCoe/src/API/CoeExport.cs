@@ -561,7 +561,7 @@ namespace Garrolor.Coe.API
                 CoeoParamUPDATE(cfObject, null, CoeUtils.CoepCreateFromDouble("height", DToCoe(element.CoeFlangeThickness)));
                 CoeoParamUPDATE(cfObject, null, CoeUtils.CoepCreateFromDouble("flangeradius", DToCoe(element.CoeFlangeRadius)));
                 CoeoParamUPDATE(cfObject, null, CoeUtils.CoepCreateFromDouble("flangeheight", DToCoe(element.CoeFlangeThickness)));
-                CoeoParamUPDATE(cfObject, null, CoeUtils.CoepCreateFromInt("type", element.CoeType));
+                CoeoParamUPDATE(cfObject, null, CoeUtils.CoepCreateFromInt("type", element.CoeFlangeType));
 
                 return AddCoecObject(cfObject, element.Level);
             }
@@ -876,7 +876,7 @@ namespace Garrolor.Coe.API
                 element is TeeModel ||
                 element is ReducerModel ||
                 element is ReducingElbowModel ||
-                element is ConeModel)
+                element is ConeModel and not CylinderModel)
             {
                 List<int> patches = new List<int>();
 

@@ -1169,11 +1169,13 @@ namespace Garrolor.Coe.API
             int[] stripLengths;
             CoeUtils.CoepGetIntArray(CoeUtils.CoeoGetNamedParam(pObj, "triStripLens"), out stripLengths);
 
-            // Vertices are narrowed to float only after the transform and unit scaling are applied
-            // in double precision. Missing strip arrays make these loops throw, which
-            // ProcessEntity catches.
+            // Vertices are given relative to the pose; each is placed by it, so the mesh itself
+            // sits at the origin. They are narrowed to float only after the transform and unit
+            // scaling are applied in double precision. Missing strip arrays make these loops
+            // throw, which ProcessEntity catches.
             var pointsList = new List<Point3DFloat>();
             for(int i = 0; i < vertices.Length; ++i) {
+                vertices[i] = origin + rotation * (Vector3D)vertices[i];
                 ApplyUcsTransform(ref vertices[i]);
                 pointsList.Add((Point3DFloat)vertices[i]);
             }
@@ -1189,7 +1191,7 @@ namespace Garrolor.Coe.API
             }
 
             return new GeometricObj(CoeUtils.CoeoGetName(pObj),
-                origin,
+                Point3D.Origin,
                 pointsList,
                 indicesList,
                 lengthsList);
@@ -1231,8 +1233,8 @@ namespace Garrolor.Coe.API
                 CoepGetPNT3(p, out origin, null);
             }
 
-            // TriMesh passes false here: its origin stays in file coordinates while each of its
-            // vertices is transformed on its own, so the origin is never moved twice.
+            // TriMesh passes false here: its pose places each vertex, and each vertex is then
+            // transformed on its own.
             if(applyUCS)
             {
                 ApplyUcsTransform(ref origin, ref rotation);

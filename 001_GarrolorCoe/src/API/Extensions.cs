@@ -11,6 +11,7 @@ using SelviZa.CloudWorx;
 using SelviZa.CloudWorx.Interface;
 
 using SelviZa.LinearAlgebra;
+using Transform = Autodesk.Revit.DB.Transform;
 using Point3D = SelviZa.LinearAlgebra.Point3D;
 using Vector3D = SelviZa.LinearAlgebra.Vector3D;
 using Garrolor.Coe.Properties;

@@ -226,9 +226,9 @@ namespace Garrolor.Coe.API
         public static Solid CreateTorus(Document doc, double radiusMinor, double radiusMajor)
         {
             // midRadius is the tube radius and the centre sits at radiusMajor along X; e.g. minor
-            // 2 and major 10 give a tube of radius 8 centred at X 10.
-            var midRadius = (radiusMajor - radiusMinor);
-            var center = new XYZ(radiusMinor + midRadius, 0, 0);
+            // 2 and major 10 give a tube of radius 2 centred at X 10.
+            var midRadius = radiusMinor;
+            var center = new XYZ(radiusMajor, 0, 0);
 
             var p1 = center + new XYZ(midRadius, 0, 0);
             var p2 = center - new XYZ(midRadius, 0, 0);

@@ -3,12 +3,12 @@ using System.Collections.Generic;
 
 namespace Garrolor.Coe.API
 {
-    internal static class GeometryVisitor
+    internal static partial class GeometryVisitor
     {
         /// <summary>
         /// A null element gives an empty sequence rather than an error.
         /// </summary>
-        public static IEnumerable<GeometryObject> GetGeometryEnumerable(GeometryElement geomElement)
+        public static IEnumerable<GeometryObject> GetGeometryEnumerable(this GeometryElement geomElement)
         {
             if (geomElement is not null)
             {

@@ -2,6 +2,7 @@ using Garrolor.Coe.API;
 using System;
 using System.IO;
 using System.Reflection;
+using SteelSecType = Garrolor.Coe.Models.SteelShapeTypes;
 
 namespace Garrolor.Coe.Models
 {

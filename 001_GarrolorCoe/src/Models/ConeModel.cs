@@ -26,7 +26,7 @@ namespace Garrolor.Coe.Models
     {
     }
 
-    public void Import(Document doc, Garrolor.Coe.API.GeometricObj entity)
+    public override void Import(Document doc, Garrolor.Coe.API.GeometricObj entity)
     {
       try
       {

@@ -3,6 +3,7 @@ using Autodesk.Revit.DB;
 using System;
 using Autodesk.Revit.DB.Architecture;
 using SelviZa.LinearAlgebra;
+using Transform = Autodesk.Revit.DB.Transform;
 
 namespace Garrolor.Coe.Models
 {
@@ -101,7 +102,7 @@ namespace Garrolor.Coe.Models
       return true;
     }
 
-    public void Import(Document doc, Garrolor.Coe.API.GeometricObj entity)
+    public override void Import(Document doc, Garrolor.Coe.API.GeometricObj entity)
     {
       try
       {
@@ -110,7 +111,7 @@ namespace Garrolor.Coe.Models
         CoeRadiusX = entity._Parameters[2].ToDouble();
         CoeRadiusY = entity._Parameters[3].ToDouble();
         CoeStartAngle = entity._Parameters[4].ToDouble();
-        CoeEndAngle = entity._Parameters[5].ToDouble();
+        CoeEndAngle = CoeStartAngle + entity._Parameters[5].ToDouble(); // the reader gives the sweep
         Origin = CoeOrigin.ToXYZ();
         Axis = CoePose.Axis.ToXYZ().Normalize();
         Angle = CoePose.Angle;

@@ -47,7 +47,7 @@ namespace Garrolor.Coe.Models
 			}
 		}
 
-        public void Import(Document doc, GeometricObj entity)
+        public override void Import(Document doc, GeometricObj entity)
         {
             try
             {

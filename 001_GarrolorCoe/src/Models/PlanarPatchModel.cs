@@ -4,6 +4,7 @@ using System.Linq;
 using Autodesk.Revit.DB;
 using Garrolor.Coe.API;
 using SelviZa.LinearAlgebra;
+using Transform = Autodesk.Revit.DB.Transform;
 
 namespace Garrolor.Coe.Models;
 /// <summary>
@@ -17,7 +18,7 @@ public class PlanarPatchModel : GeometryModel
 
     public Point2D[]? CoePoints { get; set; }
 
-    public Point3D? CoeOrigin { get; set; }
+    public Point3D CoeOrigin { get; set; }
 
     public Quaternion? CoePose { get; set; }
     public int VertexCount => CoePoints?.Count() ?? 0;
@@ -178,7 +179,7 @@ public class PlanarPatchModel : GeometryModel
 
     #endregion
     #region Import
-    public void Import(Document doc, GeometricObj entity)
+    public override void Import(Document doc, GeometricObj entity)
     {
         try
         {
@@ -192,7 +193,7 @@ public class PlanarPatchModel : GeometryModel
             CoeHolePointEndIndices = entity._Parameters[4].ToIntArray().ToList();
             int index = 1;
             Pts = [];
-            foreach (Point2D? point in CoePoints)
+            foreach (Point2D point in CoePoints)
             {
                 double x = point.X.MToApi(), y = point.Y.MToApi();
                 XYZ newPoint = new(x, y, 0);
@@ -243,8 +244,8 @@ public class PlanarPatchModel : GeometryModel
             Entity = DsObj;
             //Create the rotation axis and rotate+move the patch
             Line axisLine = Extensions.CreateNewLineBound(doc, XYZ.Zero, Axis);
-            _ = ElementTransformUtils.RotateElement(doc, DsObj.Id, axisLine, Angle);
-            _ = ElementTransformUtils.MoveElement(doc, DsObj.Id, Origin);
+            ElementTransformUtils.RotateElement(doc, DsObj.Id, axisLine, Angle);
+            ElementTransformUtils.MoveElement(doc, DsObj.Id, Origin);
         }
         catch (Exception e)
         {

@@ -4,6 +4,7 @@ using System.Linq;
 using Autodesk.Revit.DB;
 using Garrolor.Coe.API;
 using SelviZa.LinearAlgebra;
+using Transform = Autodesk.Revit.DB.Transform;
 
 namespace Garrolor.Coe.Models;
 /// <summary>
@@ -17,13 +18,13 @@ public class PlanarPolylineExtrusionModel : GeometryModel
 
     public Point2D[]? CoePoints { get; set; }
 
-    public Point3D? CoeOrigin { get; set; }
+    public Point3D CoeOrigin { get; set; }
 
     public Quaternion? CoePose { get; set; }
 
     public double CoeHeight { get; set; }
 
-    public Vector3D? CoeDirection { get; set; }
+    public Vector3D CoeDirection { get; set; }
     public int VertexCount => CoePoints?.Count() ?? 0;
     /// <summary>
     ///     List of outer hole points
@@ -136,7 +137,7 @@ public class PlanarPolylineExtrusionModel : GeometryModel
     #endregion
 
     #region Import
-    public void Import(Document doc, GeometricObj entity)
+    public override void Import(Document doc, GeometricObj entity)
     {
         try
         {
@@ -164,8 +165,8 @@ public class PlanarPolylineExtrusionModel : GeometryModel
 
             //Create the rotation axis and rotate+move the patch
             Line axisLine = Extensions.CreateNewLineBound(doc, XYZ.Zero, Axis);
-            _ = ElementTransformUtils.RotateElement(doc, Extrusion.Id, axisLine, Angle);
-            _ = ElementTransformUtils.MoveElement(doc, Extrusion.Id, Origin);
+            ElementTransformUtils.RotateElement(doc, Extrusion.Id, axisLine, Angle);
+            ElementTransformUtils.MoveElement(doc, Extrusion.Id, Origin);
             return;
         }
         catch (Exception e)

@@ -22,7 +22,7 @@ public class Polyline3dModel : GeometryModel
     { }
 
     #region Import
-    public void Import(Document doc, GeometricObj entity)
+    public override void Import(Document doc, GeometricObj entity)
     {
         try
         {

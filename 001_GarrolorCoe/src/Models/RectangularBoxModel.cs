@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using SelviZa.LinearAlgebra;
+using Transform = Autodesk.Revit.DB.Transform;
 using Garrolor.Coe.API;
 using Autodesk.Revit.DB;
 
@@ -27,7 +28,7 @@ namespace Garrolor.Coe.Models
 
         public RectangularBoxModel() : base() { }
 
-        public void Import(Document doc, GeometricObj entity)
+        public override void Import(Document doc, GeometricObj entity)
         {
             try
             {

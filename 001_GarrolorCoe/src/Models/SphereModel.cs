@@ -51,7 +51,7 @@ namespace Garrolor.Coe.Models
             double volume = 0;
             // A sphere is exactly one solid; zero or several solids reject the element before any
             // edge test.
-            var solid = elemGeometryElement.FindSolidObject(out count);
+            var solid = Generic.FindSolidObject(elemGeometryElement, out count);
             if (count != 1)
                 return false;
 
@@ -97,11 +97,10 @@ namespace Garrolor.Coe.Models
                 var v = (4.0 / 3.0 * Math.PI);
                 v *= r * r * r;
 
-                // If the volume check fails, isSphere stays true but CoeOrigin and CoeRadius are
-                // left unset.
-                if (volume > 0.0 && Math.Abs((v - volume) / volume) <= 0.00001)
+                // A volume that does not match the radius rejects the element.
+                isSphere = volume > 0.0 && Math.Abs((v - volume) / volume) <= 0.00001;
+                if (isSphere)
                 {
-                    isSphere = true;
                     CoeOrigin = arcs[0].Center.ToPoint3D();
                     CoeRadius = arcs[0].Radius.ApiToM();
                     Origin = CoeOrigin.ToXYZ();
@@ -116,7 +115,7 @@ namespace Garrolor.Coe.Models
         /// Parameter 0 is the centre and parameter 1 is the radius in metres. Any failure is
         /// recorded in Error and no element is created.
         /// </summary>
-        public void Import(Document doc, GeometricObj entity)
+        public override void Import(Document doc, GeometricObj entity)
         {
             try
             {

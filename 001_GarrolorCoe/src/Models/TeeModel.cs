@@ -21,7 +21,7 @@ namespace Garrolor.Coe.Models
     public class TeeModel : GeometryModel
     {
         public FamilyInstance? Tee { get; set; }
-        public Point3D? CoeOrigin { get; set; }
+        public Point3D CoeOrigin { get; set; }
         public Quaternion? CoePose { get; set; }
         public double CoeRadius { get; set; }
         public double CoeBranchRadius { get; set; }

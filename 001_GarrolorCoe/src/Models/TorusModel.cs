@@ -1,6 +1,7 @@
 using Autodesk.Revit.DB;
 using Garrolor.Coe.API;
 using SelviZa.LinearAlgebra;
+using Transform = Autodesk.Revit.DB.Transform;
 using System;
 using System.Collections.Generic;
 using Extensions = Garrolor.Coe.API.Extensions;
@@ -19,7 +20,7 @@ namespace Garrolor.Coe.Models
     public class TorusModel : GeometryModel
     {
         public DirectShape? DsObj { get; set; }
-        public Point3D? CoeOrigin { get; set; }
+        public Point3D CoeOrigin { get; set; }
         public Quaternion? CoePose { get; set; }
         public double CoeRadiusMinor { get; set; }
         public double CoeRadiusMajor { get; set; }
@@ -38,7 +39,7 @@ namespace Garrolor.Coe.Models
         /// count. The solid is built at the origin, rotated about the pose axis through the origin,
         /// then moved.
         /// </summary>
-        public void Import(Document doc, GeometricObj entity)
+        public override void Import(Document doc, GeometricObj entity)
         {
             try
             {

@@ -1,6 +1,7 @@
 using Autodesk.Revit.DB;
 using Garrolor.Coe.API;
 using SelviZa.LinearAlgebra;
+using Transform = Autodesk.Revit.DB.Transform;
 using XYZ = Autodesk.Revit.DB.XYZ;
 
 namespace Garrolor.Coe.Models

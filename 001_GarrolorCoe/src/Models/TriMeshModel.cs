@@ -16,7 +16,7 @@ namespace Garrolor.Coe.Models
         /// Slot 0 is the mesh position, 1 the vertices, 2 and 3 the index lists. A wrong type in
         /// any slot throws on the cast and ends up in Error.
         /// </summary>
-        public void Import(Document doc, GeometricObj entity)
+        public override void Import(Document doc, GeometricObj entity)
         {
             try
             {

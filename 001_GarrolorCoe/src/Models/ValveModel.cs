@@ -184,12 +184,24 @@ namespace Garrolor.Coe.Models
         }
 
         /// <summary>
-        /// The generic overload never accepts an element; valves go through the FamilyInstance
-        /// overload.
+        /// Accepts instances of the COE_Valve family and reads back the pose and sizes Import gave
+        /// them: Import turns the family by Rz(90°), then Rx(-90°), then the pose.
         /// </summary>
         public override bool SetEntity(Element entity, ViewDetailLevel detailLevel)
         {
-            return false;
+            if (entity is not FamilyInstance fi || fi.GetFamily()?.Name.IsEqualTo(string.Format("COE_{0}", "Valve")) != true)
+            {
+                return false;
+            }
+            SetEntity(fi, detailLevel);
+            CoeOrigin = ((LocationPoint)fi.Location).Point.ToPoint3D();
+            var placed = Generic.CalculatePose(fi.HandOrientation.ToVector3D(), fi.FacingOrientation.ToVector3D(), fi.HandOrientation.CrossProduct(fi.FacingOrientation).ToVector3D());
+            CoePose = placed * new Quaternion(Vector3D.ZAxis, -Math.PI / 2) * new Quaternion(Vector3D.XAxis, Math.PI / 2);
+            CoeStemLength = Entity.GetParameterByName("Stem Length")?.AsDouble() ?? 0;
+            CoeHandRadius = Entity.GetParameterByName("Hand Radius")?.AsDouble() ?? 0;
+            CoeConeRadius = Entity.GetParameterByName("Fitting Radius")?.AsDouble() ?? 0;
+            CoeHeight = Entity.GetParameterByName("Height")?.AsDouble() ?? 0;
+            return true;
         }
 
         #endregion

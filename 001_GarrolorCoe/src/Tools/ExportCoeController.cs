@@ -11,6 +11,7 @@ using Garrolor.Coe.Models;
 using Garrolor.Coe.Properties;
 using Garrolor.Coe.Tools.Models;
 using Family = Autodesk.Revit.DB.Family;
+using Settings = Garrolor.Coe.Properties.Settings;
 
 namespace Garrolor.Coe.Tools;
 
@@ -75,7 +76,7 @@ public class ExportCoeController : RvtController
         try
         {
             ProgressForm form = ProgressForm.Instance;
-            form.SetLocation(ProcessFocus.GetCurrentProcessHandle().Handle.GetRectangle());
+            form.SetLocation(ProcessFocus.GetRectangle(ProcessFocus.GetCurrentProcessHandle().Handle));
             form.SetMax(viewElements.Count);
             form.Text = "Exporting COE";
             form.Show();

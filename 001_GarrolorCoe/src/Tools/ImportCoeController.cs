@@ -150,9 +150,6 @@ public class ImportCoeController : RvtController
                         // cylinder would then land in the exception handler, and no pipe is
                         // created.
                         pipe.Import(Doc, obj, _pipeSystemTypes.First(), _pipeTypes, _defaultLevel);
-                        // The colour is applied before the error check, so a pipe that reports an
-                        // error still gets coloured, as long as its Pipe is set.
-                        SetColorOverride(Doc.ActiveView, new[] { pipe.Pipe.Id }, ModelPipeColor);
                         // Counts every processed item by type, whether it failed or not.
                         IncrItem(pipe.Error, obj._Type);
                         if (!pipe.Error.IsEmpty())
@@ -160,6 +157,9 @@ public class ImportCoeController : RvtController
                             Logs.Add(new LogModel(pipe.Error, LogLevel.Warning, index));
                             continue;
                         }
+
+                        // Entity is the pipe, or the generic shape that stands in for it.
+                        SetColorOverride(Doc.ActiveView, new[] { pipe.Entity.Id }, ModelPipeColor);
 
                         // Only pipes that import without error are kept. Update later works on
                         // this list alone.
@@ -199,7 +199,7 @@ public class ImportCoeController : RvtController
                         continue;
                     }
 
-                    if (obj._Type.IsEqualTo("Line3d"))
+                    if (obj._Type.IsEqualTo("Line3d") || obj._Type.IsEqualTo("LineCurve3d"))
                     {
                         GeometryModel model = new Line3dModel();
                         model.Import(Doc, obj);
@@ -261,7 +261,7 @@ public class ImportCoeController : RvtController
                         continue;
                     }
 
-                    if (obj._Type.IsEqualTo("Polyline3d"))
+                    if (obj._Type.IsEqualTo("Polyline3d") || obj._Type.IsEqualTo("PolylineCurve3d"))
                     {
                         GeometryModel model = new Polyline3dModel();
                         model.Import(Doc, obj);
@@ -310,9 +310,6 @@ public class ImportCoeController : RvtController
                     {
                         var tee = new TeeModel();
                         tee.Import(Doc, obj, _pipeTypes, ref _pipeFittingFams);
-                        // Tee.Id is read before Error is checked, so the import has to leave Tee
-                        // set even when it fails, or this line throws into the catch-all.
-                        SetColorOverride(Doc.ActiveView, new[] { tee.Tee.Id }, ModelPipeColor);
                         IncrItem(tee.Error, obj._Type);
                         if (!tee.Error.IsEmpty())
                         {
@@ -322,6 +319,8 @@ public class ImportCoeController : RvtController
                             Logs.Add(new LogModel(tee.Error, LogLevel.Error, index));
                             continue;
                         }
+
+                        SetColorOverride(Doc.ActiveView, new[] { tee.Tee.Id }, ModelPipeColor);
 
                         Tees.Add(tee);
                         continue;
@@ -357,7 +356,7 @@ public class ImportCoeController : RvtController
                         continue;
                     }
 
-                    if (obj._Type.IsEqualTo("StdShapeExtrusion"))
+                    if (obj._Type.IsEqualTo("StdShapeExtrusion") || obj._Type.StartsWith("Steel"))
                     {
                         var e = new StdShapeExtrusionModel();
                         var category = "Structural Framing";
@@ -381,13 +380,14 @@ public class ImportCoeController : RvtController
                     {
                         var elbow = new ElbowModel();
                         elbow.Import(Doc, obj, _pipeTypes, ref _pipeFittingFams);
-                        SetColorOverride(Doc.ActiveView, new[] { elbow.Elbow.Id }, ModelPipeColor);
                         IncrItem(elbow.Error, obj._Type);
                         if (!elbow.Error.IsEmpty())
                         {
                             Logs.Add(new LogModel(elbow.Error, LogLevel.Error, index));
                             continue;
                         }
+
+                        SetColorOverride(Doc.ActiveView, new[] { elbow.Elbow.Id }, ModelPipeColor);
 
                         Elbows.Add(elbow);
                         continue;

@@ -1,0 +1,9 @@
+namespace Garrolor.Coe.Tools.Models
+{
+    /// <summary>
+    /// One model element listed for the export.
+    /// </summary>
+    public class ExportCoeModel
+    {
+    }
+}

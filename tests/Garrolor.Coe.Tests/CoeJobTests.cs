@@ -1,0 +1,180 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Windows.Forms;
+using Autodesk.Revit.DB;
+using Autodesk.Revit.DB.Plumbing;
+using Autodesk.Revit.UI;
+using Garrolor.Coe.API;
+using Garrolor.Coe.Tools;
+using SelviZa.CycloneModel.Geometry;
+using SelviZa.CycloneModel.Geometry.Exchange;
+using SelviZa.LinearAlgebra;
+using Xunit;
+using HostApplication = Autodesk.Revit.ApplicationServices.Application;
+
+namespace Garrolor.Coe.Tests
+{
+    public class CoeJobTests
+    {
+        private const double Feet = 0.3048;
+
+        internal static (UIApplication, Document) NewHost()
+        {
+            var uiapp = new UIApplication(new HostApplication());
+            Document doc = uiapp.Application.NewProjectDocument("Coe");
+            uiapp.Activate(doc);
+            Extensions.SetUSSurveyFeet(false);
+            Extensions.SetProjectTransform(doc);
+            return (uiapp, doc);
+        }
+
+        internal static string TempFile(string extension) =>
+            Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + extension);
+
+        [Fact]
+        public void ImportCreatesPipesFittingsBoxAndMesh()
+        {
+            var (uiapp, doc) = NewHost();
+            string file = TempFile(".coe");
+            using (var writer = new CmExportCoe(file))
+            {
+                writer.AddEntity(new CmCylinder(new Point3D(0, 0, 1), new Point3D(3, 0, 1), 0.05));
+                writer.AddEntity(new CmElbow(new Point3D(4, 0, 1), new Quaternion(), 0.05, 0.3, Math.PI / 2, 0));
+                writer.AddEntity(new CmTee(new Point3D(0, 3, 1), new Quaternion(), 0.05, 0.04, 0.4, 0.2));
+                writer.AddEntity(new CmRectangularBox(new Point3D(5, 5, 1), new Quaternion(), new Vector3D(1, 2, 3)));
+                var vertices = new List<Point3DFloat> { new Point3DFloat(0, 0, 0), new Point3DFloat(1, 0, 0), new Point3DFloat(0, 1, 0), new Point3DFloat(1, 1, 0) };
+                writer.AddEntity(new CmTriangularMesh(new Point3D(6, 0, 0), vertices, new List<int> { 0, 1, 2, 3 }, new List<int> { 4 }));
+            }
+
+            var controller = new ImportCoeController(uiapp) { SelectedFile = file, ShouldPromptCoordSys = false };
+            using (var t = new Transaction(doc, "Execute"))
+            {
+                t.Start();
+                controller.Execute();
+                t.Commit();
+            }
+
+            Assert.Empty(controller.Logs);
+            Curve axis = ((LocationCurve)Assert.Single(controller.Pipes).Pipe.Location).Curve;
+            Assert.True(axis.GetEndPoint(0).IsAlmostEqualTo(new XYZ(0, 0, 1 / Feet)));
+            Assert.Equal(3 / Feet, axis.Length, 6);
+            Assert.Equal("COE_Elbow", Assert.Single(controller.Elbows).Elbow.Symbol.Family.Name);
+            Assert.Equal("COE_Tee", Assert.Single(controller.Tees).Tee.Symbol.Family.Name);
+            Assert.Equal(2, controller.OtherGeometries.Count);
+            Assert.All(controller.OtherGeometries, g => Assert.IsType<DirectShape>(g.Entity));
+            Mesh mesh = controller.OtherGeometries.SelectMany(g => g.Entity.get_Geometry(new Options())).OfType<Mesh>().Single();
+            Assert.Equal(2, mesh.NumTriangles);
+            Assert.True(mesh.get_Triangle(0).get_Vertex(0).DistanceTo(new XYZ(6 / Feet, 0, 0)) < 1e-5); // vertices are floats
+        }
+
+        [Fact]
+        public void ExportWritesPipesWallsAndFloorsThatReadBack()
+        {
+            var (uiapp, doc) = NewHost();
+            var level = new FilteredElementCollector(doc).OfClass(typeof(Level)).Cast<Level>().First(l => l.Elevation == 0);
+            using (var t = new Transaction(doc, "Model"))
+            {
+                t.Start();
+                var systemType = new FilteredElementCollector(doc).OfClass(typeof(PipingSystemType)).First();
+                var pipeType = new FilteredElementCollector(doc).OfClass(typeof(PipeType)).First();
+                Pipe.Create(doc, systemType.Id, pipeType.Id, level.Id, new XYZ(0, 0, 5), new XYZ(10, 0, 5));
+                Wall.Create(doc, Line.CreateBound(new XYZ(0, 10, 0), new XYZ(20, 10, 0)), level.Id, false);
+                var floorType = new FilteredElementCollector(doc).OfClass(typeof(FloorType)).First();
+                var outline = new CurveLoop();
+                XYZ[] corners = { new XYZ(0, 0, 0), new XYZ(20, 0, 0), new XYZ(20, 10, 0), new XYZ(0, 10, 0) };
+                for (int i = 0; i < 4; i++)
+                {
+                    outline.Append(Line.CreateBound(corners[i], corners[(i + 1) % 4]));
+                }
+                Floor.Create(doc, new List<CurveLoop> { outline }, floorType.Id, level.Id);
+                t.Commit();
+            }
+
+            var controller = new ExportCoeController(uiapp, "COE files (*.coe)|*.coe");
+            controller.UiModel.ExportNativeArchitectural = true;
+            string file = TempFile(".coe");
+            using (var t = new Transaction(doc, "Export COE"))
+            {
+                t.Start();
+                using (SaveDialogAnswer(file))
+                {
+                    controller.Execute();
+                }
+                t.Commit();
+            }
+
+            Assert.Empty(controller.Logs);
+            using var import = new CoeImport(file);
+            import.InitIdentityUcs();
+            List<GeometricObj> entities = import.Entities.ToList();
+            Assert.Equal(new[] { "Cylinder", "PlanarPolylineExtrusion", "PlanarPolylineExtrusion" }, entities.Select(e => e._Type).OrderBy(n => n));
+            GeometricObj cylinder = entities.Single(e => e._Type == "Cylinder");
+            Assert.True(((Point3D)cylinder._Parameters[0]).ToXYZ().IsAlmostEqualTo(new XYZ(0, 0, 5)));
+            Assert.True(((Point3D)cylinder._Parameters[1]).ToXYZ().IsAlmostEqualTo(new XYZ(10, 0, 5)));
+        }
+
+        /// <summary>
+        /// Answers the next save dialog with the given file, as the user would.
+        /// </summary>
+        internal static IDisposable SaveDialogAnswer(string fileName) => Answer(form =>
+        {
+            var name = Descendants(form).OfType<ComboBox>().FirstOrDefault(c => c.DropDownStyle == ComboBoxStyle.DropDown);
+            var save = Descendants(form).OfType<Button>().FirstOrDefault(b => b.Text.Replace("&", "") == "Save");
+            if (name == null || save == null)
+            {
+                return false;
+            }
+            name.Text = fileName;
+            save.PerformClick();
+            return true;
+        });
+
+        /// <summary>
+        /// Picks an item of the next list dialog and presses its OK button.
+        /// </summary>
+        internal static IDisposable ListDialogAnswer(string item) => Answer(form =>
+        {
+            var list = Descendants(form).OfType<ListBox>().FirstOrDefault();
+            var ok = Descendants(form).OfType<Button>().FirstOrDefault(b => b.Text == "OK");
+            if (list == null || ok == null)
+            {
+                return false;
+            }
+            list.SelectedItem = item;
+            ok.PerformClick();
+            return true;
+        });
+
+        private static IDisposable Answer(Func<Form, bool> answer)
+        {
+            var timer = new Timer { Interval = 100 };
+            timer.Tick += (s, e) =>
+            {
+                foreach (Form form in System.Windows.Forms.Application.OpenForms.Cast<Form>().ToList())
+                {
+                    if (answer(form))
+                    {
+                        timer.Stop();
+                        return;
+                    }
+                }
+            };
+            timer.Start();
+            return timer;
+        }
+
+        private static IEnumerable<Control> Descendants(Control control)
+        {
+            foreach (Control child in control.Controls)
+            {
+                yield return child;
+                foreach (Control c in Descendants(child))
+                {
+                    yield return c;
+                }
+            }
+        }
+    }
+}
