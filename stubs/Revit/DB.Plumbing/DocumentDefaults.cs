@@ -1,5 +1,5 @@
 // Stand-in of the host's API: the MEP content of a new project document, as a host template gives
-// it (piping, duct and electrical types, systems, segment sizes, conduit and tray size tables).
+// it (piping, duct and electrical types, systems, segment sizes, duct, conduit and tray size tables).
 // Sizes are the common trade sizes, in inches converted to feet.
 using System.Collections.Generic;
 using Autodesk.Revit.DB.Electrical;
@@ -26,6 +26,10 @@ namespace Autodesk.Revit.DB
             { 1.5, 1.610, 1.740 }, { 2, 2.067, 2.197 }
         };
 
+        // Round duct diameters and rectangular duct sides (inches).
+        private static readonly double[] s_roundDuctSizes = { 3, 4, 5, 6, 7, 8, 9, 10, 12, 14, 16, 18, 20, 22, 24 };
+        private static readonly double[] s_rectangularDuctSizes = { 4, 6, 8, 10, 12, 14, 16, 18, 20, 22, 24, 30, 36 };
+
         // Cable tray widths and heights (inches).
         private static readonly double[] s_traySizes = { 2, 4, 6, 9, 12, 18, 24, 30, 36 };
 
@@ -44,13 +48,18 @@ namespace Autodesk.Revit.DB
             AddElement(new PipingSystemType("Domestic Hot Water"));
             AddElement(new PipeInsulationType("Fiberglass"));
 
-            var supplyAir = AddElement(new MEPSystemType());
-            supplyAir.m_name = "Supply Air";
+            AddElement(new MechanicalSystemType("Supply Air"));
             var round = AddElement(new DuctType("Taps", "Round Duct", ConnectorProfileType.Round));
             round.m_defaultDiameter = 1.0;
             var rectangular = AddElement(new DuctType("Radius Elbows / Taps", "Rectangular Duct", ConnectorProfileType.Rectangular));
             rectangular.m_defaultWidth = 2.0;
             rectangular.m_defaultHeight = 1.0;
+
+            DuctSizeSettings ductSizes = DuctSizeSettings.GetDuctSizeSettings(this);
+            foreach (double s in s_roundDuctSizes)
+                ductSizes.AddSize(DuctShape.Round, new MEPSize(s / 12, s / 12, s / 12, true, true));
+            foreach (double s in s_rectangularDuctSizes)
+                ductSizes.AddSize(DuctShape.Rectangular, new MEPSize(s / 12, s / 12, s / 12, true, true));
 
             AddElement(new CableTrayType("Default"));
             AddElement(new ConduitType("Default", "EMT"));

@@ -8,7 +8,9 @@
 //     point); an item the ISelectionFilter refuses is dropped and the next one is tried;
 //   - Selection.PickBox takes an XYZ[] of two corners, or two XYZ items in a row;
 //   - TaskDialog.Show takes a TaskDialogResult when one is at the head, and answers with its
-//     default button otherwise.
+//     default button otherwise;
+//   - ColorSelectionDialog.Show takes a DB.Color when one is at the head (confirmed), and is
+//     cancelled otherwise.
 // A pick that finds the queue empty, HostInput.Escape at its head (taken), or an item of another
 // kind at its head (left for a later call) throws Autodesk.Revit.Exceptions.OperationCanceledException,
 // as pressing Esc does in the host.
