@@ -6,7 +6,6 @@ using System;
 using System.Windows.Forms;
 using CloudWorx.Commands;
 using CloudWorx.Tools.AlignToModel.Manual;
-using CloudWorxProj = CloudWorx.CloudWorx;
 
 namespace CloudWorx
 {

@@ -1374,6 +1374,32 @@ namespace SelviZa.CloudWorx
         [DllImport("CwControls.2022.dll", EntryPoint = "CwApi_QueryPropertyTypes")]
         public static extern int QueryPropertyTypes();
 
+        /// <summary>
+        /// Bits returned by QueryPropertyTypes (same values as PM).
+        /// </summary>
+        public enum eQueryPropFlags
+        {
+            Intensity = PM.INTENSITY_DATA,
+            RGB = PM.COLOR_DATA,
+        }
+
+        /// <summary>
+        /// Data a query created by QueryCreate pushes for each point (same values as PM).
+        /// </summary>
+        public enum eQueryPusher
+        {
+            Points = PM.XYZ_DATA,
+            Intensity = PM.INTENSITY_DATA,
+            RGB = PM.COLOR_DATA,
+        }
+
+        /// <summary>
+        /// Aligns the point cloud to the model in the given COE file; returns 0 and the transform
+        /// that moves the cloud onto the model on success.
+        /// </summary>
+        [DllImport("CwControls.2022.dll", EntryPoint = "CwApi_AlignPcToModelFile", CharSet = CharSet.Unicode)]
+        public static extern int AlignPcToModelFile(string coeFile, out SCyRgdBdyTxf pTxf);
+
         [DllImport("CwControls.2022.dll", EntryPoint = "CwApi_ClearClipping")]
         public static extern int ClearClipping(int flags);
 
