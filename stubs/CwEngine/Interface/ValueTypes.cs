@@ -39,16 +39,6 @@ namespace SelviZa.CloudWorx.Interface
                     default: throw new IndexOutOfRangeException();
                 }
             }
-            set
-            {
-                switch (i)
-                {
-                    case 0: X = value; break;
-                    case 1: Y = value; break;
-                    case 2: Z = value; break;
-                    default: throw new IndexOutOfRangeException();
-                }
-            }
         }
 
         public double Length => Math.Sqrt(X * X + Y * Y + Z * Z);
@@ -119,7 +109,7 @@ namespace SelviZa.CloudWorx.Interface
             S = s;
         }
 
-        public static CwQuat4D Identity => new CwQuat4D(0, 0, 0, 1);
+        internal static CwQuat4D Identity => new CwQuat4D(0, 0, 0, 1);
 
         /// <summary>The inverse rotation (conjugate over the squared norm).</summary>
         public CwQuat4D Inverse
@@ -143,14 +133,6 @@ namespace SelviZa.CloudWorx.Interface
             return v + 2 * s * c + 2 * q.Cross(c);
         }
 
-        public static CwQuat4D operator *(CwQuat4D a, CwQuat4D b)
-        {
-            var va = new CwDouble3D(a.U, a.V, a.W);
-            var vb = new CwDouble3D(b.U, b.V, b.W);
-            CwDouble3D v = a.S * vb + b.S * va + va.Cross(vb);
-            return new CwQuat4D(v.X, v.Y, v.Z, a.S * b.S - va.Dot(vb));
-        }
-
         public static CwDouble3D operator *(CwQuat4D q, CwDouble3D v) => q.Rotate(v);
         public static bool operator ==(CwQuat4D a, CwQuat4D b) => a.Equals(b);
         public static bool operator !=(CwQuat4D a, CwQuat4D b) => !a.Equals(b);
@@ -158,7 +140,7 @@ namespace SelviZa.CloudWorx.Interface
         public Quaternion ToQuaternion() => new Quaternion(U, V, W, S);
 
         /// <summary>The rotation taking the X, Y and Z axes to the given orthonormal right-handed axes.</summary>
-        public static CwQuat4D FromAxes(CwDouble3D x, CwDouble3D y, CwDouble3D z)
+        internal static CwQuat4D FromAxes(CwDouble3D x, CwDouble3D y, CwDouble3D z)
         {
             double m00 = x.X, m10 = x.Y, m20 = x.Z, m01 = y.X, m11 = y.Y, m21 = y.Z, m02 = z.X, m12 = z.Y, m22 = z.Z;
             double tr = m00 + m11 + m22;
