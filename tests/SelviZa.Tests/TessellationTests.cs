@@ -101,6 +101,24 @@ namespace SelviZa.Tests
             Assert.Equal(-1.0, points.Min(p => p.Z), 9);
         }
 
+        /// <summary>
+        /// Hands out a cylinder's cap surface (a CmDisk or a CmEllipticCap).
+        /// </summary>
+        private class CappedCylinder : CmCylinder
+        {
+            public CappedCylinder(CapType cap) : base(1, 2, Point3D.Origin, Vector3D.ZAxis, cap) { }
+            public CmSurface Cap(int index) { return GetCapAt(index); }
+        }
+
+        [Fact]
+        public void CapSurfacesTessellateAsTheirBox()
+        {
+            var box = CmTesselationSet.Create(new CappedCylinder(CmCappableSurface.CapType.SemiElliptic).Cap(1)).BBox;
+            Assert.True(box.MinCorner.EqualsWithinAbsoluteTolerance(new Point3D(-1, -1, 2), 1e-9));
+            Assert.True(box.MaxCorner.EqualsWithinAbsoluteTolerance(new Point3D(1, 1, 2.5), 1e-9));
+            Assert.Equal(new Vector3D(2, 2, 0), CmTesselationSet.Create(new CappedCylinder(CmCappableSurface.CapType.Disc).Cap(0)).BBox.Size);
+        }
+
         [Fact]
         public void SteelSectionsExtrudeToTheirSize()
         {

@@ -56,5 +56,17 @@ namespace SelviZa.CycloneModel.Geometry
             AddCircle(pBox, Origin, _EndRadius);
             return true;
         }
+
+        /// <summary>
+        /// The range box is the (axis-aligned) bounding box: a polar surface has no tesselation of
+        /// its own, and CmTesselationSet builds its box tesselation from this range box.
+        /// </summary>
+        public override bool GetRangeBox(out CmRectangularBox range)
+        {
+            CmBbox3d box;
+            bool found = GetBoundingBox(out box);
+            range = found ? new CmRectangularBox(box.MinCorner + 0.5 * box.Size, new Quaternion(), box.Size) : null;
+            return found;
+        }
     }
 }
