@@ -116,7 +116,9 @@ namespace SelviZa.Tests
             var box = CmTesselationSet.Create(new CappedCylinder(CmCappableSurface.CapType.SemiElliptic).Cap(1)).BBox;
             Assert.True(box.MinCorner.EqualsWithinAbsoluteTolerance(new Point3D(-1, -1, 2), 1e-9));
             Assert.True(box.MaxCorner.EqualsWithinAbsoluteTolerance(new Point3D(1, 1, 2.5), 1e-9));
-            Assert.Equal(new Vector3D(2, 2, 0), CmTesselationSet.Create(new CappedCylinder(CmCappableSurface.CapType.Disc).Cap(0)).BBox.Size);
+            var disc = CmTesselationSet.Create(new CappedCylinder(CmCappableSurface.CapType.Disc).Cap(1)).BBox;
+            Assert.Equal(new Vector3D(2, 2, 0), disc.Size);
+            Assert.True(disc.MinCorner.EqualsWithinAbsoluteTolerance(new Point3D(-1, -1, 2), 1e-9));
         }
 
         [Fact]

@@ -42,6 +42,10 @@ namespace SelviZa.CycloneModel.Geometry
         public CmDisk(CmPlaneWBasis planeWBasis, double startRad, double endRad)
         {
             _PlaneWBasis = planeWBasis;
+            // The disk's frame comes from its plane, as the elliptic cap's does.
+            Origin = planeWBasis.PlaneOrigin;
+            Vector3D x = planeWBasis.Normal.PerpendicularVectorAligned();
+            Rotation = new Quaternion(new Matrix3x3(x, planeWBasis.Normal.Cross(x), planeWBasis.Normal).Transpose());
             SetRadiusRange(startRad, endRad);
             // Full turn: the disk constructed with radii always covers all angles.
             SetAngleRange(0.0, 2.0 * Math.PI);
