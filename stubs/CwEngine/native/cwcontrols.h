@@ -69,6 +69,7 @@ typedef struct {
 typedef int32_t (*DocumentCallback)(int32_t cbType, DCB_Data *pDcbData);
 
 /* CwApi_GetVariable ids the add-in uses (CwVar.WORLD_EXTENTS = 2, CwVar.BBOX_BIN = 3; VarType.cs). */
+#define CWV_CONNECTION  1   /* uint16_t* (+ int length): the open project's file */
 #define CWV_BBOX        2   /* CYBBOX*: box of all (transformed) points */
 #define CWV_VBOX        3   /* CYBBOX*: box of the points passing the clipping */
 #define CWV_SBOX        7   /* CYBBOX*: box of the points passing the clipping */

@@ -463,17 +463,20 @@ static int bbox(int clipped, CYBBOX *b)
     return k ? CW_OK : CW_FAIL;
 }
 
-/* vtype 2: box of all points; 3, 7: box of the points passing the clipping (CYBBOX*);
+/* vtype 1: the open project's file (UTF-16 into a buffer of iRef units; fails with no project);
+   2: box of all points; 3, 7: box of the points passing the clipping (CYBBOX*);
    8: loaded points, 9: points passing the clipping (int32_t*); 13: render cap = display
    maximum (int64_t*, then int iRef). Unknown ids fail. Not variadic: the callers declare fixed
-   arguments, and iRef (absent in the two-argument forms) is not read. */
+   arguments, and iRef (absent in the two-argument forms) is read only for id 1. */
 CW_EXPORT int32_t CwApi_GetVariable(int32_t vtype, void *out, int32_t iRef)
 {
-    (void)iRef;
     if (!out) return CW_FAIL;
     cw_lock();
     int r = CW_FAIL;
     switch (vtype) {
+    case CWV_CONNECTION:
+        if (cw.loaded && iRef > 0) { u16_from_utf8((uint16_t *)out, iRef, cw.path); r = CW_OK; }
+        break;
     case CWV_BBOX: r = bbox(0, (CYBBOX *)out); break;
     case CWV_VBOX: case CWV_SBOX: r = bbox(1, (CYBBOX *)out); break;
     case CWV_NPOINT: *(int32_t *)out = (int32_t)cw.n; r = CW_OK; break;

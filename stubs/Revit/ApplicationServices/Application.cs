@@ -29,7 +29,7 @@ namespace Autodesk.Revit.ApplicationServices
         English_GB = 15,
     }
 
-    public class Application : IDisposable
+    public partial class Application : IDisposable
     {
         /// <summary>Shortest curve the host accepts, in feet.</summary>
         internal const double ShortCurveToleranceValue = 0.00256026455729167;

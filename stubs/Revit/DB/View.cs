@@ -57,7 +57,7 @@ namespace Autodesk.Revit.DB
         public ViewFamily ViewFamily => m_viewFamily;
     }
 
-    public class View : Element
+    public partial class View : Element
     {
         internal ViewType m_viewType;
         internal XYZ m_viewDirection = XYZ.BasisZ;
@@ -249,7 +249,7 @@ namespace Autodesk.Revit.DB
         public XYZ ForwardDirection { get; }
     }
 
-    public class ViewPlan : View
+    public partial class ViewPlan : View
     {
         internal ViewPlan(string name, ElementId typeId, ElementId levelId, ViewType viewType)
         {
