@@ -47,6 +47,7 @@ namespace Autodesk.Revit.DB
         OST_StructConnectionProfiles = -2009047,
         OST_StructConnectionShearStuds = -2009051,
         OST_StructConnectionWelds = -2009052,
+        OST_StructuralColumns = -2001330,
         OST_StructuralFraming = -2001320,
         OST_Views = -2000279,
         OST_Walls = -2000011,

@@ -3,6 +3,7 @@
 // named like the family, Generic Models) or hold lines of this form:
 //   category=OST_PipeFitting              the family's category (a BuiltInCategory name)
 //   familyparameter=NAME:VALUE            a family parameter (built-in names like FAMILY_CONTENT_PART_TYPE too)
+//   instanceparameter=NAME:VALUE          an instance parameter: every instance placed carries it, set to VALUE
 //   type=NAME                             a type (symbol); following parameter= lines belong to it
 //   parameter=NAME:VALUE                  a type parameter: number (feet, radians), text, or an integer under an
 //                                         integer built-in parameter (FAMILY_CONTENT_PART_TYPE...)
@@ -90,6 +91,7 @@ namespace Autodesk.Revit.DB
         {
             long category = (long)BuiltInCategory.OST_GenericModel;
             var familyParams = new List<KeyValuePair<string, ParamValue>>();
+            var instanceParams = new Dictionary<string, ParamValue>();
             var types = new List<KeyValuePair<string, List<KeyValuePair<string, ParamValue>>>>();
             var geometry = new List<GeometryObject>();
             foreach (string raw in lines)
@@ -111,6 +113,10 @@ namespace Autodesk.Revit.DB
                         if (ParseParam(value, out var fp))
                             familyParams.Add(fp);
                         break;
+                    case "instanceparameter":
+                        if (ParseParam(value, out var ip))
+                            instanceParams[ip.Key] = ip.Value;
+                        break;
                     case "type":
                         types.Add(new KeyValuePair<string, List<KeyValuePair<string, ParamValue>>>(value, new List<KeyValuePair<string, ParamValue>>()));
                         break;
@@ -131,7 +137,7 @@ namespace Autodesk.Revit.DB
             }
             if (types.Count == 0)
                 types.Add(new KeyValuePair<string, List<KeyValuePair<string, ParamValue>>>(name, new List<KeyValuePair<string, ParamValue>>()));
-            var family = new Family(name, category) { m_geometry = geometry };
+            var family = new Family(name, category) { m_geometry = geometry, m_instanceParams = instanceParams };
             foreach (var p in familyParams)
                 family.m_params[p.Key] = p.Value;
             doc.AddElement(family);
