@@ -8,6 +8,7 @@ using Autodesk.Revit.DB.Plumbing;
 using Autodesk.Revit.UI;
 using Garrolor.Coe.API;
 using Garrolor.Coe.Tools;
+using Garrolor.Coe.Tools.Models;
 using SelviZa.CycloneModel.Geometry;
 using SelviZa.CycloneModel.Geometry.Exchange;
 using SelviZa.LinearAlgebra;
@@ -37,26 +38,14 @@ namespace Garrolor.Coe.Tests
         public void ImportCreatesPipesFittingsBoxAndMesh()
         {
             var (uiapp, doc) = NewHost();
-            string file = TempFile(".coe");
-            using (var writer = new CmExportCoe(file))
-            {
-                writer.AddEntity(new CmCylinder(new Point3D(0, 0, 1), new Point3D(3, 0, 1), 0.05));
-                writer.AddEntity(new CmElbow(new Point3D(4, 0, 1), new Quaternion(), 0.05, 0.3, Math.PI / 2, 0));
-                writer.AddEntity(new CmTee(new Point3D(0, 3, 1), new Quaternion(), 0.05, 0.04, 0.4, 0.2));
-                writer.AddEntity(new CmRectangularBox(new Point3D(5, 5, 1), new Quaternion(), new Vector3D(1, 2, 3)));
-                var vertices = new List<Point3DFloat> { new Point3DFloat(0, 0, 0), new Point3DFloat(1, 0, 0), new Point3DFloat(0, 1, 0), new Point3DFloat(1, 1, 0) };
-                writer.AddEntity(new CmTriangularMesh(new Point3D(6, 0, 0), vertices, new List<int> { 0, 1, 2, 3 }, new List<int> { 4 }));
-            }
+            var vertices = new List<Point3DFloat> { new Point3DFloat(0, 0, 0), new Point3DFloat(1, 0, 0), new Point3DFloat(0, 1, 0), new Point3DFloat(1, 1, 0) };
+            ImportCoeController controller = Import(uiapp,
+                new CmCylinder(new Point3D(0, 0, 1), new Point3D(3, 0, 1), 0.05),
+                new CmElbow(new Point3D(4, 0, 1), new Quaternion(), 0.05, 0.3, Math.PI / 2, 0),
+                new CmTee(new Point3D(0, 3, 1), new Quaternion(), 0.05, 0.04, 0.4, 0.2),
+                new CmRectangularBox(new Point3D(5, 5, 1), new Quaternion(), new Vector3D(1, 2, 3)),
+                new CmTriangularMesh(new Point3D(6, 0, 0), vertices, new List<int> { 0, 1, 2, 3 }, new List<int> { 4 }));
 
-            var controller = new ImportCoeController(uiapp) { SelectedFile = file, ShouldPromptCoordSys = false };
-            using (var t = new Transaction(doc, "Execute"))
-            {
-                t.Start();
-                controller.Execute();
-                t.Commit();
-            }
-
-            Assert.Empty(controller.Logs);
             Curve axis = ((LocationCurve)Assert.Single(controller.Pipes).Pipe.Location).Curve;
             Assert.True(axis.GetEndPoint(0).IsAlmostEqualTo(new XYZ(0, 0, 1 / Feet)));
             Assert.Equal(3 / Feet, axis.Length, 6);
@@ -92,10 +81,90 @@ namespace Garrolor.Coe.Tests
                 t.Commit();
             }
 
-            var controller = new ExportCoeController(uiapp, "COE files (*.coe)|*.coe");
-            controller.UiModel.ExportNativeArchitectural = true;
+            List<GeometricObj> entities = Export(uiapp, m => m.ExportNativeArchitectural = true);
+            Assert.Equal(new[] { "Cylinder", "PlanarPolylineExtrusion", "PlanarPolylineExtrusion" }, entities.Select(e => e._Type).OrderBy(n => n));
+            GeometricObj cylinder = entities.Single(e => e._Type == "Cylinder");
+            Assert.True(((Point3D)cylinder._Parameters[0]).ToXYZ().IsAlmostEqualTo(new XYZ(0, 0, 5)));
+            Assert.True(((Point3D)cylinder._Parameters[1]).ToXYZ().IsAlmostEqualTo(new XYZ(10, 0, 5)));
+        }
+
+        [Fact]
+        public void ImportedElbowKeepsItsSizesOnExport()
+        {
+            var (uiapp, _) = NewHost();
+            Import(uiapp, new CmElbow(new Point3D(4, 0, 1), new Quaternion(), 0.05, 0.3, Math.PI / 3, 0));
+
+            GeometricObj elbow = Assert.Single(Export(uiapp, m => m.ExportNativePiping = true));
+            Assert.Equal("Elbow", elbow._Type);
+            Assert.Equal(0.05 / Feet, elbow._Parameters[2].ToDouble(), 6);
+            Assert.Equal(0.3 / Feet, elbow._Parameters[3].ToDouble(), 6);
+            Assert.Equal(Math.PI / 3, elbow._Parameters[4].ToDouble(), 6);
+        }
+
+        [Fact]
+        public void ExportWritesAStructuralColumnAsABox()
+        {
+            var (uiapp, doc) = NewHost();
+            string family = TempFile(".rfa");
+            System.IO.File.WriteAllLines(family, new[] { "category=OST_StructuralColumns", "extrusion=0,0,0;1,0,0;1,2,0;0,2,0|0,0,10" });
+            using (var t = new Transaction(doc, "Column"))
+            {
+                t.Start();
+                doc.LoadFamily(family, null, out Family loaded);
+                var symbol = (FamilySymbol)doc.GetElement(loaded.GetFamilySymbolIds().Single());
+                symbol.Activate();
+                doc.Create.NewFamilyInstance(XYZ.Zero, symbol, Autodesk.Revit.DB.Structure.StructuralType.Column);
+                t.Commit();
+            }
+
+            var statistics = new StringWriter();
+            TextWriter console = Console.Out;
+            Console.SetOut(statistics);
+            GeometricObj box;
+            try
+            {
+                box = Assert.Single(Export(uiapp, m => { }));
+            }
+            finally
+            {
+                Console.SetOut(console);
+            }
+            Assert.Contains("Column: Exported 1", statistics.ToString());
+            Assert.Equal("RectangularBox", box._Type);
+            var size = (Vector3D)box._Parameters[2];
+            Assert.Equal(new[] { 1.0, 2.0, 10.0 }, new[] { size.X, size.Y, size.Z }.Select(d => Math.Round(d, 6)).OrderBy(d => d));
+        }
+
+        private static ImportCoeController Import(UIApplication uiapp, params CmGeometricObj[] objects)
+        {
             string file = TempFile(".coe");
-            using (var t = new Transaction(doc, "Export COE"))
+            using (var writer = new CmExportCoe(file))
+            {
+                foreach (CmGeometricObj obj in objects)
+                {
+                    writer.AddEntity(obj);
+                }
+            }
+            var controller = new ImportCoeController(uiapp) { SelectedFile = file, ShouldPromptCoordSys = false };
+            using (var t = new Transaction(uiapp.ActiveUIDocument.Document, "Execute"))
+            {
+                t.Start();
+                controller.Execute();
+                t.Commit();
+            }
+            Assert.Empty(controller.Logs);
+            return controller;
+        }
+
+        /// <summary>
+        /// Runs the export with the given options, answering its save dialog, and reads the file back.
+        /// </summary>
+        private static List<GeometricObj> Export(UIApplication uiapp, Action<UiExportCoeModel> options)
+        {
+            var controller = new ExportCoeController(uiapp, "COE files (*.coe)|*.coe");
+            options(controller.UiModel);
+            string file = TempFile(".coe");
+            using (var t = new Transaction(uiapp.ActiveUIDocument.Document, "Export COE"))
             {
                 t.Start();
                 using (SaveDialogAnswer(file))
@@ -104,15 +173,10 @@ namespace Garrolor.Coe.Tests
                 }
                 t.Commit();
             }
-
             Assert.Empty(controller.Logs);
             using var import = new CoeImport(file);
             import.InitIdentityUcs();
-            List<GeometricObj> entities = import.Entities.ToList();
-            Assert.Equal(new[] { "Cylinder", "PlanarPolylineExtrusion", "PlanarPolylineExtrusion" }, entities.Select(e => e._Type).OrderBy(n => n));
-            GeometricObj cylinder = entities.Single(e => e._Type == "Cylinder");
-            Assert.True(((Point3D)cylinder._Parameters[0]).ToXYZ().IsAlmostEqualTo(new XYZ(0, 0, 5)));
-            Assert.True(((Point3D)cylinder._Parameters[1]).ToXYZ().IsAlmostEqualTo(new XYZ(10, 0, 5)));
+            return import.Entities.ToList();
         }
 
         /// <summary>

@@ -386,7 +386,7 @@ public class ExportCoeController : RvtController
             ViewDetailLevel.Fine.ToDescription(),
         ];
         _structFramFams = Extensions.GetFamilies(Doc, BuiltInCategory.OST_StructuralFraming);
-        _structColumnFams = Extensions.GetFamilies(Doc, BuiltInCategory.OST_Columns);
+        _structColumnFams = Extensions.GetFamilies(Doc, [BuiltInCategory.OST_Columns, BuiltInCategory.OST_StructuralColumns]);
         List<Element> pipingFamilies = Extensions.GetFamilies(Doc, BuiltInCategory.OST_PipeFitting);
         _pipingFittings = [];
         foreach (Element pipingFamily in pipingFamilies)
