@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using Autodesk.Revit.ApplicationServices;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
@@ -58,6 +59,7 @@ namespace CloudWorx.Tests
 
             List<RibbonPanel> panels = _host.GetRibbonPanels(Tab);
             Assert.Equal(11, panels.Count);
+            var reached = new HashSet<string>();
             foreach (RibbonPanel panel in panels)
             {
                 List<PushButton> buttons = Buttons(panel).ToList();
@@ -67,8 +69,19 @@ namespace CloudWorx.Tests
                     Type command = typeof(CloudWorxApplication).Assembly.GetType(button.ClassName);
                     Assert.True(command != null, button.Name + ": no class " + button.ClassName);
                     Assert.True(typeof(IExternalCommand).IsAssignableFrom(command) && !command.IsAbstract, button.ClassName);
+                    reached.Add(button.ClassName);
                 }
             }
+
+            // Every command class of the add-in is reached by a button. Types that mention WPF
+            // don't load under Mono; no command class is among them.
+            Type[] types;
+            try { types = typeof(CloudWorxApplication).Assembly.GetTypes(); }
+            catch (ReflectionTypeLoadException e) { types = e.Types.Where(t => t != null).ToArray(); }
+            List<string> unreached = types
+                .Where(t => typeof(IExternalCommand).IsAssignableFrom(t) && !t.IsAbstract && !reached.Contains(t.FullName))
+                .Select(t => t.FullName).ToList();
+            Assert.Empty(unreached);
         }
 
         [Fact]

@@ -2099,6 +2099,24 @@ namespace CloudWorx.Properties {
             }
         }
         
+        public static string MenuItem_Text_ImportCyclone {
+            get {
+                return ResourceManager.GetString("MenuItem_Text_ImportCyclone", resourceCulture);
+            }
+        }
+        
+        public static string MenuItem_Text_ImportPtx {
+            get {
+                return ResourceManager.GetString("MenuItem_Text_ImportPtx", resourceCulture);
+            }
+        }
+        
+        public static string MenuItem_Text_ImportRcs {
+            get {
+                return ResourceManager.GetString("MenuItem_Text_ImportRcs", resourceCulture);
+            }
+        }
+        
         public static string MenuItem_Text_ImportGeoCloud {
             get {
                 return ResourceManager.GetString("MenuItem_Text_ImportGeoCloud", resourceCulture);
@@ -2132,6 +2150,12 @@ namespace CloudWorx.Properties {
         public static string MenuItem_Text_ImportR360 {
             get {
                 return ResourceManager.GetString("MenuItem_Text_ImportR360", resourceCulture);
+            }
+        }
+        
+        public static string MenuItem_Text_IntensityGrayScale {
+            get {
+                return ResourceManager.GetString("MenuItem_Text_IntensityGrayScale", resourceCulture);
             }
         }
         
@@ -2783,6 +2807,24 @@ namespace CloudWorx.Properties {
             }
         }
         
+        public static string MenuItem_ToolTip_ImportCyclone {
+            get {
+                return ResourceManager.GetString("MenuItem_ToolTip_ImportCyclone", resourceCulture);
+            }
+        }
+        
+        public static string MenuItem_ToolTip_ImportPtx {
+            get {
+                return ResourceManager.GetString("MenuItem_ToolTip_ImportPtx", resourceCulture);
+            }
+        }
+        
+        public static string MenuItem_ToolTip_ImportRcs {
+            get {
+                return ResourceManager.GetString("MenuItem_ToolTip_ImportRcs", resourceCulture);
+            }
+        }
+        
         public static string MenuItem_ToolTip_ImportGeoCloud {
             get {
                 return ResourceManager.GetString("MenuItem_ToolTip_ImportGeoCloud", resourceCulture);
@@ -2816,6 +2858,12 @@ namespace CloudWorx.Properties {
         public static string MenuItem_ToolTip_ImportR360 {
             get {
                 return ResourceManager.GetString("MenuItem_ToolTip_ImportR360", resourceCulture);
+            }
+        }
+        
+        public static string MenuItem_ToolTip_IntensityGrayScale {
+            get {
+                return ResourceManager.GetString("MenuItem_ToolTip_IntensityGrayScale", resourceCulture);
             }
         }
         

@@ -24,13 +24,20 @@ internal partial class ClippingToolsRibbonPanel
             "Limit Box 3 Points",
             ResManager.GetString( Resources.MenuItem_Text_LimitBox3Point ),
             ResManager.GetString( Resources.MenuItem_ToolTip_LimitBox3Point ),
-            "LimitBox3Point", "", typeof( LimitBox3PClipping ) ) );
+            "LimitBox3Point", "limitbox", typeof( LimitBox3PClipping ) ) );
 
         limitBoxButton.AddPushButton( CreatePushButtonData(
             "Limit Box Levels",
             ResManager.GetString( Resources.MenuItem_Text_LimitBoxLevels ),
             ResManager.GetString( Resources.MenuItem_ToolTip_LimitBoxLevels ),
-            "LimitBoxLevels", "", typeof( LimitBox2PLevelClipping ) ) );
+            "LimitBoxLevels", "limitbox", typeof( LimitBox2PLevelClipping ) ) );
+
+        // Picked as the three-point limit box is, so it shows that icon.
+        limitBoxButton.AddPushButton( CreatePushButtonData(
+            "Section Box 3 Points",
+            ResManager.GetString( Resources.MenuItem_Text_SectionBox3Points ),
+            ResManager.GetString( Resources.MenuItem_ToolTip_SectionBox3Points ),
+            "LimitBox3Point", "sectionbox", typeof( SectionBox3Points ) ) );
 
         PulldownButton fenceButton = ribbonPanel.AddItem( CreatePulldownButtonData(
             "Fence",
@@ -42,19 +49,19 @@ internal partial class ClippingToolsRibbonPanel
             "Box Fence",
             ResManager.GetString( Resources.MenuItem_Text_BoxFence ),
             ResManager.GetString( Resources.MenuItem_ToolTip_BoxFence ),
-            "BoxFence", "", typeof( FenceBoxClipping ) ) );
+            "BoxFence", "fence", typeof( FenceBoxClipping ) ) );
 
         fenceButton.AddPushButton( CreatePushButtonData(
             "Polygonal Fence",
             ResManager.GetString( Resources.MenuItem_Text_PolygonalFence ),
             ResManager.GetString( Resources.MenuItem_ToolTip_PolygonalFence ),
-            "PolygonalFence", "", typeof( FencePolygonClipping ) ) );
+            "PolygonalFence", "fence", typeof( FencePolygonClipping ) ) );
 
         fenceButton.AddPushButton( CreatePushButtonData(
             "Circular Fence",
             ResManager.GetString( Resources.MenuItem_Text_CircularFence ),
             ResManager.GetString( Resources.MenuItem_ToolTip_CircularFence ),
-            "CircularFence", "", typeof( FenceCircleClipping ) ) );
+            "CircularFence", "fence", typeof( FenceCircleClipping ) ) );
 
         PulldownButton sliceButton = ribbonPanel.AddItem( CreatePulldownButtonData(
             "Slice",
@@ -66,43 +73,43 @@ internal partial class ClippingToolsRibbonPanel
             "Slice X Axis",
             ResManager.GetString( Resources.MenuItem_Text_XAxis ),
             ResManager.GetString( Resources.MenuItem_ToolTip_XAxis ),
-            "SliceX", "", typeof( DefineSliceX ) ) );
+            "SliceX", "slice", typeof( DefineSliceX ) ) );
 
         sliceButton.AddPushButton( CreatePushButtonData(
             "Slice Y Axis",
             ResManager.GetString( Resources.MenuItem_Text_YAxis ),
             ResManager.GetString( Resources.MenuItem_ToolTip_YAxis ),
-            "SliceY", "", typeof( DefineSliceY ) ) );
+            "SliceY", "slice", typeof( DefineSliceY ) ) );
 
         sliceButton.AddPushButton( CreatePushButtonData(
             "Slice Z Axis",
             ResManager.GetString( Resources.MenuItem_Text_ZAxis ),
             ResManager.GetString( Resources.MenuItem_ToolTip_ZAxis ),
-            "SliceZ", "", typeof( DefineSliceZ ) ) );
+            "SliceZ", "slice", typeof( DefineSliceZ ) ) );
 
         sliceButton.AddPushButton( CreatePushButtonData(
             "Slice View X",
             ResManager.GetString( Resources.MenuItem_Text_ViewX ),
             ResManager.GetString( Resources.MenuItem_ToolTip_ViewX ),
-            "SliceViewX", "", typeof( DefineSliceViewX ) ) );
+            "SliceViewX", "slice", typeof( DefineSliceViewX ) ) );
 
         sliceButton.AddPushButton( CreatePushButtonData(
             "Slice View Y",
             ResManager.GetString( Resources.MenuItem_Text_ViewY ),
             ResManager.GetString( Resources.MenuItem_ToolTip_ViewY ),
-            "SliceViewY", "", typeof( DefineSliceViewY ) ) );
+            "SliceViewY", "slice", typeof( DefineSliceViewY ) ) );
 
         sliceButton.AddPushButton( CreatePushButtonData(
             "Move Slice Forward",
             ResManager.GetString( Resources.MenuItem_Text_MoveSliceForward ),
             ResManager.GetString( Resources.MenuItem_ToolTip_MoveSliceForward ),
-            "MoveSliceForward", "", typeof( MoveSliceForward ) ) );
+            "MoveSliceForward", "slice", typeof( MoveSliceForward ) ) );
 
         sliceButton.AddPushButton( CreatePushButtonData(
             "Move Slice Backward",
             ResManager.GetString( Resources.MenuItem_Text_MoveSliceBackward ),
             ResManager.GetString( Resources.MenuItem_ToolTip_MoveSliceBackward ),
-            "MoveSliceBackward", "", typeof( MoveSliceBackward ) ) );
+            "MoveSliceBackward", "slice", typeof( MoveSliceBackward ) ) );
 
         PulldownButton sectionButton = ribbonPanel.AddItem( CreatePulldownButtonData(
             "Section View",
@@ -114,62 +121,62 @@ internal partial class ClippingToolsRibbonPanel
             "Section +X Axis",
             ResManager.GetString( Resources.MenuItem_Text_PXAxis ),
             ResManager.GetString( Resources.MenuItem_ToolTip_PXAxis ),
-            "SectionXP", "", typeof( DefineSectionXP ) ) );
+            "SectionXP", "section", typeof( DefineSectionXP ) ) );
 
         sectionButton.AddPushButton( CreatePushButtonData(
             "Section -X Axis",
             ResManager.GetString( Resources.MenuItem_Text_NXAxis ),
             ResManager.GetString( Resources.MenuItem_ToolTip_NXAxis ),
-            "SectionXN", "", typeof( DefineSectionXN ) ) );
+            "SectionXN", "section", typeof( DefineSectionXN ) ) );
 
         sectionButton.AddPushButton( CreatePushButtonData(
             "Section +Y Axis",
             ResManager.GetString( Resources.MenuItem_Text_PYAxis ),
             ResManager.GetString( Resources.MenuItem_ToolTip_PYAxis ),
-            "SectionYP", "", typeof( DefineSectionYP ) ) );
+            "SectionYP", "section", typeof( DefineSectionYP ) ) );
 
         sectionButton.AddPushButton( CreatePushButtonData(
             "Section -Y Axis",
             ResManager.GetString( Resources.MenuItem_Text_NYAxis ),
             ResManager.GetString( Resources.MenuItem_ToolTip_NYAxis ),
-            "SectionYN", "", typeof( DefineSectionYN ) ) );
+            "SectionYN", "section", typeof( DefineSectionYN ) ) );
 
         sectionButton.AddPushButton( CreatePushButtonData(
             "Section +Z Axis",
             ResManager.GetString( Resources.MenuItem_Text_PZAxis ),
             ResManager.GetString( Resources.MenuItem_ToolTip_PZAxis ),
-            "SectionZP", "", typeof( DefineSectionZP ) ) );
+            "SectionZP", "section", typeof( DefineSectionZP ) ) );
 
         sectionButton.AddPushButton( CreatePushButtonData(
             "Section -Z Axis",
             ResManager.GetString( Resources.MenuItem_Text_NZAxis ),
             ResManager.GetString( Resources.MenuItem_ToolTip_NZAxis ),
-            "SectionZN", "", typeof( DefineSectionZN ) ) );
+            "SectionZN", "section", typeof( DefineSectionZN ) ) );
 
         // View X+ is right and view Y+ is up.
         sectionButton.AddPushButton( CreatePushButtonData(
             "Section View Right",
             ResManager.GetString( Resources.MenuItem_Text_ViewRight ),
             ResManager.GetString( Resources.MenuItem_ToolTip_ViewRight ),
-            "SectionViewRight", "", typeof( DefineSectionViewXP ) ) );
+            "SectionViewRight", "section", typeof( DefineSectionViewXP ) ) );
 
         sectionButton.AddPushButton( CreatePushButtonData(
             "Section View Left",
             ResManager.GetString( Resources.MenuItem_Text_ViewLeft ),
             ResManager.GetString( Resources.MenuItem_ToolTip_ViewLeft ),
-            "SectionViewLeft", "", typeof( DefineSectionViewXN ) ) );
+            "SectionViewLeft", "section", typeof( DefineSectionViewXN ) ) );
 
         sectionButton.AddPushButton( CreatePushButtonData(
             "Section View Up",
             ResManager.GetString( Resources.MenuItem_Text_ViewUp ),
             ResManager.GetString( Resources.MenuItem_ToolTip_ViewUp ),
-            "SectionViewUp", "", typeof( DefineSectionViewYP ) ) );
+            "SectionViewUp", "section", typeof( DefineSectionViewYP ) ) );
 
         sectionButton.AddPushButton( CreatePushButtonData(
             "Section View Down",
             ResManager.GetString( Resources.MenuItem_Text_ViewDown ),
             ResManager.GetString( Resources.MenuItem_ToolTip_ViewDown ),
-            "SectionViewDown", "", typeof( DefineSectionViewYN ) ) );
+            "SectionViewDown", "section", typeof( DefineSectionViewYN ) ) );
 
         PulldownButton quickSliceButton = ribbonPanel.AddItem( CreatePulldownButtonData(
             "QuickSlice",
@@ -181,43 +188,43 @@ internal partial class ClippingToolsRibbonPanel
             "QuickSlice Floor Wall",
             ResManager.GetString( Resources.MenuItem_Text_QsliceFW ),
             ResManager.GetString( Resources.MenuItem_ToolTip_QsliceFW ),
-            "QsliceFW", "", typeof( QuickSliceFloorWall ) ) );
+            "QsliceFW", "quickslice", typeof( QuickSliceFloorWall ) ) );
 
         quickSliceButton.AddPushButton( CreatePushButtonData(
             "QuickSlice Wall Wall",
             ResManager.GetString( Resources.MenuItem_Text_QsliceWW ),
             ResManager.GetString( Resources.MenuItem_ToolTip_QsliceWW ),
-            "QsliceWW", "", typeof( QuickSliceWallWall ) ) );
+            "QsliceWW", "quickslice", typeof( QuickSliceWallWall ) ) );
 
         quickSliceButton.AddPushButton( CreatePushButtonData(
             "QuickSlice Wall",
             ResManager.GetString( Resources.MenuItem_Text_QsliceWa ),
             ResManager.GetString( Resources.MenuItem_ToolTip_QsliceWa ),
-            "QsliceWa", "", typeof( QuickSliceWall ) ) );
+            "QsliceWa", "quickslice", typeof( QuickSliceWall ) ) );
 
         quickSliceButton.AddPushButton( CreatePushButtonData(
             "QuickSlice Origin",
             ResManager.GetString( Resources.MenuItem_Text_QsliceUcs ),
             ResManager.GetString( Resources.MenuItem_ToolTip_QsliceUcs ),
-            "QsliceUcs", "", typeof( QuickSliceOrigin ) ) );
+            "QsliceUcs", "quickslice", typeof( QuickSliceOrigin ) ) );
 
         quickSliceButton.AddPushButton( CreatePushButtonData(
             "QuickSlice Thickness",
             ResManager.GetString( Resources.MenuItem_Text_QsliceThickness ),
             ResManager.GetString( Resources.MenuItem_ToolTip_QsliceThickness ),
-            "QsliceThickness", "", typeof( QuickSliceThickness ) ) );
+            "QsliceThickness", "quickslice", typeof( QuickSliceThickness ) ) );
 
         PushButtonData clippingManagerButtonData = CreatePushButtonData(
             "Clipping Manager",
             ResManager.GetString( Resources.MenuItem_Text_ClippingManager ),
             ResManager.GetString( Resources.MenuItem_ToolTip_ClippingManager ),
-            "ClippingManager", "", typeof( ClippingManager ) );
+            "ClippingManager", "clippingmanager", typeof( ClippingManager ) );
 
         PushButtonData resetClippingButtonData = CreatePushButtonData(
             "Reset Clipping",
             ResManager.GetString( Resources.MenuItem_Text_ResetClipping ),
             ResManager.GetString( Resources.MenuItem_ToolTip_ResetClipping ),
-            "ResetClipping", "", typeof( ResetClipping ) );
+            "ResetClipping", "resetclipping", typeof( ResetClipping ) );
 
         // Last column: manager above reset.
         ribbonPanel.AddStackedItems( clippingManagerButtonData, resetClippingButtonData );

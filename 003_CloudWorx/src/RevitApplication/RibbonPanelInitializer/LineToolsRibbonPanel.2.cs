@@ -25,61 +25,61 @@ internal partial class LineToolsRibbonPanel
             "Line 1 Point",
             ResManager.GetString( Resources.MenuItem_Text_Line1P ),
             ResManager.GetString( Resources.MenuItem_ToolTip_Line1P ),
-            "Line1P", "", typeof( BestGrowLine ) ) );
+            "Line1P", "bestfit", typeof( BestGrowLine ) ) );
 
         plineToolsButton.AddPushButton( CreatePushButtonData(
             "Line 2 Points",
             ResManager.GetString( Resources.MenuItem_Text_Line2P ),
             ResManager.GetString( Resources.MenuItem_ToolTip_Line2P ),
-            "Line2P", "", typeof( BestFitLine ) ) );
+            "Line2P", "bestfit", typeof( BestFitLine ) ) );
 
         plineToolsButton.AddPushButton( CreatePushButtonData(
             "Arc 1 Point",
             ResManager.GetString( Resources.MenuItem_Text_Arc1P ),
             ResManager.GetString( Resources.MenuItem_ToolTip_Arc1P ),
-            "Arc1P", "", typeof( BestGrowArc ) ) );
+            "Arc1P", "bestfit", typeof( BestGrowArc ) ) );
 
         plineToolsButton.AddPushButton( CreatePushButtonData(
             "Arc 3 Points",
             ResManager.GetString( Resources.MenuItem_Text_Arc3P ),
             ResManager.GetString( Resources.MenuItem_ToolTip_Arc3P ),
-            "Arc3P", "", typeof( BestFitArc ) ) );
+            "Arc3P", "bestfit", typeof( BestFitArc ) ) );
 
         plineToolsButton.AddPushButton( CreatePushButtonData(
             "Polyline 1 Point",
             ResManager.GetString( Resources.MenuItem_Text_Pline1P ),
             ResManager.GetString( Resources.MenuItem_ToolTip_Pline1P ),
-            "Pline1P", "", typeof( BestGrowPolyline ) ) );
+            "Pline1P", "bestfit", typeof( BestGrowPolyline ) ) );
 
         plineToolsButton.AddPushButton( CreatePushButtonData(
             "Polyline 2 Points",
             ResManager.GetString( Resources.MenuItem_Text_Pline2P ),
             ResManager.GetString( Resources.MenuItem_ToolTip_Pline2P ),
-            "Pline2P", "", typeof( BestFitPolyline ) ) );
+            "Pline2P", "bestfit", typeof( BestFitPolyline ) ) );
 
         plineToolsButton.AddPushButton( CreatePushButtonData(
             "Polyline Settings",
             ResManager.GetString( Resources.MenuItem_Text_PlineConfig ),
             ResManager.GetString( Resources.MenuItem_ToolTip_PlineConfig ),
-            "PlineConfig", "", typeof( ConfigureBestFitLines ) ) );
+            "PlineConfig", "bestfit", typeof( ConfigureBestFitLines ) ) );
 
         PushButtonData lineToWallButtonData = CreatePushButtonData(
             "Lines To Walls",
             ResManager.GetString( Resources.MenuItem_Text_LineToWall ),
             ResManager.GetString( Resources.MenuItem_ToolTip_LineToWall ),
-            "LineToWall", "", typeof( LinesToWallsTool ) );
+            "LineToWall", "linetowall", typeof( LinesToWallsTool ) );
 
         PushButtonData floorPlanButtonData = CreatePushButtonData(
             "Floor Plan",
             ResManager.GetString( Resources.MenuItem_Text_FloorPlan ),
             ResManager.GetString( Resources.MenuItem_Tooltip_FloorPlan ),
-            "FloorPlan", "", typeof( FloorPlanner ) );
+            "FloorPlan", "floorplan", typeof( FloorPlanner ) );
 
         PushButtonData fitSectionButtonData = CreatePushButtonData(
             "Fit Section",
             ResManager.GetString( Resources.MenuItem_Text_FitSection ),
             ResManager.GetString( Resources.MenuItem_ToolTip_FitSection ),
-            "FitSection", "", typeof( FittingSection ) );
+            "FitSection", "fitsection", typeof( FittingSection ) );
 
         // Second column: walls, floor plan, section from fitted lines.
         ribbonPanel.AddStackedItems( lineToWallButtonData, floorPlanButtonData, fitSectionButtonData );
@@ -88,13 +88,13 @@ internal partial class LineToolsRibbonPanel
             "QA/QC Construct Line",
             ResManager.GetString( Resources.MenuItem_Text_QCPick2Line ),
             ResManager.GetString( Resources.MenuItem_ToolTip_QCPick2Line ),
-            "QCPick2Line", "", typeof( QCPickPoints ) );
+            "QCPick2Line", "qcpick", typeof( QCPickPoints ) );
 
         PushButtonData gridLineToolButtonData = CreatePushButtonData(
             "Grid Line Tool",
             ResManager.GetString( Resources.MenuItem_Text_GridLineTool ),
             ResManager.GetString( Resources.MenuItem_ToolTip_GridLineTool ),
-            "GridLineTool", "", typeof( GridLineToolCommand ) );
+            "GridLineTool", "gridlinetool", typeof( GridLineToolCommand ) );
 
         // Last column: construct line above grid lines.
         ribbonPanel.AddStackedItems( qcPickButtonData, gridLineToolButtonData );

@@ -5,7 +5,7 @@ using CloudWorx.UI;
 namespace CloudWorx.RevitApplication.RibbonPanelInitializer;
 
 /// <summary>
-/// Panel of point display commands: visibility and coloring in stacked columns, the point
+/// Panel of point display commands: visibility, the color map and the color modes, the point
 /// density pulldown, and the point source tools.
 /// </summary>
 internal partial class PointDataManagementRibbonPanel
@@ -18,19 +18,19 @@ internal partial class PointDataManagementRibbonPanel
             "Point Visibility",
             ResManager.GetString( Resources.MenuItem_Text_PointVisibility ),
             ResManager.GetString( Resources.MenuItem_ToolTip_PointVisibility ),
-            "PointVisibility", "", typeof( PointCloudVisibility ) );
+            "PointVisibility", "pointvisibility", typeof( PointCloudVisibility ) );
 
         PushButtonData pointSilhouetteButtonData = CreatePushButtonData(
             "Point Silhouette",
             ResManager.GetString( Resources.MenuItem_Text_PointSilhouette ),
             ResManager.GetString( Resources.MenuItem_ToolTip_PointSilhouette ),
-            "PointSilhouette", "", typeof( PointCloudSilhouette ) );
+            "PointSilhouette", "pointsilhouette", typeof( PointCloudSilhouette ) );
 
         PushButtonData acceleratedGraphicsButtonData = CreatePushButtonData(
             "Accelerated Graphics",
             ResManager.GetString( Resources.AcceleratedGraphics ),
             ResManager.GetString( Resources.AcceleratedGraphicsTooltip ),
-            "AcceleratedGraphics", "", typeof( AcceleratedGraphics ) );
+            "AcceleratedGraphics", "acceleratedgraphics", typeof( AcceleratedGraphics ) );
 
         // First column: visibility, silhouette, accelerated graphics.
         ribbonPanel.AddStackedItems( pointVisibilityButtonData, pointSilhouetteButtonData, acceleratedGraphicsButtonData );
@@ -39,22 +39,29 @@ internal partial class PointDataManagementRibbonPanel
             "Color Mapping",
             ResManager.GetString( Resources.MenuItem_Text_ColorMapping ),
             ResManager.GetString( Resources.MenuItem_ToolTip_ColorMapping ),
-            "ColorMapping", "", typeof( ColorMapping ) );
+            "ColorMapping", "colormapping", typeof( ColorMapping ) );
 
         PushButtonData colorFromScannerButtonData = CreatePushButtonData(
             "Color From Scanner",
             ResManager.GetString( Resources.MenuItem_Text_ColorFromScanner ),
             ResManager.GetString( Resources.MenuItem_ToolTip_ColorFromScanner ),
-            "ColorFromScanner", "", typeof( ColorFromScanner ) );
+            "ColorFromScanner", "colormode", typeof( ColorFromScanner ) );
 
         PushButtonData intensityHueButtonData = CreatePushButtonData(
             "Intensity Hue",
             ResManager.GetString( Resources.MenuItem_Text_IntensityHue ),
             ResManager.GetString( Resources.MenuItem_ToolTip_IntensityHue ),
-            "IntensityHue", "", typeof( IntensityHue ) );
+            "IntensityHue", "colormode", typeof( IntensityHue ) );
 
-        // Second column: the coloring modes.
-        ribbonPanel.AddStackedItems( colorMappingButtonData, colorFromScannerButtonData, intensityHueButtonData );
+        PushButtonData intensityGrayScaleButtonData = CreatePushButtonData(
+            "Intensity Gray Scale",
+            ResManager.GetString( Resources.MenuItem_Text_IntensityGrayScale ),
+            ResManager.GetString( Resources.MenuItem_ToolTip_IntensityGrayScale ),
+            "IntensityHue", "colormode", typeof( IntensityGrayScale ) );
+
+        // The color map dialog stands alone; the second column holds the three color modes.
+        ribbonPanel.AddItem( colorMappingButtonData );
+        ribbonPanel.AddStackedItems( colorFromScannerButtonData, intensityHueButtonData, intensityGrayScaleButtonData );
 
         PulldownButton pointDensityButton = ribbonPanel.AddItem( CreatePulldownButtonData(
             "Point Density",
@@ -66,49 +73,56 @@ internal partial class PointDataManagementRibbonPanel
             "Point Density Off",
             ResManager.GetString( Resources.MenuItem_Text_PointDensityOff ),
             ResManager.GetString( Resources.MenuItem_ToolTip_PointDensityOff ),
-            "PointDensityOff", "", typeof( PointDensityLOff ) ) );
+            "PointDensityOff", "pointdensity", typeof( PointDensityLOff ) ) );
 
         pointDensityButton.AddPushButton( CreatePushButtonData(
             "Point Density Level 1",
             ResManager.GetString( Resources.MenuItem_Text_PointDensityLevel1 ),
             ResManager.GetString( Resources.MenuItem_ToolTip_PointDensityLevel1 ),
-            "PointDensityLevel1", "", typeof( PointDensityLOne ) ) );
+            "PointDensityLevel1", "pointdensity", typeof( PointDensityLOne ) ) );
 
         pointDensityButton.AddPushButton( CreatePushButtonData(
             "Point Density Level 2",
             ResManager.GetString( Resources.MenuItem_Text_PointDensityLevel2 ),
             ResManager.GetString( Resources.MenuItem_ToolTip_PointDensityLevel2 ),
-            "PointDensityLevel2", "", typeof( PointDensityLTwo ) ) );
+            "PointDensityLevel2", "pointdensity", typeof( PointDensityLTwo ) ) );
 
         pointDensityButton.AddPushButton( CreatePushButtonData(
             "Point Density Level 3",
             ResManager.GetString( Resources.MenuItem_Text_PointDensityLevel3 ),
             ResManager.GetString( Resources.MenuItem_ToolTip_PointDensityLevel3 ),
-            "PointDensityLevel3", "", typeof( PointDensityLThree ) ) );
+            "PointDensityLevel3", "pointdensity", typeof( PointDensityLThree ) ) );
 
         pointDensityButton.AddPushButton( CreatePushButtonData(
             "Point Density Level 4",
             ResManager.GetString( Resources.MenuItem_Text_PointDensityLevel4 ),
             ResManager.GetString( Resources.MenuItem_ToolTip_PointDensityLevel4 ),
-            "PointDensityLevel4", "", typeof( PointDensityLFour ) ) );
+            "PointDensityLevel4", "pointdensity", typeof( PointDensityLFour ) ) );
+
+        // The load limit caps the points shown, so it sits with the densities.
+        pointDensityButton.AddPushButton( CreatePushButtonData(
+            "Load Limit",
+            ResManager.GetString( Resources.LoadLimit ),
+            ResManager.GetString( Resources.MaxNumPointsToView ),
+            "PointDensity", "loadlimit", typeof( LoadMaxSetting ) ) );
 
         PushButtonData regeneratePointsButtonData = CreatePushButtonData(
             "Regenerate Points",
             ResManager.GetString( Resources.MenuItem_Text_RegeneratePoints ),
             ResManager.GetString( Resources.MenuItem_ToolTip_RegeneratePoints ),
-            "RegeneratePoints", "", typeof( RegeneratePoints ) );
+            "RegeneratePoints", "regeneratepoints", typeof( RegeneratePoints ) );
 
         PushButtonData pointSourcesButtonData = CreatePushButtonData(
             "Point Sources",
             ResManager.GetString( Resources.MenuItem_Text_PointSources ),
             ResManager.GetString( Resources.MenuItem_ToolTip_PointSources ),
-            "PointSources", "", typeof( PointSources ) );
+            "PointSources", "pointsources", typeof( PointSources ) );
 
         PushButtonData scanWorldExplorerButtonData = CreatePushButtonData(
             "ScanWorld Explorer",
             ResManager.GetString( Resources.MenuItem_Text_ScanWorldExplorer ),
             ResManager.GetString( Resources.MenuItem_ToolTip_ScanWorldExplorer ),
-            "ScanWorldExplorer", "", typeof( ScanWorldExplorer ) );
+            "ScanWorldExplorer", "scanworldexplorer", typeof( ScanWorldExplorer ) );
 
         // Third column: regenerate, sources, scan worlds.
         ribbonPanel.AddStackedItems( regeneratePointsButtonData, pointSourcesButtonData, scanWorldExplorerButtonData );
@@ -117,6 +131,6 @@ internal partial class PointDataManagementRibbonPanel
             "Smart Viewport",
             ResManager.GetString( Resources.MenuItem_Text_SmartViewport ),
             ResManager.GetString( Resources.MenuItem_ToolTip_SmartViewport ),
-            "SmartViewport", "", typeof( SmartViewportCommand ) ) );
+            "SmartViewport", "smartviewport", typeof( SmartViewportCommand ) ) );
     }
 }

@@ -24,25 +24,25 @@ internal partial class ToolsRibbonPanel
             "Align Object",
             ResManager.GetString( Resources.MenuItem_Text_AlignObject ),
             ResManager.GetString( Resources.MenuItem_ToolTip_AlignObject ),
-            "AlignObject", "", typeof( AlignObjectCommand ) ) );
+            "AlignObject", "alignobject", typeof( AlignObjectCommand ) ) );
 
         alignObjectButton.AddPushButton( CreatePushButtonData(
             "Move Object",
             ResManager.GetString( Resources.MenuItem_Text_MoveObject ),
             ResManager.GetString( Resources.MenuItem_ToolTip_MoveObject ),
-            "MoveObject", "", typeof( MoveObjectCommand ) ) );
+            "MoveObject", "alignobject", typeof( MoveObjectCommand ) ) );
 
         PushButtonData alignToModelAutoButtonData = CreatePushButtonData(
             "Align To Model Auto",
             ResManager.GetString( Resources.MenuItem_Text_AlignToModelAuto ),
             ResManager.GetString( Resources.MenuItem_ToolTip_AlignToModelAuto ),
-            "AlignToModelAuto", "", typeof( AutoTransformationsCommand ) );
+            "AlignToModelAuto", "aligntomodel", typeof( AutoTransformationsCommand ) );
 
         PushButtonData alignToModelManualButtonData = CreatePushButtonData(
             "Align To Model Manual",
             ResManager.GetString( Resources.MenuItem_Text_AlignToModelManual ),
             ResManager.GetString( Resources.MenuItem_ToolTip_AlignToModelManual ),
-            "AlignToModelManual", "", typeof( ManualTransformationsCommand ) );
+            "AlignToModelManual", "aligntomodel", typeof( ManualTransformationsCommand ) );
 
         // Aligning the cloud to the model: automatic above manual.
         ribbonPanel.AddStackedItems( alignToModelAutoButtonData, alignToModelManualButtonData );
@@ -57,38 +57,38 @@ internal partial class ToolsRibbonPanel
             "UCS Floor Wall",
             ResManager.GetString( Resources.MenuItem_Text_Ucs_FloorWall ),
             ResManager.GetString( Resources.MenuItem_ToolTip_Ucs_FloorWall ),
-            "Ucs_FloorWall", "", typeof( WorkPlaneFloorWallCommand ) ) );
+            "Ucs_FloorWall", "ucstools", typeof( WorkPlaneFloorWallCommand ) ) );
 
         ucsToolsButton.AddPushButton( CreatePushButtonData(
             "UCS Wall Wall",
             ResManager.GetString( Resources.MenuItem_Text_Ucs_WallWall ),
             ResManager.GetString( Resources.MenuItem_ToolTip_Ucs_WallWall ),
-            "Ucs_WallWall", "", typeof( WorkPlaneWallWallCommand ) ) );
+            "Ucs_WallWall", "ucstools", typeof( WorkPlaneWallWallCommand ) ) );
 
         ucsToolsButton.AddPushButton( CreatePushButtonData(
             "UCS Wall",
             ResManager.GetString( Resources.MenuItem_Text_Ucs_Wall ),
             ResManager.GetString( Resources.MenuItem_ToolTip_Ucs_Wall ),
-            "Ucs_Wall", "", typeof( WorkPlaneWallCommand ) ) );
+            "Ucs_Wall", "ucstools", typeof( WorkPlaneWallCommand ) ) );
 
         // The tooltip of this button is the resource MenuItem_Text_MeasureDistanceTooltip.
         PushButtonData measureDistanceButtonData = CreatePushButtonData(
             "Measure Distance",
             ResManager.GetString( Resources.MenuItem_Text_MeasureDistance ),
             ResManager.GetString( Resources.MenuItem_Text_MeasureDistanceTooltip ),
-            "MeasureDistance", "", typeof( MeasureDistance ) );
+            "MeasureDistance", "measuredistance", typeof( MeasureDistance ) );
 
         PushButtonData zoomToFaceButtonData = CreatePushButtonData(
             "Zoom To Face",
             ResManager.GetString( Resources.MenuItem_Text_ZoomToFace ),
             ResManager.GetString( Resources.MenuItem_ToolTip_ZoomToFace ),
-            "ZoomToFace", "", typeof( ZoomToFace ) );
+            "ZoomToFace", "zoomtoface", typeof( ZoomToFace ) );
 
         PushButtonData backgroundColorButtonData = CreatePushButtonData(
             "Change Background Color",
             ResManager.GetString( Resources.MenuItem_Text_ChangeBackgroundColor ),
             ResManager.GetString( Resources.MenuItem_ToolTip_ChangeBackgroundColor ),
-            "ChangeBackgroundColor", "", typeof( ChangeBackgroundColorToggler ) );
+            "ChangeBackgroundColor", "backgroundcolor", typeof( ChangeBackgroundColorToggler ) );
 
         // View column: measure, zoom, background.
         ribbonPanel.AddStackedItems( measureDistanceButtonData, zoomToFaceButtonData, backgroundColorButtonData );
@@ -103,18 +103,25 @@ internal partial class ToolsRibbonPanel
             "Ortho Image",
             ResManager.GetString( Resources.MenuItem_Text_OrthoImage ),
             ResManager.GetString( Resources.MenuItem_ToolTip_OrthoImage ),
-            "OrthoImage", "", typeof( OrthoImageCommand ) ) );
+            "OrthoImage", "orthoimage", typeof( OrthoImageCommand ) ) );
 
         toolsButton.AddPushButton( CreatePushButtonData(
             "Floor Flatness",
             ResManager.GetString( Resources.MenuItem_Text_FloorFlatness ),
             ResManager.GetString( Resources.MenuItem_ToolTip_FloorFlatness ),
-            "FloorFlatness", "", typeof( FloorFlatnessCommand ) ) );
+            "FloorFlatness", "floorflatness", typeof( FloorFlatnessCommand ) ) );
 
         toolsButton.AddPushButton( CreatePushButtonData(
             "Points On Grid",
             ResManager.GetString( Resources.MenuItem_Text_PointsOnGrid ),
             ResManager.GetString( Resources.MenuItem_ToolTip_PointsOnGrid ),
-            "PointsOnGrid", "", typeof( PointsOnGridCommand ) ) );
+            "PointsOnGrid", "pointsongrid", typeof( PointsOnGridCommand ) ) );
+
+        // No clash icon exists; the clipping manager's is shown.
+        toolsButton.AddPushButton( CreatePushButtonData(
+            "Clash Manager",
+            ResManager.GetString( Resources.MenuItem_Text_ClashManager ),
+            ResManager.GetString( Resources.MenuItem_ToolTip_ClashManager ),
+            "ClippingManager", "clashmanager", typeof( ClashManager ) ) );
     }
 }
