@@ -479,6 +479,7 @@ CW_EXPORT int32_t CwApi_LaunchColorMapDialogEx(CWBOOL lite) { (void)lite; NOT_AV
 CW_EXPORT int32_t CwApi_LaunchTruSpaceSyncDialogEx(CWBOOL hide, int32_t mask) { (void)hide; (void)mask; NOT_AVAILABLE("LaunchTruSpaceSyncDialogEx"); }
 CW_EXPORT int32_t CwApi_LaunchScanWorldExplorerDialogEx(CWBOOL a, CWBOOL b, CWBOOL c) { (void)a; (void)b; (void)c; NOT_AVAILABLE("LaunchScanWorldExplorerDialogEx"); }
 CW_EXPORT int32_t CwApi_LaunchPointSourceManagerDialog(void) { NOT_AVAILABLE("LaunchPointSourceManagerDialog"); }
+CW_EXPORT int32_t CwApi_LaunchClashManagerDialog(void) { NOT_AVAILABLE("LaunchClashManagerDialog"); }
 CW_EXPORT int32_t CwApi_LaunchManageConnections(int32_t t) { (void)t; NOT_AVAILABLE("LaunchManageConnections"); }
 CW_EXPORT int32_t CwApi_LaunchOthoImageDialog(int32_t view, int32_t n, const int32_t *pts, const PNT3D *ucs)
 { (void)view; (void)n; (void)pts; (void)ucs; NOT_AVAILABLE("LaunchOthoImageDialog"); }
