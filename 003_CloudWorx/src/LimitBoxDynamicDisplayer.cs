@@ -429,6 +429,7 @@ namespace CloudWorx
                         return false;
                     }
                     CreateUtils.SetColor(_Doc, revitLine, CreateUtils.HilitColor);
+                    ActiveLimitBoxLineIds.Add(revitLine.Id);
                 }
                 // A failed commit is only logged and the method still returns true.
                 var status = tran.Commit();
@@ -447,6 +448,7 @@ namespace CloudWorx
             {
                 return false;
             }
+            ActiveLimitBoxLineIds.Add(id);
             return true;
         }
         private static ElementId DrawLineInner(Point3D p1, Point3D p2, SketchPlane sketchPlane)

@@ -127,6 +127,8 @@ static int clip_keeps(const CwClip *c, PNT3D p)
 int cw_passes(size_t i)
 {
     PNT3D p = cw_pt(i);
+    /* the quick slice shows only its slab */
+    if (cw.qsValid && fabs(vdot(cw.qsZ, vsub(p, cw.qsO))) > 0.5 * cw.qsThick) return 0;
     for (int k = 0; k < cw.nclip; k++)
         if (cw.clips[k].enabled && !clip_keeps(&cw.clips[k], p)) return 0;
     return 1;
@@ -238,9 +240,9 @@ CW_EXPORT int32_t CwApi_ClipFence(int32_t view, int32_t operation, int32_t fence
 }
 static int clear_all(void)
 {
-    int n = cw.nclip;
+    int n = cw.nclip + cw.qsValid;
     for (int i = 0; i < cw.nclip; i++) free(cw.clips[i].poly);
-    cw.nclip = 0; cw.activeSlice = -1;
+    cw.nclip = 0; cw.activeSlice = -1; cw.qsValid = 0;
     return n;
 }
 CW_EXPORT int32_t CwApi_ClearClipping(int32_t flags) { (void)flags; cw_lock(); clear_all(); cw_unlock(); return CW_OK; }

@@ -280,6 +280,8 @@ namespace Autodesk.Revit.DB
                 AddElement(new ViewFamilyType("Ceiling Plan", ViewFamily.CeilingPlan));
                 var plan = AddElement(new ViewPlan("Level 1", planType.Id, level.Id, ViewType.FloorPlan));
                 var view3d = AddElement(new View3D("{3D}", view3dType.Id));
+                // The new {3D} view has the first level as its work plane.
+                view3d.SketchPlane = SketchPlane.Create(this, Plane.CreateByNormalAndOrigin(XYZ.BasisZ, new XYZ(0, 0, level.Elevation)));
                 ActiveView = view3d;
 
                 double t = m_units.UnitSystem == DisplayUnit.METRIC ? 200.0 / 304.8 : 8.0 / 12.0;

@@ -1,0 +1,105 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using Autodesk.Revit.ApplicationServices;
+using Autodesk.Revit.DB;
+using Autodesk.Revit.UI;
+using CloudWorx;
+using SelviZa.CloudWorx;
+using Xunit;
+
+namespace CloudWorx.Tests
+{
+    // Clipping buttons run as the host runs them, on a room: floor z=0, walls x=0 and y=8, 8 ft, half-foot grid.
+    public class ClippingJobTests : IDisposable
+    {
+        private readonly Application _app = new Application();
+        private readonly UIApplication _uiApp;
+        private readonly UIControlledApplication _host;
+        private readonly CloudWorxApplication _addin = new CloudWorxApplication();
+        private readonly string _file = Path.GetTempFileName();
+        private readonly Document _document;
+
+        public ClippingJobTests()
+        {
+            var lines = new List<string>();
+            for (int a = 0; a <= 16; a++)
+                for (int b = 0; b <= 16; b++)
+                {
+                    lines.Add(FormattableString.Invariant($"{a / 2.0} {b / 2.0} 0"));
+                    if (b > 0)
+                        lines.Add(FormattableString.Invariant($"0 {a / 2.0} {b / 2.0}"));
+                    if (b > 0 && a > 0)
+                        lines.Add(FormattableString.Invariant($"{a / 2.0} 8 {b / 2.0}"));
+                }
+            File.WriteAllLines(_file, lines);
+            Environment.SetEnvironmentVariable("CW_PROJECT_FILE", _file);
+            _uiApp = new UIApplication(_app);
+            _host = new UIControlledApplication(_uiApp);
+            Assert.Equal(Result.Succeeded, _addin.OnStartup(_host));
+            _document = _app.NewProjectDocument("Room");
+            _uiApp.Activate(_document);
+            Assert.Equal(Result.Succeeded, Run(new OpenProject()));
+        }
+
+        public void Dispose()
+        {
+            Run(new CloseProject());
+            _addin.OnShutdown(_host);
+            Environment.SetEnvironmentVariable("CW_PROJECT_FILE", null);
+            File.Delete(_file);
+        }
+
+        private Result Run(IExternalCommand command, params object[] input)
+        {
+            HostInput.Clear();
+            foreach (object item in input)
+                HostInput.Enqueue(item);
+            string message = "";
+            Result result = command.Execute(new ExternalCommandData(_uiApp), ref message, new ElementSet());
+            _uiApp.Idle();
+            return result;
+        }
+
+        // The box of the points that pass the engine's clipping (the points it serves), in model coordinates.
+        private static CYBBOX Shown()
+        {
+            var box = new CYBBOX();
+            Assert.Equal(0, CwApi.GetVariable(7, ref box));
+            return box;
+        }
+
+        [Fact]
+        public void SliceZAxisInTheNewThreeDViewKeepsTheSlabBetweenTheTwoHeights()
+        {
+            Assert.Equal(Result.Succeeded, Run(new DefineSliceZ(), new XYZ(0, 4, 1), new XYZ(0, 4, 3), new XYZ(0, 4, 3)));
+
+            CYBBOX shown = Shown();
+            Assert.Equal(1, shown.minCorner.z, 6);
+            Assert.Equal(3, shown.maxCorner.z, 6);
+        }
+
+        [Fact]
+        public void LimitBox3PointsClipsToTheBoxAndLeavesNoPreviewLines()
+        {
+            Assert.Equal(Result.Succeeded, Run(new LimitBox3PClipping(),
+                new XYZ(1, 1, 0), new XYZ(7, 7, 0), new XYZ(7, 7, 0), new XYZ(0, 7, 6), new XYZ(0, 7, 6)));
+
+            CYBBOX shown = Shown();
+            Assert.Equal(new[] { 1.0, 1, 0, 7, 7, 0 }, new[] { shown.minCorner.x, shown.minCorner.y, shown.minCorner.z,
+                shown.maxCorner.x, shown.maxCorner.y, shown.maxCorner.z }.Select(v => Math.Round(v, 6)));
+            Assert.Empty(new FilteredElementCollector(_document).OfClass(typeof(CurveElement)).ToElementIds());
+        }
+
+        [Fact]
+        public void QuickSliceFloorWallShowsOnlyTheFloorSlabUntilResetClipping()
+        {
+            Assert.Equal(Result.Succeeded, Run(new QuickSliceFloorWall(), new XYZ(4, 4, 0), new XYZ(0, 4, 4)));
+            Assert.Equal(0, Shown().maxCorner.z, 6);
+
+            Assert.Equal(Result.Succeeded, Run(new ResetClipping()));
+            Assert.Equal(8, Shown().maxCorner.z, 6);
+        }
+    }
+}
