@@ -16,7 +16,8 @@ namespace RevitHost
     /// named on the command line and shuts the add-in down.
     ///   RevitHost [--project points.txt] Button [input...] [Button [input...]]...
     /// The inputs after a button are the user's answers to it, in order: x,y,z (a picked point),
-    /// x,y,z/x,y,z (a picked box), #id (a picked element), yes, no, close (a dialog's answer).
+    /// x,y,z/x,y,z (a picked box), #id (a picked element), #id@x,y,z (a pick on an element at a point),
+    /// rgb:r,g,b (a picked colour), yes, no, close (a dialog's answer).
     /// --project names the point file the engine opens when asked for a project.
     /// </summary>
     internal static class Program
@@ -80,22 +81,36 @@ namespace RevitHost
                     continue;
                 }
                 HostInput.Clear();
-                step.Value.ForEach(HostInput.Enqueue);
+                step.Value.ForEach(input => HostInput.Enqueue(input is Tuple<ElementId, XYZ> pick ? PickOn(document, pick) : input));
                 added.Clear();
                 modified.Clear();
                 deleted.Clear();
 
                 var command = (IExternalCommand)Activator.CreateInstance(Assembly.LoadFrom(button.AssemblyName).GetType(button.ClassName, true));
                 string message = "";
+                // As the host does, the command's changes are undone unless it succeeds.
+                var undo = new TransactionGroup(document, step.Key);
+                undo.Start();
                 Result result = command.Execute(new ExternalCommandData(uiApplication), ref message, new ElementSet());
+                if (result == Result.Succeeded)
+                {
+                    undo.Assimilate();
+                }
+                else
+                {
+                    undo.RollBack();
+                    added.Clear();
+                    modified.Clear();
+                    deleted.Clear();
+                }
                 // The host is idle after a command: raised external events run then.
                 uiApplication.Idle();
 
                 Console.WriteLine(step.Key + ": " + result + (message.Length > 0 ? " (" + message + ")" : ""));
                 Print(document, "added", added);
                 Print(document, "changed", modified.Except(added).ToList());
-                // Elements added and deleted again within the command are left out.
-                deleted.Except(added).Distinct().ToList().ForEach(id => Console.WriteLine("  deleted " + id));
+                // Elements added and deleted again within the command, or restored by a rollback, are left out.
+                deleted.Except(added).Distinct().Where(id => document.GetElement(id) == null).ToList().ForEach(id => Console.WriteLine("  deleted " + id));
             }
 
             Console.WriteLine("OnShutdown: " + addin.OnShutdown(host));
@@ -114,11 +129,30 @@ namespace RevitHost
             }
         }
 
+        // A pick on the element at the point (the host resolves it to the face there); the bare id
+        // when the element is not in the document.
+        private static object PickOn(Document document, Tuple<ElementId, XYZ> pick)
+        {
+            Element element = document.GetElement(pick.Item1);
+            return element == null ? (object)pick.Item1 : new Reference(element, pick.Item2);
+        }
+
         private static object ParseInput(string arg)
         {
             if (arg.StartsWith("#") && long.TryParse(arg.Substring(1), out long id))
             {
                 return new ElementId(id);
+            }
+            string[] at = arg.Split('@');
+            if (at.Length == 2 && at[0].StartsWith("#") && long.TryParse(at[0].Substring(1), out id) && ParsePoint(at[1]) != null)
+            {
+                return Tuple.Create(new ElementId(id), ParsePoint(at[1]));
+            }
+            byte[] rgb = new byte[3];
+            if (arg.StartsWith("rgb:") && arg.Substring(4).Split(',') is string[] c && c.Length == 3
+                && Enumerable.Range(0, 3).All(i => byte.TryParse(c[i], out rgb[i])))
+            {
+                return new Color(rgb[0], rgb[1], rgb[2]);
             }
             foreach (TaskDialogResult answer in new[] { TaskDialogResult.Yes, TaskDialogResult.No, TaskDialogResult.Close })
             {
