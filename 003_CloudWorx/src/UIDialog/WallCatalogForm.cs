@@ -207,6 +207,12 @@ namespace CloudWorx.UIDialog
 
         private void TypesDataGridView_SelectionChanged(object sender, EventArgs e)
         {
+            // The selection can go away (Mono's grid clears it when the form is disposed); the
+            // last selected type stays.
+            if (TypesDataGridView.Rows.GetFirstRow(System.Windows.Forms.DataGridViewElementStates.Selected) < 0)
+            {
+                return;
+            }
             SelectedWallType = GetSelectedWallType();
             UpdateTypeName();
 
