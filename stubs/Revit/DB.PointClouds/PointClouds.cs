@@ -95,6 +95,15 @@ namespace Autodesk.Revit.DB.PointClouds
             return true;
         }
 
+        /// <summary>The same half-spaces in the coordinates the transform maps to.</summary>
+        internal PointCloudFilter TransformedBy(Transform transform)
+        {
+            var planes = new List<Plane>();
+            foreach (Plane plane in m_planes)
+                planes.Add(plane.TransformedBy(transform));
+            return new PointCloudFilter(planes);
+        }
+
         public void Dispose()
         {
         }
