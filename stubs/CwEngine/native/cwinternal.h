@@ -77,7 +77,7 @@ typedef struct {
     CwPref *prefs; int nprefs, capprefs;
     /* catalogues */
     int catType; uint16_t catStandard[256];
-    int lastSteelValid, lastSteelSecType; uint16_t lastSteelCatalog[256];
+    int lastSteelValid, lastSteelSecType; uint16_t lastSteelCatalog[256]; double lastSteelHeight;
     /* TruSpace */
     int tsOpen, tsVisible; int tsSync[16]; double tsSyncParam[16];
     /* polyline tool */

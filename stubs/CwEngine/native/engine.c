@@ -670,9 +670,12 @@ CW_EXPORT int32_t CwUtil_GetTempFileName(const uint16_t *path, const uint16_t *p
 /* ---- catalogues ----
    Root: CW_CATALOG_DIR, else the folder "Catalogs" next to libCwControls.so. Standards are the
    files of a type's folder: type 0 "Pipe", 4 "Flange - Blind", 5 "Flange - Necked", steel
-   section type n "Steel/<n>". A standard file holds rows "item,size" (size in millimetres);
-   CwApi_LastCatalogSpec gives the row nearest to the size of the last fit (the steel catalogue
-   GrowSteel was given, else the standard CatalogSetStandard chose). */
+   section type n "Steel - <type name>" (the layout the add-in's steel import reads too). A
+   standard file is the add-in's catalogue form: ";;UNIT=in|mm|m|ft", ";;COLUMNS=Name,<sizes>",
+   then rows "item,size,...". CwApi_LastCatalogSpec gives the row whose key size is nearest to
+   the given one (pipe "OD", flange "Flange Diameter", steel width "bf"/"b"/"hl", for steel also
+   the last fit's height "d"/"h"/"vl"), from the steel catalogue GrowSteel was given, else the
+   standard CatalogSetStandard chose. */
 static const char *cat_root(void)
 {
     static char lib[2048];
@@ -699,11 +702,16 @@ CW_EXPORT int32_t CwApi_GetCatalogPath(uint16_t *path, int32_t maxlen)
     u16_from_utf8(path, maxlen, cat_root());
     return CW_OK;
 }
+static void steel_folder(int secType, char *out, int cap)
+{
+    static const char *names[] = { "Wide Flange", "Tee", "Channel", "Rectangular Tube", "Angle" };
+    snprintf(out, cap, "%s/Steel - %s", cat_root(), names[secType >= 0 && secType <= 4 ? secType : 3]);
+}
 CW_EXPORT int32_t CwApi_GetSteelCatalogPath(int32_t secType, uint16_t *path, int32_t maxlen)
 {
     if (!path || maxlen <= 0) return CW_FAIL;
     char p[2400];
-    snprintf(p, sizeof p, "%s/Steel/%d", cat_root(), secType);
+    steel_folder(secType, p, sizeof p);
     u16_from_utf8(path, maxlen, p);
     return CW_OK;
 }
@@ -744,28 +752,60 @@ CW_EXPORT int32_t CwApi_CatalogSetStandard(int32_t catType, const uint16_t *stan
     cw_unlock();
     return CW_OK;
 }
+static int is_one_of(const char *name, const char *const *set)
+{
+    for (; *set; set++) if (!strcmp(name, *set)) return 1;
+    return 0;
+}
 CW_EXPORT int32_t CwApi_LastCatalogSpec(double param, uint16_t *item, uint16_t *standard, int32_t maxName)
 {
+    static const char *const keys[] = { "OD", "Flange Diameter", "bf", "b", "hl", NULL };
+    static const char *const heights[] = { "d", "h", "vl", NULL };
     char std[512], file[3000], best[512] = "";
-    double bestd = INFINITY;
+    double bestd = INFINITY, unit = 0.001, height;
     if (item && maxName > 0) item[0] = 0;
     if (standard && maxName > 0) standard[0] = 0;
     cw_lock();
     int steel = cw.lastSteelValid;
+    height = cw.lastSteelHeight;
     utf8_from_u16(std, sizeof std, steel ? cw.lastSteelCatalog : cw.catStandard);
-    if (steel) snprintf(file, sizeof file, "%s/Steel/%d/%s", cat_root(), cw.lastSteelSecType, std);
-    else { char folder[2200]; cat_folder(cw.catType, folder, sizeof folder); snprintf(file, sizeof file, "%s/%s", folder, std); }
+    char folder[2200];
+    if (steel) steel_folder(cw.lastSteelSecType, folder, sizeof folder);
+    else cat_folder(cw.catType, folder, sizeof folder);
+    snprintf(file, sizeof file, "%s/%s", folder, std);
     cw_unlock();
     if (!std[0] || !(param > 0)) return CW_FAIL;
     FILE *f = fopen(file, "r");
     if (!f) return CW_FAIL;
     char line[512];
+    int keyCol = -1, hCol = -1;
     while (fgets(line, sizeof line, f)) {
-        char *c = strchr(line, ',');
-        if (!c) continue;
-        *c = 0;
-        double v = atof(c + 1) * cw_length_scale() / 1000.0;
-        if (v > 0 && fabs(v - param) < bestd) { bestd = fabs(v - param); snprintf(best, sizeof best, "%s", line); }
+        line[strcspn(line, "\r\n")] = 0;
+        if (!strncmp(line, ";;UNIT=", 7)) {
+            const char *u = line + 7;
+            unit = !strcmp(u, "in") ? 0.0254 : !strcmp(u, "ft") ? 0.3048 : !strcmp(u, "m") ? 1.0 : 0.001;
+            continue;
+        }
+        if (!strncmp(line, ";;COLUMNS=", 10)) {
+            int col = 0;
+            for (char *sp, *t = strtok_r(line + 10, ",", &sp); t; t = strtok_r(NULL, ",", &sp), col++) {
+                if (keyCol < 0 && is_one_of(t, keys)) keyCol = col;
+                if (hCol < 0 && is_one_of(t, heights)) hCol = col;
+            }
+            continue;
+        }
+        if (line[0] == ';' || keyCol < 1) continue;
+        char name[512];
+        double key = 0, h = 0;
+        int col = 0;
+        for (char *sp, *t = strtok_r(line, ",", &sp); t; t = strtok_r(NULL, ",", &sp), col++) {
+            if (col == 0) snprintf(name, sizeof name, "%s", t);
+            if (col == keyCol) key = atof(t) * unit * cw_length_scale();
+            if (col == hCol) h = atof(t) * unit * cw_length_scale();
+        }
+        if (!(key > 0)) continue;
+        double d = fabs(key - param) + (steel && hCol > 0 && height > 0 ? fabs(h - height) : 0);
+        if (d < bestd) { bestd = d; snprintf(best, sizeof best, "%s", name); }
     }
     fclose(f);
     if (!best[0]) return CW_FAIL;

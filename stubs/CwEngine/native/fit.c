@@ -376,7 +376,8 @@ CW_EXPORT int32_t CwApi_FitFenceCylinder(int32_t view, int32_t npoint, const int
     return res;
 }
 
-/* consecutive axes meet at the midpoint of their common perpendicular; radii stay */
+/* consecutive axes meet at the midpoint of their common perpendicular, which replaces each
+   axis's end nearer to it; radii stay */
 CW_EXPORT int32_t CwApi_ConnectCylinders(int32_t n, PNT3D *pts, double *radii)
 {
     (void)radii;
@@ -389,8 +390,10 @@ CW_EXPORT int32_t CwApi_ConnectCylinders(int32_t n, PNT3D *pts, double *radii)
         double d = vdot(d1, w), e = vdot(d2, w);
         double s = (b * e - c * d) / den, t = (a * e - b * d) / den;
         PNT3D m = vmul(vadd(vadd(p1, vmul(d1, s)), vadd(p2, vmul(d2, t))), 0.5);
-        pts[2 * i + 1] = m;
-        pts[2 * i + 2] = m;
+        int e1 = vlen(vsub(pts[2 * i + 1], m)) <= vlen(vsub(pts[2 * i], m)) ? 2 * i + 1 : 2 * i;
+        int e2 = vlen(vsub(pts[2 * i + 2], m)) <= vlen(vsub(pts[2 * i + 3], m)) ? 2 * i + 2 : 2 * i + 3;
+        pts[e1] = m;
+        pts[e2] = m;
     }
     return CW_OK;
 }
@@ -436,28 +439,59 @@ static int cmp_p2(const void *x, const void *y)
 }
 static double cross2(P2 o, P2 a, P2 b) { return (a.a - o.a) * (b.b - o.b) - (a.b - o.b) * (b.a - o.a); }
 
-/* resShape 1: bounding rectangle (left-up, right-up, right-down, left-down); 0: convex hull */
+/* convex hull of q (sorted in place) into h (room for 2n + 2 points); returns its size */
+static int hull2(P2 *q, size_t n, P2 *h)
+{
+    int k = 0;
+    qsort(q, n, sizeof(P2), cmp_p2);
+    for (size_t i = 0; i < n; i++) { while (k >= 2 && cross2(h[k - 2], h[k - 1], q[i]) <= 0) k--; h[k++] = q[i]; }
+    for (long i = (long)n - 2, t = k + 1; i >= 0; i--) { while (k >= t && cross2(h[k - 2], h[k - 1], q[i]) <= 0) k--; h[k++] = q[i]; }
+    return k > 1 ? k - 1 : k;
+}
+
+/* side direction of the minimum-area rectangle around the hull h (one side lies on a hull edge),
+   turned to within 45 degrees of the first axis; 0 when the hull has no area */
+static int min_rect_dir(const P2 *h, int k, double *dx, double *dy)
+{
+    double best = INFINITY;
+    for (int i = 0; i < k && k >= 3; i++) {
+        double ex = h[(i + 1) % k].a - h[i].a, ey = h[(i + 1) % k].b - h[i].b, len = hypot(ex, ey);
+        if (len == 0) continue;
+        ex /= len; ey /= len;
+        for (int turn = 0; turn < 3 && ex < fabs(ey); turn++) { double t = ex; ex = ey; ey = -t; }
+        double umin = INFINITY, umax = -INFINITY, vmin = INFINITY, vmax = -INFINITY;
+        for (int j = 0; j < k; j++) {
+            double u = h[j].a * ex + h[j].b * ey, v = h[j].b * ex - h[j].a * ey;
+            umin = fmin(umin, u); umax = fmax(umax, u); vmin = fmin(vmin, v); vmax = fmax(vmax, v);
+        }
+        double area = (umax - umin) * (vmax - vmin);
+        if (area < best * (1 - 1e-9)) { best = area; *dx = ex; *dy = ey; }
+    }
+    return best > 0 && isfinite(best);
+}
+
+/* resShape 1: the minimum-area rectangle around the hull, its side nearest R taken as "right":
+   left-up, right-up, right-down, left-down; 0: convex hull */
 static int patch_boundary(const PNT3D *p, size_t n, PNT3D c, PNT3D nrm, int resShape, int32_t *nV, void **pV)
 {
     PNT3D R, U;
     plane_frame(nrm, p, n, &R, &U);
-    P2 *q = malloc((n + 1) * sizeof(P2)), *h = malloc((2 * n + 2) * sizeof(P2));
-    double amin = INFINITY, amax = -INFINITY, bmin = INFINITY, bmax = -INFINITY;
+    P2 *q = malloc((n + 1) * sizeof(P2)), *h = malloc((2 * n + 4) * sizeof(P2));
     for (size_t i = 0; i < n; i++) {
         PNT3D d = vsub(p[i], c);
         q[i].a = vdot(d, R); q[i].b = vdot(d, U);
-        amin = fmin(amin, q[i].a); amax = fmax(amax, q[i].a); bmin = fmin(bmin, q[i].b); bmax = fmax(bmax, q[i].b);
     }
-    int k = 0;
-    if (resShape == 1) {
-        P2 r4[4] = { { amin, bmax }, { amax, bmax }, { amax, bmin }, { amin, bmin } };
-        memcpy(h, r4, sizeof r4);
+    int k = hull2(q, n, h);
+    double ex, ey;
+    if (resShape == 1 && min_rect_dir(h, k, &ex, &ey)) {
+        double umin = INFINITY, umax = -INFINITY, vmin = INFINITY, vmax = -INFINITY;
+        for (int j = 0; j < k; j++) {
+            double u = h[j].a * ex + h[j].b * ey, v = h[j].b * ex - h[j].a * ey;
+            umin = fmin(umin, u); umax = fmax(umax, u); vmin = fmin(vmin, v); vmax = fmax(vmax, v);
+        }
+        double us[4] = { umin, umax, umax, umin }, vs[4] = { vmax, vmax, vmin, vmin };
+        for (int j = 0; j < 4; j++) { h[j].a = us[j] * ex - vs[j] * ey; h[j].b = us[j] * ey + vs[j] * ex; }
         k = 4;
-    } else {
-        qsort(q, n, sizeof(P2), cmp_p2);
-        for (size_t i = 0; i < n; i++) { while (k >= 2 && cross2(h[k - 2], h[k - 1], q[i]) <= 0) k--; h[k++] = q[i]; }
-        for (long i = (long)n - 2, t = k + 1; i >= 0; i--) { while (k >= t && cross2(h[k - 2], h[k - 1], q[i]) <= 0) k--; h[k++] = q[i]; }
-        if (k > 1) k--;
     }
     double *buf = malloc((k ? k : 1) * 3 * sizeof(double));
     for (int i = 0; i < k; i++) {
@@ -760,10 +794,51 @@ CW_EXPORT int32_t CwApi_FitWindowFence(int32_t view, int32_t npoint, const int32
 }
 
 /* ---- steel sections ----
-   Axis seed0 -> seed1; points within 0.5 m of the axis; section frame: refX horizontal across a
-   lying member (height upwards), the section's principal direction for a column; width/height =
-   section extents; web = extent across the middle band, flange = depth of the outer bands
-   (I, T, C, L; 0 when not measurable). */
+   The member: the points between the picks within 0.5 m of the axis that are connected, in the
+   section plane, to the picks (so a floor or wall the member stands on is left out). The axis
+   runs through the member's centroids near the two picks (first guess seed0 -> seed1). Section
+   frame: refX horizontal across a lying member (height upwards), for a column along a side of
+   the section's minimum-area rectangle; width/height = section extents; web = extent across the
+   middle band, flange = depth of the outer bands (I, T, C, L; 0 when not measurable). The axial
+   extent is the run of points inside the section around the picks. The ends returned lie on the
+   section's corner (refX min, (axis x refX) min): the callers shift them by half the width and
+   height to the centre. */
+static PSet steel_member(PNT3D o, PNT3D a, double t0, double t1, const PNT3D *seeds, int nseed, double R0, double cell)
+{
+    PSet s = { 0 }, out = { 0 };
+    PNT3D e1, e2;
+    basis(a, &e1, &e2);
+    for (size_t i = 0; i < cw.n; i++) {
+        double tt;
+        if (cw_passes(i) && radial(cw_pt(i), o, a, &tt) <= R0 && tt >= t0 && tt <= t1) ps_add(&s, cw_pt(i));
+    }
+    int W = (int)(2 * R0 / cell) + 1;
+    unsigned char *g = calloc((size_t)W * W, 1);
+    int *st = malloc((size_t)W * W * sizeof(int)), sp = 0;
+#define STEEL_CELL(p, x, y) int x = (int)((vdot(vsub(p, o), e1) + R0) / cell), y = (int)((vdot(vsub(p, o), e2) + R0) / cell)
+    for (size_t i = 0; i < s.n; i++) { STEEL_CELL(s.p[i], x, y); if (x >= 0 && y >= 0 && x < W && y < W) g[y * W + x] = 1; }
+    /* flood fill from the occupied cells nearest the picks */
+    for (int k = 0; k < nseed && k < 2; k++) {
+        STEEL_CELL(seeds[k], sx, sy);
+        int best = -1; double bd = INFINITY;
+        for (int y = sy - 2; y <= sy + 2; y++) for (int x = sx - 2; x <= sx + 2; x++)
+            if (x >= 0 && y >= 0 && x < W && y < W && g[y * W + x] && hypot(x - sx, y - sy) < bd) { bd = hypot(x - sx, y - sy); best = y * W + x; }
+        if (best >= 0 && g[best] == 1) { g[best] = 2; st[sp++] = best; }
+    }
+    while (sp) {
+        int c = st[--sp], x = c % W, y = c / W;
+        for (int dy = -1; dy <= 1; dy++) for (int dx = -1; dx <= 1; dx++) {
+            int xx = x + dx, yy = y + dy;
+            if (xx < 0 || yy < 0 || xx >= W || yy >= W || g[yy * W + xx] != 1) continue;
+            g[yy * W + xx] = 2; st[sp++] = yy * W + xx;
+        }
+    }
+    for (size_t i = 0; i < s.n; i++) { STEEL_CELL(s.p[i], x, y); if (x >= 0 && y >= 0 && x < W && y < W && g[y * W + x] == 2) ps_add(&out, s.p[i]); }
+#undef STEEL_CELL
+    free(g); free(st); free(s.p);
+    return out;
+}
+
 CW_EXPORT int32_t CwApi_GrowSteel(const uint16_t *catalog, const PNT3D *seeds, int32_t nseed, double rmsError, int32_t secType,
                                   PNT3D *pStart, PNT3D *pEnd, PNT3D *pRefX, double *width, double *height,
                                   double *flangeThickness, double *webThickness)
@@ -771,10 +846,10 @@ CW_EXPORT int32_t CwApi_GrowSteel(const uint16_t *catalog, const PNT3D *seeds, i
     (void)rmsError;
     if (!seeds || nseed < 1) return CW_FAIL;
     cw_lock();
-    double R0 = 0.5 * cw_length_scale();
+    double R0 = 0.5 * cw_length_scale(), cell = 0.03 * cw_length_scale();
     PNT3D o = seeds[0], a;
-    int res = CW_SILENT_FAIL;
-    if (nseed >= 2 && vlen(vsub(seeds[1], seeds[0])) > 1e-9) a = vunit(vsub(seeds[1], seeds[0]));
+    int res = CW_SILENT_FAIL, two = nseed >= 2 && vlen(vsub(seeds[1], seeds[0])) > 1e-9;
+    if (two) a = vunit(vsub(seeds[1], seeds[0]));
     else {
         PSet nb = gather_sphere(o, R0);
         PNT3D c;
@@ -782,70 +857,87 @@ CW_EXPORT int32_t CwApi_GrowSteel(const uint16_t *catalog, const PNT3D *seeds, i
         free(nb.p);
         if (ok != CW_OK) { cw_unlock(); return CW_SILENT_FAIL; }
     }
-    PSet s = { 0 };
-    double *t = malloc((cw.n ? cw.n : 1) * sizeof(double));
-    size_t k = 0;
-    for (size_t i = 0; i < cw.n; i++) {
-        double tt;
-        if (cw_passes(i) && radial(cw_pt(i), o, a, &tt) <= R0) t[k++] = tt;
-    }
-    if (k >= 10) {
-        double tmin, tmax;
-        extent_from(t, k, 0, 0.25 * R0, &tmin, &tmax);
-        for (size_t i = 0; i < cw.n; i++) {
-            double tt;
-            if (cw_passes(i) && radial(cw_pt(i), o, a, &tt) <= R0 && tt >= tmin && tt <= tmax) ps_add(&s, cw_pt(i));
+    /* the span between the picks (around the one pick) and the member's points in it */
+    double t0 = two ? 0 : -0.5 * R0, t1 = two ? vdot(vsub(seeds[1], o), a) : 0.5 * R0;
+    PSet s = steel_member(o, a, t0, t1, seeds, nseed, R0, cell);
+    for (int it = 0; two && it < 3 && s.n >= 10; it++) {
+        PNT3D c0 = v3(0, 0, 0), c1 = v3(0, 0, 0);
+        size_t n0 = 0, n1 = 0;
+        double third = (t1 - t0) / 3;
+        for (size_t i = 0; i < s.n; i++) {
+            double tt = vdot(vsub(s.p[i], o), a);
+            if (tt <= t0 + third) { c0 = vadd(c0, s.p[i]); n0++; }
+            else if (tt >= t1 - third) { c1 = vadd(c1, s.p[i]); n1++; }
         }
-        if (s.n >= 10) {
-            /* section coordinates */
+        if (n0 < 3 || n1 < 3) break;
+        c0 = vmul(c0, 1.0 / n0); c1 = vmul(c1, 1.0 / n1);
+        PNT3D na = vunit(vsub(c1, c0));
+        if (vdot(na, a) < 0.9) break;
+        o = c0; a = na;
+        t0 = vdot(vsub(seeds[0], o), a); t1 = vdot(vsub(seeds[1], o), a);
+        free(s.p);
+        s = steel_member(o, a, t0, t1, seeds, nseed, R0, cell);
+    }
+    if (s.n >= 10) {
+        /* section frame: width across, height up for lying members; for a column the sides of
+           the section's minimum-area rectangle */
+        PNT3D rx;
+        if (fabs(a.z) < 0.9) {
+            rx = vunit(vcross(v3(0, 0, 1), a));
+            if (vcross(a, rx).z < 0) rx = vmul(rx, -1);
+        } else {
             PNT3D e1, e2;
             basis(a, &e1, &e2);
-            double sxx = 0, sxy = 0, syy = 0, mx = 0, my = 0;
-            double *u = malloc(s.n * sizeof(double)), *v = malloc(s.n * sizeof(double));
-            for (size_t i = 0; i < s.n; i++) { PNT3D q = vsub(s.p[i], o); u[i] = vdot(q, e1); v[i] = vdot(q, e2); mx += u[i]; my += v[i]; }
-            mx /= s.n; my /= s.n;
-            for (size_t i = 0; i < s.n; i++) { double x = u[i] - mx, y = v[i] - my; sxx += x * x; sxy += x * y; syy += y * y; }
-            /* width across, height up for lying members; a column's width along its section's
-               principal direction */
-            double ang = 0.5 * atan2(2 * sxy, sxx - syy);
-            PNT3D rx = vunit(vadd(vmul(e1, cos(ang)), vmul(e2, sin(ang))));
-            if (fabs(a.z) < 0.9) {
-                rx = vunit(vcross(v3(0, 0, 1), a));
-                if (vcross(a, rx).z < 0) rx = vmul(rx, -1);
-            }
-            PNT3D ry = vcross(a, rx);
-            double umin = INFINITY, umax = -INFINITY, vmin = INFINITY, vmax = -INFINITY;
-            for (size_t i = 0; i < s.n; i++) {
-                PNT3D q = vsub(s.p[i], o);
-                u[i] = vdot(q, rx); v[i] = vdot(q, ry);
-                umin = fmin(umin, u[i]); umax = fmax(umax, u[i]); vmin = fmin(vmin, v[i]); vmax = fmax(vmax, v[i]);
-            }
-            double W = umax - umin, H = vmax - vmin, web = 0, fl = 0;
-            if (secType != 3) {
-                double vm = 0.5 * (vmin + vmax), lo = INFINITY, hi = -INFINITY, fmin_v = INFINITY;
-                for (size_t i = 0; i < s.n; i++) {
-                    if (fabs(v[i] - vm) < 0.25 * H) { lo = fmin(lo, u[i]); hi = fmax(hi, u[i]); }
-                    if (v[i] > vm && (u[i] < umin + 0.2 * W || u[i] > umax - 0.2 * W)) fmin_v = fmin(fmin_v, v[i]);
-                }
-                if (hi > lo && hi - lo < 0.8 * W) web = hi - lo;
-                if (isfinite(fmin_v) && vmax - fmin_v < 0.45 * H) fl = vmax - fmin_v;
-            }
-            free(u); free(v);
-            if (W > 0 && H > 0) {
-                double cu = 0.5 * (umin + umax), cv = 0.5 * (vmin + vmax);
-                PNT3D ctr = vadd(o, vadd(vmul(rx, cu), vmul(ry, cv)));
-                *pStart = vadd(ctr, vmul(a, tmin)); *pEnd = vadd(ctr, vmul(a, tmax)); *pRefX = rx;
-                *width = W; *height = H; *flangeThickness = fl; *webThickness = web;
-                int nc = catalog ? u16_len(catalog) : 0;
-                if (nc > 255) nc = 255;
-                if (nc) memcpy(cw.lastSteelCatalog, catalog, nc * 2);
-                cw.lastSteelCatalog[nc] = 0;
-                cw.lastSteelSecType = secType; cw.lastSteelValid = 1;
-                res = CW_OK;
-            }
+            P2 *q = malloc(s.n * sizeof(P2)), *h = malloc((2 * s.n + 2) * sizeof(P2));
+            for (size_t i = 0; i < s.n; i++) { q[i].a = vdot(vsub(s.p[i], o), e1); q[i].b = vdot(vsub(s.p[i], o), e2); }
+            double ex = 1, ey = 0;
+            min_rect_dir(h, hull2(q, s.n, h), &ex, &ey);
+            rx = vunit(vadd(vmul(e1, ex), vmul(e2, ey)));
+            free(q); free(h);
         }
+        PNT3D ry = vcross(a, rx);
+        double *u = malloc(s.n * sizeof(double)), *v = malloc(s.n * sizeof(double));
+        double umin = INFINITY, umax = -INFINITY, vmin = INFINITY, vmax = -INFINITY;
+        for (size_t i = 0; i < s.n; i++) {
+            PNT3D q = vsub(s.p[i], o);
+            u[i] = vdot(q, rx); v[i] = vdot(q, ry);
+            umin = fmin(umin, u[i]); umax = fmax(umax, u[i]); vmin = fmin(vmin, v[i]); vmax = fmax(vmax, v[i]);
+        }
+        double W = umax - umin, H = vmax - vmin, web = 0, fl = 0;
+        if (secType != 3) {
+            double vm = 0.5 * (vmin + vmax), lo = INFINITY, hi = -INFINITY, fmin_v = INFINITY;
+            for (size_t i = 0; i < s.n; i++) {
+                if (fabs(v[i] - vm) < 0.25 * H) { lo = fmin(lo, u[i]); hi = fmax(hi, u[i]); }
+                if (v[i] > vm && (u[i] < umin + 0.2 * W || u[i] > umax - 0.2 * W)) fmin_v = fmin(fmin_v, v[i]);
+            }
+            if (hi > lo && hi - lo < 0.8 * W) web = hi - lo;
+            if (isfinite(fmin_v) && vmax - fmin_v < 0.45 * H) fl = vmax - fmin_v;
+        }
+        free(u); free(v);
+        /* axial extent: the points inside the section, in a gap-free run around the picks */
+        double *t = malloc((cw.n ? cw.n : 1) * sizeof(double)), tmin, tmax;
+        size_t k = 0;
+        for (size_t i = 0; i < cw.n; i++) {
+            if (!cw_passes(i)) continue;
+            PNT3D q = vsub(cw_pt(i), o);
+            double uu = vdot(q, rx), vv = vdot(q, ry);
+            if (uu >= umin - cell && uu <= umax + cell && vv >= vmin - cell && vv <= vmax + cell) t[k++] = vdot(q, a);
+        }
+        if (W > 0 && H > 0 && k) {
+            extent_from(t, k, 0.5 * (t0 + t1), 0.25 * R0, &tmin, &tmax);
+            PNT3D corner = vadd(o, vadd(vmul(rx, umin), vmul(ry, vmin)));
+            *pStart = vadd(corner, vmul(a, tmin)); *pEnd = vadd(corner, vmul(a, tmax)); *pRefX = rx;
+            *width = W; *height = H; *flangeThickness = fl; *webThickness = web;
+            int nc = catalog ? u16_len(catalog) : 0;
+            if (nc > 255) nc = 255;
+            if (nc) memcpy(cw.lastSteelCatalog, catalog, nc * 2);
+            cw.lastSteelCatalog[nc] = 0;
+            cw.lastSteelSecType = secType; cw.lastSteelHeight = H; cw.lastSteelValid = 1;
+            res = CW_OK;
+        }
+        free(t);
     }
-    free(t); free(s.p);
+    free(s.p);
     cw_unlock();
     return res;
 }

@@ -589,13 +589,14 @@ static int pick(int32_t view, int32_t px, int32_t py, int32_t aperture, CYPICKPN
     double ap = aperture > 0 ? aperture : 1, dmin = INFINITY;
     size_t best = (size_t)-1;
     double *dep = malloc((cw.n ? cw.n : 1) * sizeof(double)), *pix = malloc((cw.n ? cw.n : 1) * sizeof(double));
+    /* candidates: the points within the aperture (depths may be negative behind an ortho eye) */
+    unsigned char *cand = calloc(cw.n ? cw.n : 1, 1);
     for (size_t i = 0; i < cw.n; i++) {
         double x, y, z;
-        dep[i] = -1;
         if (!cw_passes(i) || !cam_project(c, cw_pt(i), &x, &y, &z)) continue;
         double dd = hypot(x - px, y - py);
         if (dd > ap) continue;
-        dep[i] = z; pix[i] = dd;
+        cand[i] = 1; dep[i] = z; pix[i] = dd;
         if (z < dmin) { dmin = z; best = i; }
     }
     if (surface && best != (size_t)-1) {
@@ -603,9 +604,9 @@ static int pick(int32_t view, int32_t px, int32_t py, int32_t aperture, CYPICKPN
         double unit = c->isPerspective ? dmin * ap / cam_focal(c) : ap * c->orthoHeight / c->height;
         double tol = 2 * unit, bd = INFINITY;
         for (size_t i = 0; i < cw.n; i++)
-            if (dep[i] >= 0 && dep[i] <= dmin + tol && pix[i] < bd) { bd = pix[i]; best = i; }
+            if (cand[i] && dep[i] <= dmin + tol && pix[i] < bd) { bd = pix[i]; best = i; }
     }
-    free(dep); free(pix);
+    free(dep); free(pix); free(cand);
     memset(rec, 0, sizeof *rec);
     if (best != (size_t)-1) fill_pick(rec, best);
     cw_unlock();

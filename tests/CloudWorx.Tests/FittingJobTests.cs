@@ -1,0 +1,80 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using Autodesk.Revit.ApplicationServices;
+using Autodesk.Revit.DB;
+using Autodesk.Revit.UI;
+using CloudWorx;
+using Xunit;
+
+namespace CloudWorx.Tests
+{
+    // Fitting and line tool buttons run as the host runs them, on a floor z=0 (10x10 ft), a wall x=0
+    // (8 ft) and a 2x2 ft table top at z=4 (x 20..22, y 0..2). Fit Pipe, Fit Steel, Fit Flange,
+    // Fit Column, Fit cable holder, Fit Overlap and Connect Systems reach their results only
+    // through modal WinForms dialogs, so they have no test here.
+    public class FittingJobTests : IDisposable
+    {
+        private readonly Application _app = new Application();
+        private readonly UIApplication _uiApp;
+        private readonly UIControlledApplication _host;
+        private readonly CloudWorxApplication _addin = new CloudWorxApplication();
+        private readonly string _file = Path.GetTempFileName();
+        private readonly Document _document;
+
+        public FittingJobTests()
+        {
+            var lines = new List<string>();
+            for (int a = 0; a <= 20; a++)
+                for (int b = 0; b <= 20; b++)
+                {
+                    lines.Add(FormattableString.Invariant($"{a / 2.0} {b / 2.0} 0"));
+                    if (b > 0 && b <= 16)
+                        lines.Add(FormattableString.Invariant($"0 {a / 2.0} {b / 2.0}"));
+                    lines.Add(FormattableString.Invariant($"{20 + a / 10.0} {b / 10.0} 4"));
+                }
+            File.WriteAllLines(_file, lines);
+            Environment.SetEnvironmentVariable("CW_PROJECT_FILE", _file);
+            _uiApp = new UIApplication(_app);
+            _host = new UIControlledApplication(_uiApp);
+            Assert.Equal(Result.Succeeded, _addin.OnStartup(_host));
+            _document = _app.NewProjectDocument("Fitting");
+            _uiApp.Activate(_document);
+            Assert.Equal(Result.Succeeded, Run(new OpenProject()));
+        }
+
+        public void Dispose()
+        {
+            Run(new CloseProject());
+            _addin.OnShutdown(_host);
+            Environment.SetEnvironmentVariable("CW_PROJECT_FILE", null);
+            File.Delete(_file);
+        }
+
+        private Result Run(IExternalCommand command, params object[] input)
+        {
+            HostInput.Clear();
+            foreach (object item in input)
+                HostInput.Enqueue(item);
+            string message = "";
+            Result result = command.Execute(new ExternalCommandData(_uiApp), ref message, new ElementSet());
+            _uiApp.Idle();
+            return result;
+        }
+
+        [Fact]
+        public void QaQcLineAfterUcsFloorWallRunsBetweenThePointsPickedOnTheTable()
+        {
+            // The UCS turns the view to look down with its eye on the floor, under the table: the
+            // picks must still land on the table points under them.
+            Assert.Equal(Result.Succeeded, Run(new WorkPlaneFloorWallCommand(), new XYZ(5, 5, 0), new XYZ(0, 5, 4)));
+            Assert.Equal(Result.Succeeded, Run(new QCPickPoints(), new XYZ(20.5, 0.5, 4), new XYZ(21.5, 1.5, 4)));
+
+            Line line = (Line)new FilteredElementCollector(_document).OfClass(typeof(CurveElement))
+                .Cast<CurveElement>().Single().GeometryCurve;
+            Assert.True(new XYZ(20.5, 0.5, 4).IsAlmostEqualTo(line.GetEndPoint(0)), line.GetEndPoint(0).ToString());
+            Assert.True(new XYZ(21.5, 1.5, 4).IsAlmostEqualTo(line.GetEndPoint(1)), line.GetEndPoint(1).ToString());
+        }
+    }
+}
