@@ -130,6 +130,9 @@ namespace Autodesk.Revit.UI.Selection
                     continue;
                 }
                 Reference reference = item as Reference ?? new Reference(element);
+                // What is under the cursor is resolved first; the filter then judges that.
+                if (objectType != ObjectType.Element)
+                    reference = OnGeometry(element, reference, objectType);
                 if (selectionFilter != null
                     && (!selectionFilter.AllowElement(element)
                         || (objectType != ObjectType.Element && !selectionFilter.AllowReference(reference, reference.GlobalPoint))))
@@ -137,7 +140,7 @@ namespace Autodesk.Revit.UI.Selection
                     Console.WriteLine("[Selection] refused: " + element);
                     continue;
                 }
-                return objectType == ObjectType.Element ? reference : OnGeometry(element, reference, objectType);
+                return reference;
             }
         }
 

@@ -1,0 +1,102 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Windows.Forms;
+using Autodesk.Revit.ApplicationServices;
+using Autodesk.Revit.DB;
+using Autodesk.Revit.UI;
+using CloudWorx;
+using Xunit;
+using Application = Autodesk.Revit.ApplicationServices.Application;
+
+namespace CloudWorx.Tests
+{
+    // Buttons that pick on elements or patches, on a room: floor z=0 and wall x=0, 8 ft, half-foot grid.
+    public class PickJobTests : IDisposable
+    {
+        private readonly Application _app = new Application();
+        private readonly UIApplication _uiApp;
+        private readonly UIControlledApplication _host;
+        private readonly CloudWorxApplication _addin = new CloudWorxApplication();
+        private readonly string _file = Path.GetTempFileName();
+        private readonly Document _document;
+
+        public PickJobTests()
+        {
+            var lines = new List<string>();
+            for (int a = 0; a <= 16; a++)
+                for (int b = 0; b <= 16; b++)
+                {
+                    lines.Add(FormattableString.Invariant($"{a / 2.0} {b / 2.0} 0"));
+                    if (b > 0)
+                        lines.Add(FormattableString.Invariant($"0 {a / 2.0} {b / 2.0}"));
+                }
+            File.WriteAllLines(_file, lines);
+            Environment.SetEnvironmentVariable("CW_PROJECT_FILE", _file);
+            _uiApp = new UIApplication(_app);
+            _host = new UIControlledApplication(_uiApp);
+            Assert.Equal(Result.Succeeded, _addin.OnStartup(_host));
+            _document = _app.NewProjectDocument("Room");
+            _uiApp.Activate(_document);
+            Assert.Equal(Result.Succeeded, Run(new OpenProject()));
+        }
+
+        public void Dispose()
+        {
+            Run(new CloseProject());
+            _addin.OnShutdown(_host);
+            Environment.SetEnvironmentVariable("CW_PROJECT_FILE", null);
+            File.Delete(_file);
+        }
+
+        // Runs a button with the user's picks; every dialog it opens is answered with OK.
+        private Result Run(IExternalCommand command, params object[] input)
+        {
+            HostInput.Clear();
+            foreach (object item in input)
+                HostInput.Enqueue(item);
+            using (var timer = new Timer { Interval = 100 })
+            {
+                timer.Tick += (s, e) =>
+                {
+                    foreach (Form form in System.Windows.Forms.Application.OpenForms.Cast<Form>().Where(f => f.Visible).ToList())
+                        (form.AcceptButton as Button)?.PerformClick();
+                };
+                timer.Start();
+                string message = "";
+                Result result = command.Execute(new ExternalCommandData(_uiApp), ref message, new ElementSet());
+                _uiApp.Idle();
+                return result;
+            }
+        }
+
+        [Fact]
+        public void FitWallOnTheScannedWallStandsOnTheBaseLevel()
+        {
+            Assert.Equal(Result.Succeeded, Run(new FitWall(), new XYZ(0, 4, 4)));
+
+            Wall wall = Assert.Single(new FilteredElementCollector(_document).OfClass(typeof(Wall)).Cast<Wall>());
+            Curve line = ((LocationCurve)wall.Location).Curve;
+            Assert.Equal(new[] { 0.0, 0.0 }, new[] { line.GetEndPoint(0).Z, line.GetEndPoint(1).Z }.Select(z => Math.Round(z, 6)));
+            Assert.True(Math.Abs(line.GetEndPoint(0).X) < 0.5 && Math.Abs(line.GetEndPoint(1).X) < 0.5);
+        }
+
+        [Fact]
+        public void ZoomToFaceOnAWallFaceLooksStraightAtIt()
+        {
+            Wall wall;
+            using (var t = new Transaction(_document, "wall"))
+            {
+                t.Start();
+                wall = Wall.Create(_document, Line.CreateBound(new XYZ(0, 0, 0), new XYZ(0, 8, 0)), new FilteredElementCollector(_document).OfClass(typeof(Level)).FirstElementId(), false);
+                t.Commit();
+            }
+            // The exterior face (x = -width/2, facing -X) under the cursor.
+            Assert.Equal(Result.Succeeded, Run(new ZoomToFace(), new Reference(wall, new XYZ(-wall.WallType.Width / 2, 4, 4))));
+
+            XYZ forward = ((View3D)_document.ActiveView).GetOrientation().ForwardDirection;
+            Assert.True(forward.IsAlmostEqualTo(XYZ.BasisX, 1e-6), forward.ToString());
+        }
+    }
+}
