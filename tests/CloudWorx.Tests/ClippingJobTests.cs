@@ -2,12 +2,14 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Windows.Forms;
 using Autodesk.Revit.ApplicationServices;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 using CloudWorx;
 using SelviZa.CloudWorx;
 using Xunit;
+using Application = Autodesk.Revit.ApplicationServices.Application;
 
 namespace CloudWorx.Tests
 {
@@ -56,10 +58,20 @@ namespace CloudWorx.Tests
             HostInput.Clear();
             foreach (object item in input)
                 HostInput.Enqueue(item);
-            string message = "";
-            Result result = command.Execute(new ExternalCommandData(_uiApp), ref message, new ElementSet());
-            _uiApp.Idle();
-            return result;
+            // Every dialog the button opens is answered with OK.
+            using (var timer = new Timer { Interval = 100 })
+            {
+                timer.Tick += (s, e) =>
+                {
+                    foreach (Form form in System.Windows.Forms.Application.OpenForms.Cast<Form>().Where(f => f.Visible).ToList())
+                        (form.AcceptButton as Button)?.PerformClick();
+                };
+                timer.Start();
+                string message = "";
+                Result result = command.Execute(new ExternalCommandData(_uiApp), ref message, new ElementSet());
+                _uiApp.Idle();
+                return result;
+            }
         }
 
         // The box of the points that pass the engine's clipping (the points it serves), in model coordinates.
@@ -100,6 +112,27 @@ namespace CloudWorx.Tests
 
             Assert.Equal(Result.Succeeded, Run(new ResetClipping()));
             Assert.Equal(8, Shown().maxCorner.z, 6);
+        }
+
+        [Fact]
+        public void FitSectionAfterQuickSliceWallWallFitsTheRoughLineToTheWallTrace()
+        {
+            // The quick slice is the active slice: horizontal at z=4, the walls' traces x=0 and y=8.
+            Assert.Equal(Result.Succeeded, Run(new QuickSliceWallWall(), new XYZ(0, 4, 4), new XYZ(4, 8, 4)));
+            ModelCurve rough;
+            using (var t = new Transaction(_document, "rough line"))
+            {
+                t.Start();
+                rough = _document.Create.NewModelCurve(Line.CreateBound(new XYZ(0.1, 1, 4), new XYZ(0.1, 7, 4)),
+                    SketchPlane.Create(_document, Plane.CreateByNormalAndOrigin(XYZ.BasisZ, new XYZ(0, 0, 4))));
+                t.Commit();
+            }
+
+            // The line is picked, then picked again to end the selection.
+            Assert.Equal(Result.Succeeded, Run(new FittingSection(), rough.Id, rough.Id));
+
+            Curve fitted = Assert.Single(new FilteredElementCollector(_document).OfClass(typeof(CurveElement)).Cast<CurveElement>()).GeometryCurve;
+            Assert.Equal(new[] { 0.0, 0.0 }, new[] { fitted.GetEndPoint(0).X, fitted.GetEndPoint(1).X }.Select(x => Math.Round(x, 6)));
         }
     }
 }

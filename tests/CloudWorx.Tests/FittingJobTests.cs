@@ -2,18 +2,19 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Windows.Forms;
 using Autodesk.Revit.ApplicationServices;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 using CloudWorx;
 using Xunit;
+using Application = Autodesk.Revit.ApplicationServices.Application;
 
 namespace CloudWorx.Tests
 {
     // Fitting and line tool buttons run as the host runs them, on a floor z=0 (10x10 ft), a wall x=0
-    // (8 ft) and a 2x2 ft table top at z=4 (x 20..22, y 0..2). Fit Pipe, Fit Steel, Fit Flange,
-    // Fit Column, Fit cable holder, Fit Overlap and Connect Systems reach their results only
-    // through modal WinForms dialogs, so they have no test here.
+    // (8 ft), a 2x2 ft table top at z=4 (x 20..22, y 0..2) and a wide flange beam 0.5 ft wide and
+    // 1 ft deep centred on y=5, z=7 (x 30..36). Every dialog a button opens is answered with OK.
     public class FittingJobTests : IDisposable
     {
         private readonly Application _app = new Application();
@@ -33,6 +34,14 @@ namespace CloudWorx.Tests
                     if (b > 0 && b <= 16)
                         lines.Add(FormattableString.Invariant($"0 {a / 2.0} {b / 2.0}"));
                     lines.Add(FormattableString.Invariant($"{20 + a / 10.0} {b / 10.0} 4"));
+                    // beam: the faces of the flanges (0.05 ft thick) and of the web, 0.05 ft apart
+                    // across, 0.3 ft along
+                    if (a <= 10)
+                        foreach (double z in new[] { 6.5, 6.55, 7.45, 7.5 })
+                            lines.Add(FormattableString.Invariant($"{30 + b * 0.3} {4.75 + a * 0.05} {z}"));
+                    if (a > 1 && a < 19)
+                        foreach (double y in new[] { 4.98, 5.02 })
+                            lines.Add(FormattableString.Invariant($"{30 + b * 0.3} {y} {6.5 + a * 0.05}"));
                 }
             File.WriteAllLines(_file, lines);
             Environment.SetEnvironmentVariable("CW_PROJECT_FILE", _file);
@@ -57,10 +66,19 @@ namespace CloudWorx.Tests
             HostInput.Clear();
             foreach (object item in input)
                 HostInput.Enqueue(item);
-            string message = "";
-            Result result = command.Execute(new ExternalCommandData(_uiApp), ref message, new ElementSet());
-            _uiApp.Idle();
-            return result;
+            using (var timer = new Timer { Interval = 100 })
+            {
+                timer.Tick += (s, e) =>
+                {
+                    foreach (Form form in System.Windows.Forms.Application.OpenForms.Cast<Form>().Where(f => f.Visible).ToList())
+                        (form.AcceptButton as Button)?.PerformClick();
+                };
+                timer.Start();
+                string message = "";
+                Result result = command.Execute(new ExternalCommandData(_uiApp), ref message, new ElementSet());
+                _uiApp.Idle();
+                return result;
+            }
         }
 
         [Fact]
@@ -75,6 +93,18 @@ namespace CloudWorx.Tests
                 .Cast<CurveElement>().Single().GeometryCurve;
             Assert.True(new XYZ(20.5, 0.5, 4).IsAlmostEqualTo(line.GetEndPoint(0)), line.GetEndPoint(0).ToString());
             Assert.True(new XYZ(21.5, 1.5, 4).IsAlmostEqualTo(line.GetEndPoint(1)), line.GetEndPoint(1).ToString());
+        }
+
+        [Fact]
+        public void FitSteelPutsTheWideFlangeBeamOnTheAxisOfTheScannedBeam()
+        {
+            Assert.Equal(Result.Succeeded, Run(new FitSteelSection(), new XYZ(31, 5, 7.5), new XYZ(35, 5, 7.5)));
+
+            Curve axis = ((LocationCurve)new FilteredElementCollector(_document).OfClass(typeof(FamilyInstance))
+                .Cast<FamilyInstance>().Single().Location).Curve;
+            // On the section's centre, not on its corner (y 4.75, z 6.5); the sparse scan tilts the axis a little.
+            foreach (XYZ end in new[] { axis.GetEndPoint(0), axis.GetEndPoint(1) })
+                Assert.True(Math.Abs(end.Y - 5) < 0.05 && Math.Abs(end.Z - 7) < 0.05, end.ToString());
         }
     }
 }

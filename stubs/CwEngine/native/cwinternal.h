@@ -69,6 +69,7 @@ typedef struct {
     CwView *views; int nview, capview; int activeView;
     /* quick slice */
     int qsValid; PNT3D qsO, qsX, qsY, qsZ; double qsThick;
+    int qsLast;                 /* the quick slice was set after the clipping slice: it is the active slice */
     /* display settings */
     int adobeColors, hspcFast, silhouette, visible, pickable, precisePick;
     int loadMax, displayMax, dynamicMax, defaultDensity;

@@ -800,9 +800,10 @@ CW_EXPORT int32_t CwApi_FitWindowFence(int32_t view, int32_t npoint, const int32
    frame: refX horizontal across a lying member (height upwards), for a column along a side of
    the section's minimum-area rectangle; width/height = section extents; web = extent across the
    middle band, flange = depth of the outer bands (I, T, C, L; 0 when not measurable). The axial
-   extent is the run of points inside the section around the picks. The ends returned lie on the
-   section's corner (refX min, (axis x refX) min): the callers shift them by half the width and
-   height to the centre. */
+   extent is the run of points inside the section around the picks. For the box type 3 the ends
+   lie on the section's corner (refX min, (axis x refX) min): the column, duct and cable tray
+   callers shift them by half the width and height to the centre. For the steel shapes (0 wide
+   flange, 1 tee, 2 channel, 4 angle) they lie on the section's centre, the extrusion axis. */
 static PSet steel_member(PNT3D o, PNT3D a, double t0, double t1, const PNT3D *seeds, int nseed, double R0, double cell)
 {
     PSet s = { 0 }, out = { 0 };
@@ -925,8 +926,9 @@ CW_EXPORT int32_t CwApi_GrowSteel(const uint16_t *catalog, const PNT3D *seeds, i
         }
         if (W > 0 && H > 0 && k) {
             extent_from(t, k, 0.5 * (t0 + t1), 0.25 * R0, &tmin, &tmax);
-            PNT3D corner = vadd(o, vadd(vmul(rx, umin), vmul(ry, vmin)));
-            *pStart = vadd(corner, vmul(a, tmin)); *pEnd = vadd(corner, vmul(a, tmax)); *pRefX = rx;
+            PNT3D base = secType == 3 ? vadd(o, vadd(vmul(rx, umin), vmul(ry, vmin)))
+                                      : vadd(o, vadd(vmul(rx, 0.5 * (umin + umax)), vmul(ry, 0.5 * (vmin + vmax))));
+            *pStart = vadd(base, vmul(a, tmin)); *pEnd = vadd(base, vmul(a, tmax)); *pRefX = rx;
             *width = W; *height = H; *flangeThickness = fl; *webThickness = web;
             int nc = catalog ? u16_len(catalog) : 0;
             if (nc > 255) nc = 255;

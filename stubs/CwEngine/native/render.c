@@ -158,6 +158,7 @@ CW_EXPORT int32_t CwApi_ClipSlice(PNT3D *center, PNT3D *normal, double thickness
     if (cw.activeSlice < 0) { clip_add(CLIP_SLICE); cw.activeSlice = cw.nclip - 1; }
     CwClip *c = &cw.clips[cw.activeSlice];
     c->c = *center; c->n = n; c->thickness = thickness; c->enabled = 1;
+    cw.qsLast = 0;
     cw_unlock();
     return CW_OK;
 }
@@ -273,16 +274,18 @@ CW_EXPORT int32_t CwClipping_EnableAt(int32_t i, CWBOOL enable)
     cw_unlock();
     return r;
 }
+/* the active slice: the slice set last, the clipping slice or the quick slice */
 CW_EXPORT int32_t CwClipping_GetSlicePlane(const PNT3D *refNormal, PNT3D *origin, PNT3D *normal, double *thick)
 {
     cw_lock();
-    if (cw.activeSlice < 0) { cw_unlock(); return CW_FAIL; }
-    CwClip *c = &cw.clips[cw.activeSlice];
-    PNT3D n = c->n;
+    int qs = cw.qsValid && (cw.qsLast || cw.activeSlice < 0);
+    if (!qs && cw.activeSlice < 0) { cw_unlock(); return CW_FAIL; }
+    CwClip *c = qs ? NULL : &cw.clips[cw.activeSlice];
+    PNT3D n = qs ? cw.qsZ : c->n;
     if (refNormal && vdot(n, *refNormal) < 0) n = vmul(n, -1);
-    if (origin) *origin = c->c;
+    if (origin) *origin = qs ? cw.qsO : c->c;
     if (normal) *normal = n;
-    if (thick) *thick = c->thickness;
+    if (thick) *thick = qs ? cw.qsThick : c->thickness;
     cw_unlock();
     return CW_OK;
 }

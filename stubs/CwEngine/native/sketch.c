@@ -18,6 +18,7 @@ static void qs_set(PNT3D o, PNT3D z, PNT3D xref)
     if (vlen(x) == 0) x = vperp(z);
     cw.qsO = o; cw.qsZ = z; cw.qsX = x; cw.qsY = vcross(z, x);
     cw.qsValid = 1;
+    cw.qsLast = 1;
 }
 
 CW_EXPORT int32_t CwApi_GetSlicePlaneCs(PNT3D *o, PNT3D *vx, PNT3D *vy, PNT3D *vz, double *thick)
