@@ -189,9 +189,16 @@ namespace Autodesk.Revit.DB
         internal override Parameter ComputedParameter(BuiltInParameter parameterId) =>
             parameterId == BuiltInParameter.CURVE_ELEM_LENGTH
                 ? new Parameter(this, parameterId, () => ParamValue.Of(m_curve.Length, SpecTypeId.Length, true))
+                : parameterId == BuiltInParameter.CURVE_ELEM_DIAMETER && this is Plumbing.Pipe
+                ? new Parameter(this, parameterId, () => ParamValue.Of(OutsideDiameter(), SpecTypeId.Length, true))
                 : null;
 
-        // The curve's diameter is one value under both names.
+        // A pipe's outside diameter: that of its segment's size of its (nominal) diameter.
+        private double OutsideDiameter() =>
+            (m_document?.GetElement(GetParamId(BuiltInParameter.RBS_PIPE_SEGMENT_PARAM)) as Segment)?.GetSizes()
+                .FirstOrDefault(s => Math.Abs(s.NominalDiameter - Diameter) < 1e-9)?.OuterDiameter ?? Diameter;
+
+        // The curve's diameter is one value under both names (a pipe answers CURVE_ELEM_DIAMETER with its outside diameter).
         internal override string ParameterKey(BuiltInParameter parameterId) =>
             parameterId == BuiltInParameter.CURVE_ELEM_DIAMETER ? nameof(BuiltInParameter.RBS_CURVE_DIAMETER_PARAM) : base.ParameterKey(parameterId);
 
