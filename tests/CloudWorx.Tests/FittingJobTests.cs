@@ -23,6 +23,7 @@ namespace CloudWorx.Tests
         private readonly CloudWorxApplication _addin = new CloudWorxApplication();
         private readonly string _file = Path.GetTempFileName();
         private readonly Document _document;
+        private Action<Form> _onDialog; // sets a dialog up before it is answered with OK
 
         public FittingJobTests()
         {
@@ -71,7 +72,10 @@ namespace CloudWorx.Tests
                 timer.Tick += (s, e) =>
                 {
                     foreach (Form form in System.Windows.Forms.Application.OpenForms.Cast<Form>().Where(f => f.Visible).ToList())
+                    {
+                        _onDialog?.Invoke(form);
                         (form.AcceptButton as Button)?.PerformClick();
+                    }
                 };
                 timer.Start();
                 string message = "";
@@ -93,6 +97,17 @@ namespace CloudWorx.Tests
                 .Cast<CurveElement>().Single().GeometryCurve;
             Assert.True(new XYZ(20.5, 0.5, 4).IsAlmostEqualTo(line.GetEndPoint(0)), line.GetEndPoint(0).ToString());
             Assert.True(new XYZ(21.5, 1.5, 4).IsAlmostEqualTo(line.GetEndPoint(1)), line.GetEndPoint(1).ToString());
+        }
+
+        [Fact]
+        public void FitOverlapRoofLeavesNoModelLinesBehind()
+        {
+            _onDialog = form => ((ComboBox)form.Controls.Find("OverlapTypeComboBox", true).Single()).SelectedValue = OverlapType.Roof;
+            Run(new FitOverlapCommand(), new XYZ(5, 5, 0));
+
+            Assert.Single(new FilteredElementCollector(_document).OfClass(typeof(FootPrintRoof)));
+            // The footprint curves are the roof's sketch, not model lines.
+            Assert.Empty(new FilteredElementCollector(_document).OfClass(typeof(CurveElement)));
         }
 
         [Fact]

@@ -80,6 +80,9 @@ namespace CloudWorx.Tests
             Curve line = ((LocationCurve)wall.Location).Curve;
             Assert.Equal(new[] { 0.0, 0.0 }, new[] { line.GetEndPoint(0).Z, line.GetEndPoint(1).Z }.Select(z => Math.Round(z, 6)));
             Assert.True(Math.Abs(line.GetEndPoint(0).X) < 0.5 && Math.Abs(line.GetEndPoint(1).X) < 0.5);
+            // The body stands behind the scanned face x=0, whatever location line the wall gets.
+            BoundingBoxXYZ box = wall.get_BoundingBox(null);
+            Assert.Equal(new[] { Math.Round(-wall.WallType.Width, 6), 0.0 }, new[] { box.Min.X, box.Max.X }.Select(x => Math.Round(x, 6)));
         }
 
         [Fact]

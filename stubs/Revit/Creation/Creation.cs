@@ -110,6 +110,9 @@ namespace Autodesk.Revit.Creation
             foreach (Curve c in curves)
             {
                 ModelCurve mc = c is Line ? (ModelCurve)CurveElement.Make<ModelLine>(m_document, c, plane.Id) : CurveElement.Make<ModelArc>(m_document, c, plane.Id);
+                // The curves are the roof's sketch, not model lines of the document: they keep only their ids.
+                m_document.RemoveElement(mc.Id);
+                mc.m_valid = true;
                 roof.m_sketchCurves.Add(mc.Id);
                 footPrintToModelCurvesMapping.Append(mc);
             }
