@@ -15,17 +15,11 @@ namespace CloudWorx.Tests
     // Fitting and line tool buttons run as the host runs them, on a floor z=0 (10x10 ft), a wall x=0
     // (8 ft), a 2x2 ft table top at z=4 (x 20..22, y 0..2) and a wide flange beam 0.5 ft wide and
     // 1 ft deep centred on y=5, z=7 (x 30..36). Every dialog a button opens is answered with OK.
-    public class FittingJobTests : IDisposable
+    public class FittingJobTests : JobTest
     {
-        private readonly Application _app = new Application();
-        private readonly UIApplication _uiApp;
-        private readonly UIControlledApplication _host;
-        private readonly CloudWorxApplication _addin = new CloudWorxApplication();
-        private readonly string _file = Path.GetTempFileName();
-        private readonly Document _document;
-        private Action<Form> _onDialog; // sets a dialog up before it is answered with OK
+        public FittingJobTests() : base("Fitting", Points()) { }
 
-        public FittingJobTests()
+        private static List<string> Points()
         {
             var lines = new List<string>();
             for (int a = 0; a <= 20; a++)
@@ -44,45 +38,7 @@ namespace CloudWorx.Tests
                         foreach (double y in new[] { 4.98, 5.02 })
                             lines.Add(FormattableString.Invariant($"{30 + b * 0.3} {y} {6.5 + a * 0.05}"));
                 }
-            File.WriteAllLines(_file, lines);
-            Environment.SetEnvironmentVariable("CW_PROJECT_FILE", _file);
-            _uiApp = new UIApplication(_app);
-            _host = new UIControlledApplication(_uiApp);
-            Assert.Equal(Result.Succeeded, _addin.OnStartup(_host));
-            _document = _app.NewProjectDocument("Fitting");
-            _uiApp.Activate(_document);
-            Assert.Equal(Result.Succeeded, Run(new OpenProject()));
-        }
-
-        public void Dispose()
-        {
-            Run(new CloseProject());
-            _addin.OnShutdown(_host);
-            Environment.SetEnvironmentVariable("CW_PROJECT_FILE", null);
-            File.Delete(_file);
-        }
-
-        private Result Run(IExternalCommand command, params object[] input)
-        {
-            HostInput.Clear();
-            foreach (object item in input)
-                HostInput.Enqueue(item);
-            using (var timer = new Timer { Interval = 100 })
-            {
-                timer.Tick += (s, e) =>
-                {
-                    foreach (Form form in System.Windows.Forms.Application.OpenForms.Cast<Form>().Where(f => f.Visible).ToList())
-                    {
-                        _onDialog?.Invoke(form);
-                        (form.AcceptButton as Button)?.PerformClick();
-                    }
-                };
-                timer.Start();
-                string message = "";
-                Result result = command.Execute(new ExternalCommandData(_uiApp), ref message, new ElementSet());
-                _uiApp.Idle();
-                return result;
-            }
+            return lines;
         }
 
         [Fact]

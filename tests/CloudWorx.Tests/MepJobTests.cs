@@ -15,16 +15,11 @@ namespace CloudWorx.Tests
 {
     // Pipe buttons on two scanned 6" pipes (outside radius 0.276 ft) at z=5: one along x at y=5
     // (x 2..7.4), one along y at x=8 (y 5.6..10).
-    public class MepJobTests : IDisposable
+    public class MepJobTests : JobTest
     {
-        private readonly Application _app = new Application();
-        private readonly UIApplication _uiApp;
-        private readonly UIControlledApplication _host;
-        private readonly CloudWorxApplication _addin = new CloudWorxApplication();
-        private readonly string _file = Path.GetTempFileName();
-        private readonly Document _document;
+        public MepJobTests() : base("Pipes", Points()) { }
 
-        public MepJobTests()
+        private static List<string> Points()
         {
             var lines = new List<string>();
             for (int i = 0; i <= 54; i++)
@@ -35,43 +30,7 @@ namespace CloudWorx.Tests
                     if (i <= 44)
                         lines.Add(FormattableString.Invariant($"{8 + c} {5.6 + i / 10.0} {s}"));
                 }
-            File.WriteAllLines(_file, lines);
-            Environment.SetEnvironmentVariable("CW_PROJECT_FILE", _file);
-            _uiApp = new UIApplication(_app);
-            _host = new UIControlledApplication(_uiApp);
-            Assert.Equal(Result.Succeeded, _addin.OnStartup(_host));
-            _document = _app.NewProjectDocument("Pipes");
-            _uiApp.Activate(_document);
-            Assert.Equal(Result.Succeeded, Run(new OpenProject()));
-        }
-
-        public void Dispose()
-        {
-            Run(new CloseProject());
-            _addin.OnShutdown(_host);
-            Environment.SetEnvironmentVariable("CW_PROJECT_FILE", null);
-            File.Delete(_file);
-        }
-
-        // Runs a button with the user's picks; every dialog it opens is answered with OK.
-        private Result Run(IExternalCommand command, params object[] input)
-        {
-            HostInput.Clear();
-            foreach (object item in input)
-                HostInput.Enqueue(item);
-            using (var timer = new Timer { Interval = 100 })
-            {
-                timer.Tick += (s, e) =>
-                {
-                    foreach (Form form in System.Windows.Forms.Application.OpenForms.Cast<Form>().Where(f => f.Visible).ToList())
-                        (form.AcceptButton as Button)?.PerformClick();
-                };
-                timer.Start();
-                string message = "";
-                Result result = command.Execute(new ExternalCommandData(_uiApp), ref message, new ElementSet());
-                _uiApp.Idle();
-                return result;
-            }
+            return lines;
         }
 
         private List<Pipe> Pipes() => new FilteredElementCollector(_document).OfClass(typeof(Pipe)).Cast<Pipe>().ToList();

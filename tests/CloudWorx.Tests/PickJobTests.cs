@@ -13,16 +13,11 @@ using Application = Autodesk.Revit.ApplicationServices.Application;
 namespace CloudWorx.Tests
 {
     // Buttons that pick on elements or patches, on a room: floor z=0 and wall x=0, 8 ft, half-foot grid.
-    public class PickJobTests : IDisposable
+    public class PickJobTests : JobTest
     {
-        private readonly Application _app = new Application();
-        private readonly UIApplication _uiApp;
-        private readonly UIControlledApplication _host;
-        private readonly CloudWorxApplication _addin = new CloudWorxApplication();
-        private readonly string _file = Path.GetTempFileName();
-        private readonly Document _document;
+        public PickJobTests() : base("Room", Points()) { }
 
-        public PickJobTests()
+        private static List<string> Points()
         {
             var lines = new List<string>();
             for (int a = 0; a <= 16; a++)
@@ -32,43 +27,7 @@ namespace CloudWorx.Tests
                     if (b > 0)
                         lines.Add(FormattableString.Invariant($"0 {a / 2.0} {b / 2.0}"));
                 }
-            File.WriteAllLines(_file, lines);
-            Environment.SetEnvironmentVariable("CW_PROJECT_FILE", _file);
-            _uiApp = new UIApplication(_app);
-            _host = new UIControlledApplication(_uiApp);
-            Assert.Equal(Result.Succeeded, _addin.OnStartup(_host));
-            _document = _app.NewProjectDocument("Room");
-            _uiApp.Activate(_document);
-            Assert.Equal(Result.Succeeded, Run(new OpenProject()));
-        }
-
-        public void Dispose()
-        {
-            Run(new CloseProject());
-            _addin.OnShutdown(_host);
-            Environment.SetEnvironmentVariable("CW_PROJECT_FILE", null);
-            File.Delete(_file);
-        }
-
-        // Runs a button with the user's picks; every dialog it opens is answered with OK.
-        private Result Run(IExternalCommand command, params object[] input)
-        {
-            HostInput.Clear();
-            foreach (object item in input)
-                HostInput.Enqueue(item);
-            using (var timer = new Timer { Interval = 100 })
-            {
-                timer.Tick += (s, e) =>
-                {
-                    foreach (Form form in System.Windows.Forms.Application.OpenForms.Cast<Form>().Where(f => f.Visible).ToList())
-                        (form.AcceptButton as Button)?.PerformClick();
-                };
-                timer.Start();
-                string message = "";
-                Result result = command.Execute(new ExternalCommandData(_uiApp), ref message, new ElementSet());
-                _uiApp.Idle();
-                return result;
-            }
+            return lines;
         }
 
         [Fact]

@@ -1,0 +1,69 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Windows.Forms;
+using Autodesk.Revit.DB;
+using Autodesk.Revit.UI;
+using Xunit;
+using Application = Autodesk.Revit.ApplicationServices.Application;
+
+namespace CloudWorx.Tests
+{
+    // Starts the add-in in the stand-in host on a point file, opens a project document and the point
+    // project, and runs buttons as the host runs them; shared by the job tests.
+    public abstract class JobTest : IDisposable
+    {
+        protected readonly Application _app = new Application();
+        protected readonly UIApplication _uiApp;
+        protected readonly UIControlledApplication _host;
+        protected readonly CloudWorxApplication _addin = new CloudWorxApplication();
+        protected readonly string _file = Path.GetTempFileName();
+        protected readonly Document _document;
+        protected Action<Form> _onDialog; // sets a dialog up before it is answered with OK
+
+        protected JobTest(string title, IEnumerable<string> points)
+        {
+            File.WriteAllLines(_file, points);
+            Environment.SetEnvironmentVariable("CW_PROJECT_FILE", _file);
+            _uiApp = new UIApplication(_app);
+            _host = new UIControlledApplication(_uiApp);
+            Assert.Equal(Result.Succeeded, _addin.OnStartup(_host));
+            _document = _app.NewProjectDocument(title);
+            _uiApp.Activate(_document);
+            Assert.Equal(Result.Succeeded, Run(new OpenProject()));
+        }
+
+        public void Dispose()
+        {
+            Run(new CloseProject());
+            _addin.OnShutdown(_host);
+            Environment.SetEnvironmentVariable("CW_PROJECT_FILE", null);
+            File.Delete(_file);
+        }
+
+        // Runs a button with the user's picks; every dialog it opens is answered with OK.
+        protected Result Run(IExternalCommand command, params object[] input)
+        {
+            HostInput.Clear();
+            foreach (object item in input)
+                HostInput.Enqueue(item);
+            using (var timer = new Timer { Interval = 100 })
+            {
+                timer.Tick += (s, e) =>
+                {
+                    foreach (Form form in System.Windows.Forms.Application.OpenForms.Cast<Form>().Where(f => f.Visible).ToList())
+                    {
+                        _onDialog?.Invoke(form);
+                        (form.AcceptButton as Button)?.PerformClick();
+                    }
+                };
+                timer.Start();
+                string message = "";
+                Result result = command.Execute(new ExternalCommandData(_uiApp), ref message, new ElementSet());
+                _uiApp.Idle();
+                return result;
+            }
+        }
+    }
+}
