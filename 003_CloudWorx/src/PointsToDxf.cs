@@ -238,7 +238,7 @@ namespace CloudWorx
 		                // project offset.
 		                points.Add(pt - cwOff);
 		                if (hasRgb)
-			                colors.Add(PointsToDxf.FindAciOfRgb(bgra[j], bgra[j + 1], bgra[j + 2]));
+			                colors.Add(PointsToDxf.FindAciOfRgb(bgra[j + 2], bgra[j + 1], bgra[j]));
 		                else if (hasIntensity)
 		                {
 			                // Assumes intensity lies in 0..1. For example, 0.5 gives grey level

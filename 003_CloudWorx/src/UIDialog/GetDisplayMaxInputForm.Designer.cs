@@ -31,6 +31,7 @@ partial class GetDisplayMaxInputForm
         // 
         // ButtonOk
         // 
+        this.ButtonOk.DialogResult = DialogResult.OK;
         this.ButtonOk.Location = new System.Drawing.Point(305, 47);
         this.ButtonOk.Margin = new Padding(4);
         this.ButtonOk.Name = "ButtonOk";

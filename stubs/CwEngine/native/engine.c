@@ -12,8 +12,10 @@
  * name, ImportModelSpaceView with a name that is no file, SaveProjectAs with an empty name) the file name
  * comes from the environment variable CW_PROJECT_FILE (open/import) or CW_PROJECT_SAVE_FILE
  * (save as); with neither, the call answers CW_NOT_AVAILABLE (the "cancelled" answer).
- * An open project is a local one: CwApi_ViewIsActive answers 1 (ActivePointCloudState.Cyclone),
- * CwApi_GetDetailedProjectType 5 (DProjectType.Cyclone); both answer 0 with no project.
+ * An open project is a local one: CwApi_ViewIsActive answers 1 (ActivePointCloudState.Cyclone).
+ * CwApi_GetDetailedProjectType answers the DProjectType of the opened file's kind: .msp 1 (JSE),
+ * .cp3 2 (BRIRIVO), .tsr 3 (R360), .msv 4 (CyENT), anything else 5 (Cyclone); the content is the
+ * same text form whatever the kind. Both answer 0 with no project.
  * Catalogues: CW_CATALOG_DIR names the catalogue root, else "Catalogs" next to the library.
  * Recorded calls (native dialogs, viewers, servers) are printed to stderr when CW_ENGINE_LOG is set.
  */
@@ -316,7 +318,17 @@ CW_EXPORT int32_t CwApi_PostDocumentCallback(DCB_Data *data)
 
 /* ---- projects ---- */
 CW_EXPORT int32_t CwApi_ViewIsActive(void) { cw_lock(); int r = cw.loaded ? CW_ACTIVE_LOCAL : 0; cw_unlock(); return r; }
-CW_EXPORT int32_t CwApi_GetDetailedProjectType(void) { cw_lock(); int r = cw.loaded ? CW_PROJECT_LOCAL : 0; cw_unlock(); return r; }
+CW_EXPORT int32_t CwApi_GetDetailedProjectType(void)
+{
+    static const char *kinds[] = { ".msp", ".cp3", ".tsr", ".msv" };
+    cw_lock();
+    int r = cw.loaded ? CW_PROJECT_LOCAL : 0;
+    const char *dot = strrchr(cw.path, '.');
+    for (int i = 0; r && dot && i < 4; i++)
+        if (strcasecmp(dot, kinds[i]) == 0) r = i + 1;
+    cw_unlock();
+    return r;
+}
 CW_EXPORT int32_t CwApi_GetDetailedProjectTypeEx(int32_t *containsJS)
 { if (containsJS) *containsJS = 0; return CwApi_GetDetailedProjectType(); }
 
