@@ -42,6 +42,12 @@ namespace CloudWorx.Tests
             File.Delete(_file);
         }
 
+        // Types a file name into a file dialog's name box (the last plain ComboBox of Mono's dialog), as the user would.
+        protected static void TypeFileName(Form dialog, string path)
+        {
+            dialog.Controls.OfType<ComboBox>().Last(c => c.GetType() == typeof(ComboBox)).Text = path;
+        }
+
         // Runs a button with the user's picks; every dialog it opens is answered with OK.
         protected Result Run(IExternalCommand command, params object[] input)
         {
@@ -50,12 +56,17 @@ namespace CloudWorx.Tests
                 HostInput.Enqueue(item);
             using (var timer = new Timer { Interval = 100 })
             {
+                int ticks = 0;
                 timer.Tick += (s, e) =>
                 {
                     foreach (Form form in System.Windows.Forms.Application.OpenForms.Cast<Form>().Where(f => f.Visible).ToList())
                     {
                         _onDialog?.Invoke(form);
-                        (form.AcceptButton as Button)?.PerformClick();
+                        // A dialog that OK leaves open for 10 s is closed, so the test fails rather than hangs.
+                        if (++ticks > 100)
+                            form.Close();
+                        else
+                            (form.AcceptButton as Button)?.PerformClick();
                     }
                 };
                 timer.Start();
