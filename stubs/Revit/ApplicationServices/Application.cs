@@ -90,19 +90,20 @@ namespace Autodesk.Revit.ApplicationServices
         }
 
         /// <summary>
-        /// Opens a project file: a new document with the default content plus the families the file names (see Files.cs).
-        /// A family file (.rfa) opens as a project holding that family.
+        /// Opens a project file: a new document with the default content plus the families and point clouds the file
+        /// holds (see Files.cs). A family file (.rfa) opens as a family document of the family's category.
         /// </summary>
         public Document OpenDocumentFile(string fileName)
         {
             if (!File.Exists(fileName))
                 throw new FileNotFoundException("The file does not exist.", fileName);
-            var doc = new Document(this, Path.GetFileNameWithoutExtension(fileName), false, DisplayUnit.IMPERIAL)
+            bool family = string.Equals(Path.GetExtension(fileName), ".rfa", StringComparison.OrdinalIgnoreCase);
+            var doc = new Document(this, Path.GetFileNameWithoutExtension(fileName), family, DisplayUnit.IMPERIAL)
             {
                 PathName = Path.GetFullPath(fileName)
             };
-            if (string.Equals(Path.GetExtension(fileName), ".rfa", StringComparison.OrdinalIgnoreCase))
-                doc.LoadFamily(fileName);
+            if (family)
+                doc.m_familyCategoryId = FamilyFile.ReadCategory(fileName);
             else
                 FamilyFile.ReadProject(doc, fileName);
             doc.ClearChanges();

@@ -230,7 +230,7 @@ namespace Autodesk.Revit.DB
 
         // ---- files ----
 
-        /// <summary>Writes the stand-in's text form of the document (its families and their types).</summary>
+        /// <summary>Writes the stand-in's text form of the document (see Files.cs); the document then has the file's name.</summary>
         public void SaveAs(string filepath, SaveAsOptions options)
         {
             if (File.Exists(filepath) && (options == null || !options.OverwriteExistingFile))

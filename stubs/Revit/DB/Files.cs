@@ -9,6 +9,10 @@
 //                                         integer built-in parameter (FAMILY_CONTENT_PART_TYPE...)
 //   extrusion=x,y,z;x,y,z;...|dx,dy,dz    geometry: a polygon extruded by the vector (family coordinates)
 //   family=PATH                           (project files) a family file to load, relative to the project file
+//   pointcloud=ENGINE:TYPE                (project files) a point-cloud instance of the type named TYPE (its
+//                                         identifier) served by the engine ENGINE; placed without a transform
+// A family file opens as a family document of its category (the rest of the file stays out of the document).
+// Saving a project writes its point-cloud instances; saving a family document, its category and forms.
 // Other lines (and binary content) are ignored.
 using System;
 using System.Collections.Generic;
@@ -104,10 +108,7 @@ namespace Autodesk.Revit.DB
                 switch (key)
                 {
                     case "category":
-                        if (Enum.TryParse(value, out BuiltInCategory bic))
-                            category = (long)bic;
-                        else if (long.TryParse(value, NumberStyles.Integer, Inv, out long num))
-                            category = num;
+                        ParseCategory(value, ref category);
                         break;
                     case "familyparameter":
                         if (ParseParam(value, out var fp))
@@ -149,6 +150,27 @@ namespace Autodesk.Revit.DB
                 doc.AddElement(symbol);
             }
             return family;
+        }
+
+        private static void ParseCategory(string value, ref long category)
+        {
+            if (Enum.TryParse(value, out BuiltInCategory bic))
+                category = (long)bic;
+            else if (long.TryParse(value, NumberStyles.Integer, Inv, out long num))
+                category = num;
+        }
+
+        /// <summary>The category of the family a family file holds (Generic Models when it names none).</summary>
+        public static long ReadCategory(string path)
+        {
+            long category = (long)BuiltInCategory.OST_GenericModel;
+            foreach (string raw in File.ReadAllLines(path, Encoding.UTF8))
+            {
+                int eq = raw.IndexOf('=');
+                if (eq > 0 && raw.Substring(0, eq).Trim().ToLowerInvariant() == "category")
+                    ParseCategory(raw.Substring(eq + 1).Trim(), ref category);
+            }
+            return category;
         }
 
         private static bool ParseParam(string text, out KeyValuePair<string, ParamValue> result)
@@ -214,21 +236,37 @@ namespace Autodesk.Revit.DB
             {
                 foreach (Family f in doc.ElementsOf<Family>())
                     sb.AppendLine("# family " + f.Name);
+                foreach (PointCloudInstance pc in doc.ElementsOf<PointCloudInstance>())
+                    if (doc.GetElement(pc.GetTypeId()) is PointCloudType type)
+                        sb.AppendLine("pointcloud=" + type.EngineIdentifier + ":" + type.TypeIdentifier);
             }
             File.WriteAllText(path, sb.ToString(), Encoding.UTF8);
         }
 
-        /// <summary>Loads the family files a project file names.</summary>
+        /// <summary>Loads the family files a project file names and places the point clouds it holds.</summary>
         public static void ReadProject(Document doc, string path)
         {
             string dir = Path.GetDirectoryName(Path.GetFullPath(path));
             foreach (string raw in File.ReadAllLines(path, Encoding.UTF8))
             {
                 int eq = raw.IndexOf('=');
-                if (eq <= 0 || raw.Substring(0, eq).Trim().ToLowerInvariant() != "family")
+                if (eq <= 0)
                     continue;
-                string rel = raw.Substring(eq + 1).Trim().Replace('\\', Path.DirectorySeparatorChar);
-                Load(doc, Path.Combine(dir, rel), null, out _);
+                string key = raw.Substring(0, eq).Trim().ToLowerInvariant();
+                string value = raw.Substring(eq + 1).Trim();
+                if (key == "family")
+                {
+                    Load(doc, Path.Combine(dir, value.Replace('\\', Path.DirectorySeparatorChar)), null, out _);
+                }
+                else if (key == "pointcloud" && value.IndexOf(':') > 0)
+                {
+                    // The type is kept whether or not its engine is registered now, as the host keeps an unloaded cloud.
+                    string engine = value.Substring(0, value.IndexOf(':'));
+                    string identifier = value.Substring(engine.Length + 1);
+                    PointCloudType type = doc.ElementsOf<PointCloudType>().FirstOrDefault(t => t.EngineIdentifier == engine && t.TypeIdentifier == identifier)
+                        ?? PointCloudType.Add(doc, engine, identifier);
+                    PointCloudInstance.Create(doc, type.Id, Transform.Identity);
+                }
             }
         }
     }
