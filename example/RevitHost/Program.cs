@@ -14,11 +14,14 @@ namespace RevitHost
     /// <summary>
     /// Does the host's part: starts the add-in, opens a new document, presses the ribbon buttons
     /// named on the command line and shuts the add-in down.
-    ///   RevitHost [--project points.txt] Button [input...] [Button [input...]]...
+    ///   RevitHost [--project points.txt] [--open FILE] Button [input...] [Button [input...] | --open FILE | --save-as FILE]...
     /// The inputs after a button are the user's answers to it, in order: x,y,z (a picked point),
     /// x,y,z/x,y,z (a picked box), #id (a picked element), #id@x,y,z (a pick on an element at a point),
     /// rgb:r,g,b (a picked colour), yes, no, close (a dialog's answer).
     /// --project names the point file the engine opens when asked for a project.
+    /// --open opens a document file as the host's Open does and makes it the active document; before the
+    /// first button it takes the place of the new document. --save-as saves the active document to a file
+    /// as the host's Save As does.
     /// </summary>
     internal static class Program
     {
@@ -32,12 +35,17 @@ namespace RevitHost
                     Environment.SetEnvironmentVariable("CW_PROJECT_FILE", Path.GetFullPath(args[++i]));
                     continue;
                 }
+                if ((args[i] == "--open" || args[i] == "--save-as") && i + 1 < args.Length)
+                {
+                    steps.Add(new KeyValuePair<string, List<object>>(args[i], new List<object> { Path.GetFullPath(args[++i]) }));
+                    continue;
+                }
                 object input = ParseInput(args[i]);
                 if (input == null)
                 {
                     steps.Add(new KeyValuePair<string, List<object>>(args[i], new List<object>()));
                 }
-                else if (steps.Count > 0)
+                else if (steps.Count > 0 && !steps[steps.Count - 1].Key.StartsWith("--"))
                 {
                     steps[steps.Count - 1].Value.Add(input);
                 }
@@ -59,9 +67,14 @@ namespace RevitHost
                 return 1;
             }
 
-            Document document = application.NewProjectDocument("Project1");
-            uiApplication.Activate(document);
+            Document document = null;
+            if (steps.Count == 0 || steps[0].Key != "--open")
+            {
+                document = application.NewProjectDocument("Project1");
+                uiApplication.Activate(document);
+            }
 
+            int exitCode = 0;
             var added = new List<ElementId>();
             var modified = new List<ElementId>();
             var deleted = new List<ElementId>();
@@ -74,6 +87,35 @@ namespace RevitHost
 
             foreach (var step in steps)
             {
+                if (step.Key == "--open" || step.Key == "--save-as")
+                {
+                    string file = (string)step.Value[0];
+                    added.Clear();
+                    modified.Clear();
+                    deleted.Clear();
+                    try
+                    {
+                        if (step.Key == "--save-as")
+                        {
+                            document.SaveAs(file, new SaveAsOptions { OverwriteExistingFile = true });
+                        }
+                        else
+                        {
+                            // The add-in's DocumentOpened handler runs here.
+                            document = application.OpenDocumentFile(file);
+                            uiApplication.Activate(document);
+                        }
+                    }
+                    catch (Exception e) when (e is IOException || e is InvalidOperationException || e is UnauthorizedAccessException)
+                    {
+                        Console.WriteLine(step.Key + " " + file + ": " + e.Message);
+                        exitCode = 1;
+                        break;
+                    }
+                    Console.WriteLine("{0} {1}: {2} document \"{3}\"", step.Key, file, document.IsFamilyDocument ? "family" : "project", document.Title);
+                    PrintChanges(document, added, modified, deleted);
+                    continue;
+                }
                 PushButton button = host.FindPushButton(step.Key);
                 if (button == null)
                 {
@@ -107,14 +149,19 @@ namespace RevitHost
                 uiApplication.Idle();
 
                 Console.WriteLine(step.Key + ": " + result + (message.Length > 0 ? " (" + message + ")" : ""));
-                Print(document, "added", added);
-                Print(document, "changed", modified.Except(added).ToList());
-                // Elements added and deleted again within the command, or restored by a rollback, are left out.
-                deleted.Except(added).Distinct().Where(id => document.GetElement(id) == null).ToList().ForEach(id => Console.WriteLine("  deleted " + id));
+                PrintChanges(document, added, modified, deleted);
             }
 
             Console.WriteLine("OnShutdown: " + addin.OnShutdown(host));
-            return 0;
+            return exitCode;
+        }
+
+        private static void PrintChanges(Document document, List<ElementId> added, List<ElementId> modified, List<ElementId> deleted)
+        {
+            Print(document, "added", added);
+            Print(document, "changed", modified.Except(added).ToList());
+            // Elements added and deleted again within the command, or restored by a rollback, are left out.
+            deleted.Except(added).Distinct().Where(id => document.GetElement(id) == null).ToList().ForEach(id => Console.WriteLine("  deleted " + id));
         }
 
         private static void Print(Document document, string what, IList<ElementId> ids)
