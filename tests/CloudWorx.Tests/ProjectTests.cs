@@ -48,22 +48,26 @@ namespace CloudWorx.Tests
         }
 
         [Fact]
-        public void ADocumentWithAnotherSessionsPointCloudGetsTheOpenProject()
+        public void ASavedDocumentWithAnotherSessionsPointCloudOpensWithTheOpenProject()
         {
             string file = Path.GetTempFileName();
+            string saved = Path.ChangeExtension(file, ".rvt");
             File.WriteAllLines(file, new[] { "100 200 10", "102 204 12", "104 206 14" });
             Assert.Equal(0, CwApi.LoadProjectEx(false, file));
-            Document document = _app.NewProjectDocument("Saved");
-            using (var trans = new Transaction(document, "earlier session"))
+            Document earlier = _app.NewProjectDocument("Saved");
+            using (var trans = new Transaction(earlier, "earlier session"))
             {
                 trans.Start();
-                PointCloudType type = PointCloudType.Create(document, "CloudWorx", "CloudWorxPointCloud_1_someone");
-                PointCloudInstance.Create(document, type.Id, Transform.Identity);
+                PointCloudType type = PointCloudType.Create(earlier, "CloudWorx", "CloudWorxPointCloud_1_someone");
+                PointCloudInstance.Create(earlier, type.Id, Transform.Identity);
                 trans.Commit();
             }
+            earlier.SaveAs(saved, new SaveAsOptions());
 
-            CloudWorxProj.LoadCloudWorxProjectFromReference(document);
+            // The add-in's DocumentOpened handler runs.
+            Document document = _app.OpenDocumentFile(saved);
             File.Delete(file);
+            File.Delete(saved);
 
             PointCloudInstance instance = PointCloudInstanceMaintain.GetCurrentPointCloudInstance(document);
             Assert.NotNull(instance);
