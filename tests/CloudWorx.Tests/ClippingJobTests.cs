@@ -41,6 +41,9 @@ namespace CloudWorx.Tests
             return box;
         }
 
+        private static IEnumerable<double> Corners(CYBBOX box) => new[] { box.minCorner.x, box.minCorner.y, box.minCorner.z,
+            box.maxCorner.x, box.maxCorner.y, box.maxCorner.z }.Select(v => Math.Round(v, 6));
+
         [Fact]
         public void SliceZAxisInTheNewThreeDViewKeepsTheSlabBetweenTheTwoHeights()
         {
@@ -57,9 +60,7 @@ namespace CloudWorx.Tests
             Assert.Equal(Result.Succeeded, Run(new LimitBox3PClipping(),
                 new XYZ(1, 1, 0), new XYZ(7, 7, 0), new XYZ(7, 7, 0), new XYZ(0, 7, 6), new XYZ(0, 7, 6)));
 
-            CYBBOX shown = Shown();
-            Assert.Equal(new[] { 1.0, 1, 0, 7, 7, 0 }, new[] { shown.minCorner.x, shown.minCorner.y, shown.minCorner.z,
-                shown.maxCorner.x, shown.maxCorner.y, shown.maxCorner.z }.Select(v => Math.Round(v, 6)));
+            Assert.Equal(new[] { 1.0, 1, 0, 7, 7, 0 }, Corners(Shown()));
             Assert.Empty(new FilteredElementCollector(_document).OfClass(typeof(CurveElement)).ToElementIds());
         }
 
@@ -92,6 +93,27 @@ namespace CloudWorx.Tests
 
             Curve fitted = Assert.Single(new FilteredElementCollector(_document).OfClass(typeof(CurveElement)).Cast<CurveElement>()).GeometryCurve;
             Assert.Equal(new[] { 0.0, 0.0 }, new[] { fitted.GetEndPoint(0).X, fitted.GetEndPoint(1).X }.Select(x => Math.Round(x, 6)));
+        }
+
+        [Fact]
+        public void BoxFenceKeepsThePointsInsideThePickedBox()
+        {
+            // The view looks from the south-east: the box dragged from (3, 0.75) to (3, 5.25) on the floor
+            // covers the floor square turned 45 degrees with corners (3, 0.75), (5.25, 3), (3, 5.25),
+            // (0.75, 3); no wall point is seen inside it.
+            Assert.Equal(Result.Succeeded, Run(new FenceBoxClipping(), new XYZ(3, 0.75, 0), new XYZ(3, 5.25, 0)));
+
+            Assert.Equal(new[] { 1.0, 1, 0, 5, 5, 0 }, Corners(Shown()));
+        }
+
+        [Fact]
+        public void SectionPlusXKeepsThePointsOnThePositiveSideOfThePick()
+        {
+            // The floor point is picked, then picked again to confirm.
+            Assert.Equal(Result.Succeeded, Run(new DefineSectionXP(), new XYZ(3, 4, 0), new XYZ(3, 4, 0)));
+
+            Assert.Equal(new[] { 3.0, 0, 0, 8, 8, 8 }, Corners(Shown()));
+            Assert.Empty(new FilteredElementCollector(_document).OfClass(typeof(CurveElement)).ToElementIds());
         }
     }
 }
