@@ -1,6 +1,5 @@
 using System.IO;
 using System.Linq;
-using System.Windows.Forms;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 using CloudWorx;
@@ -19,8 +18,7 @@ namespace CloudWorx.Tests
             string dxf = Path.ChangeExtension(_file, ".dxf");
             string rfa = Path.ChangeExtension(_file, ".rfa");
             File.WriteAllText(rfa, "category=OST_GenericModel");
-            // The file dialogs' file-name box.
-            _onDialog = form => form.Controls.OfType<ComboBox>().Single(c => c.DropDownStyle == ComboBoxStyle.DropDown).Text = dxf;
+            _onDialog = form => TypeFileName(form, dxf);
             Assert.Equal(Result.Succeeded, Run(new PublishPointsAsDxf()));
             Assert.Equal(3, File.ReadAllLines(dxf).Count(line => line == "POINT"));
 
