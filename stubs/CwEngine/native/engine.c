@@ -7,7 +7,8 @@
  * A project is a plain text point file: one point a line, "x y z", optionally followed by an
  * intensity and/or "r g b" (3 numbers: xyz; 4: xyz + intensity; 6: xyz + rgb; 7: xyz + intensity
  * + rgb). Coordinates are in the engine's internal length unit, feet (GetLengthScale gives feet
- * per metre). Blank lines and lines starting with '#' are skipped.
+ * per metre). Blank lines and lines starting with '#' are skipped. Like the clippings, the cloud's
+ * transform belongs to the open project: a project opens untransformed.
  * Where the real engine would show a file dialog (CwApi_LoadProjectEx/LoadProject with an empty
  * name, ImportModelSpaceView with a name that is no file, SaveProjectAs with an empty name) the file name
  * comes from the environment variable CW_PROJECT_FILE (open/import) or CW_PROJECT_SAVE_FILE
@@ -137,6 +138,7 @@ void cw_unload(void)
     for (int i = 0; i < cw.nclip; i++) free(cw.clips[i].poly);
     cw.nclip = 0; cw.activeSlice = -1;
     cw.qsValid = 0;
+    memset(&cw.txf, 0, sizeof cw.txf); cw.txf.mS = 1.0;
     for (int i = 0; i < cw.nview; i++) cw.views[i].iterActive = 0;
 }
 
