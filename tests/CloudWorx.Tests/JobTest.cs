@@ -42,6 +42,17 @@ namespace CloudWorx.Tests
             File.Delete(_file);
         }
 
+        // Runs a button that succeeds and gives what the host's message dialogs printed.
+        protected string RunPrinting(IExternalCommand command, params object[] input)
+        {
+            var printed = new StringWriter();
+            TextWriter console = Console.Out;
+            Console.SetOut(printed);
+            try { Assert.Equal(Result.Succeeded, Run(command, input)); }
+            finally { Console.SetOut(console); }
+            return printed.ToString();
+        }
+
         // Types a file name into a file dialog's name box (the last plain ComboBox of Mono's dialog), as the user would.
         protected static void TypeFileName(Form dialog, string path)
         {

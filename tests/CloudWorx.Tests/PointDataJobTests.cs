@@ -54,20 +54,10 @@ namespace CloudWorx.Tests
         [Fact]
         public void AcceleratedGraphicsSaysWhatItSwitchedTo()
         {
-            var console = new StringWriter();
-            TextWriter output = Console.Out;
-            Console.SetOut(console);
-            try
-            {
-                Assert.Equal(Result.Succeeded, Run(new AcceleratedGraphics()));
-            }
-            finally
-            {
-                Console.SetOut(output);
-            }
+            string shown = RunPrinting(new AcceleratedGraphics());
             bool on = CwApi.GetHSPCFastPointListMode();
             Run(new AcceleratedGraphics());
-            Assert.Contains(on ? "Accelerated graphics is now on." : "Accelerated graphics is now off.", console.ToString());
+            Assert.Contains(on ? "Accelerated graphics is now on." : "Accelerated graphics is now off.", shown);
         }
     }
 }

@@ -79,15 +79,10 @@ namespace CloudWorx.Tests
         [Fact]
         public void PointCloudInfoShowsThePickedPointsPositionAndIntensity()
         {
-            // The host's message dialog prints what it shows.
-            var shown = new StringWriter();
-            TextWriter console = Console.Out;
-            Console.SetOut(shown);
-            try { Assert.Equal(Result.Succeeded, Run(new PointCloudinfo(), new XYZ(0, 4, 0))); }
-            finally { Console.SetOut(console); }
+            string shown = RunPrinting(new PointCloudinfo(), new XYZ(0, 4, 0));
 
-            Assert.Contains("Location in cloud: 0' - 0\", 4' - 0\", 0' - 0\"", shown.ToString());
-            Assert.Contains("Intensity at pick: 153", shown.ToString());
+            Assert.Contains("Location in cloud: 0' - 0\", 4' - 0\", 0' - 0\"", shown);
+            Assert.Contains("Intensity at pick: 153", shown);
         }
 
         [Fact]
