@@ -16,22 +16,7 @@ namespace CloudWorx.Tests
     // Clipping buttons run as the host runs them, on a room: floor z=0, walls x=0 and y=8, 8 ft, half-foot grid.
     public class ClippingJobTests : JobTest
     {
-        public ClippingJobTests() : base("Room", Points()) { }
-
-        private static List<string> Points()
-        {
-            var lines = new List<string>();
-            for (int a = 0; a <= 16; a++)
-                for (int b = 0; b <= 16; b++)
-                {
-                    lines.Add(FormattableString.Invariant($"{a / 2.0} {b / 2.0} 0"));
-                    if (b > 0)
-                        lines.Add(FormattableString.Invariant($"0 {a / 2.0} {b / 2.0}"));
-                    if (b > 0 && a > 0)
-                        lines.Add(FormattableString.Invariant($"{a / 2.0} 8 {b / 2.0}"));
-                }
-            return lines;
-        }
+        public ClippingJobTests() : base("Room", Room(backWall: true)) { }
 
         // The box of the points that pass the engine's clipping (the points it serves), in model coordinates.
         private static CYBBOX Shown()

@@ -34,6 +34,22 @@ namespace CloudWorx.Tests
             Assert.Equal(Result.Succeeded, Run(new OpenProject()));
         }
 
+        // A room on a half-foot grid: the floor z=0 and the wall x=0, 8 ft, and with backWall the wall y=8.
+        protected static List<string> Room(bool backWall = false)
+        {
+            var lines = new List<string>();
+            for (int a = 0; a <= 16; a++)
+                for (int b = 0; b <= 16; b++)
+                {
+                    lines.Add(FormattableString.Invariant($"{a / 2.0} {b / 2.0} 0"));
+                    if (b > 0)
+                        lines.Add(FormattableString.Invariant($"0 {a / 2.0} {b / 2.0}"));
+                    if (backWall && b > 0 && a > 0)
+                        lines.Add(FormattableString.Invariant($"{a / 2.0} 8 {b / 2.0}"));
+                }
+            return lines;
+        }
+
         public void Dispose()
         {
             Run(new CloseProject());

@@ -15,20 +15,7 @@ namespace CloudWorx.Tests
     // Buttons that pick on elements or patches, on a room: floor z=0 and wall x=0, 8 ft, half-foot grid.
     public class PickJobTests : JobTest
     {
-        public PickJobTests() : base("Room", Points()) { }
-
-        private static List<string> Points()
-        {
-            var lines = new List<string>();
-            for (int a = 0; a <= 16; a++)
-                for (int b = 0; b <= 16; b++)
-                {
-                    lines.Add(FormattableString.Invariant($"{a / 2.0} {b / 2.0} 0"));
-                    if (b > 0)
-                        lines.Add(FormattableString.Invariant($"0 {a / 2.0} {b / 2.0}"));
-                }
-            return lines;
-        }
+        public PickJobTests() : base("Room", Room()) { }
 
         [Fact]
         public void FitWallOnTheScannedWallStandsOnTheBaseLevel()
