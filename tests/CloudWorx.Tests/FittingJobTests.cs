@@ -5,8 +5,10 @@ using System.Linq;
 using System.Windows.Forms;
 using Autodesk.Revit.ApplicationServices;
 using Autodesk.Revit.DB;
+using Autodesk.Revit.DB.Structure;
 using Autodesk.Revit.UI;
 using CloudWorx;
+using CloudWorx.Tools.ConnectSteels;
 using Xunit;
 using Application = Autodesk.Revit.ApplicationServices.Application;
 
@@ -14,7 +16,8 @@ namespace CloudWorx.Tests
 {
     // Fitting and line tool buttons run as the host runs them, on a floor z=0 (10x10 ft), a wall x=0
     // (8 ft), a 2x2 ft table top at z=4 (x 20..22, y 0..2) and a wide flange beam 0.5 ft wide and
-    // 1 ft deep centred on y=5, z=7 (x 30..36). Every dialog a button opens is answered with OK.
+    // 1 ft deep centred on y=5, z=7 (x 30..36), and a second one along y beside its end (x=36.5,
+    // y 5.5..11.5). Every dialog a button opens is answered with OK.
     public class FittingJobTests : JobTest
     {
         public FittingJobTests() : base("Fitting", Points()) { }
@@ -37,6 +40,12 @@ namespace CloudWorx.Tests
                     if (a > 1 && a < 19)
                         foreach (double y in new[] { 4.98, 5.02 })
                             lines.Add(FormattableString.Invariant($"{30 + b * 0.3} {y} {6.5 + a * 0.05}"));
+                    if (a <= 10)
+                        foreach (double z in new[] { 6.5, 6.55, 7.45, 7.5 })
+                            lines.Add(FormattableString.Invariant($"{36.25 + a * 0.05} {5.5 + b * 0.3} {z}"));
+                    if (a > 1 && a < 19)
+                        foreach (double x in new[] { 36.48, 36.52 })
+                            lines.Add(FormattableString.Invariant($"{x} {5.5 + b * 0.3} {6.5 + a * 0.05}"));
                 }
             return lines;
         }
@@ -76,6 +85,35 @@ namespace CloudWorx.Tests
             // On the section's centre, not on its corner (y 4.75, z 6.5); the sparse scan tilts the axis a little.
             foreach (XYZ end in new[] { axis.GetEndPoint(0), axis.GetEndPoint(1) })
                 Assert.True(Math.Abs(end.Y - 5) < 0.05 && Math.Abs(end.Z - 7) < 0.05, end.ToString());
+        }
+
+        [Fact]
+        public void ConnectSteelsJoinsTheTwoFittedBeamsWithTheDefaultConnectionType()
+        {
+            // The host installs its connection catalogue in the common application data folder.
+            string source = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../stubs/Revit/ProgramData"));
+            foreach (string file in Directory.GetFiles(source, "*", SearchOption.AllDirectories))
+            {
+                string copy = Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData) + file.Substring(source.Length);
+                if (!File.Exists(copy))
+                {
+                    Directory.CreateDirectory(Path.GetDirectoryName(copy));
+                    File.Copy(file, copy);
+                }
+            }
+            Assert.Equal(Result.Succeeded, Run(new FitSteelSection(), new XYZ(31, 5, 7.5), new XYZ(35, 5, 7.5)));
+            Assert.Equal(Result.Succeeded, Run(new FitSteelSection(), new XYZ(36.5, 6.5, 7.5), new XYZ(36.5, 10.5, 7.5)));
+            ElementId[] beams = new FilteredElementCollector(_document).OfClass(typeof(FamilyInstance)).ToElementIds().ToArray();
+
+            // The window has no default button: OK is clicked, with the type it offers first.
+            _onDialog = form => ((Button)form.Controls.Find("ButtonOk", true).Single()).PerformClick();
+            Assert.Equal(Result.Succeeded, Run(new ConnectSteelsTool(), beams[0], beams[1]));
+
+            var connection = (StructuralConnectionHandler)new FilteredElementCollector(_document)
+                .OfClass(typeof(StructuralConnectionHandler)).Single();
+            // The catalogue's types in the window are sorted by name.
+            Assert.Equal("Beam splice", _document.GetElement(connection.GetTypeId()).Name);
+            Assert.Equal(beams, connection.GetConnectedElementIds());
         }
     }
 }

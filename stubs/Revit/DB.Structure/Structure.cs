@@ -73,6 +73,8 @@ namespace Autodesk.Revit.DB.Structure
             return document.AddElement(handler);
         }
 
+        public IList<ElementId> GetConnectedElementIds() => new List<ElementId>(m_connectedIds);
+
         internal override bool DependsOn(ElementId id) => m_typeId == id || m_connectedIds.Contains(id);
     }
 }
