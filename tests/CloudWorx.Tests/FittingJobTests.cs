@@ -16,8 +16,9 @@ namespace CloudWorx.Tests
 {
     // Fitting and line tool buttons run as the host runs them, on a floor z=0 (10x10 ft), a wall x=0
     // (8 ft), a 2x2 ft table top at z=4 (x 20..22, y 0..2) and a wide flange beam 0.5 ft wide and
-    // 1 ft deep centred on y=5, z=7 (x 30..36), and a second one along y beside its end (x=36.5,
-    // y 5.5..11.5). Every dialog a button opens is answered with OK.
+    // 1 ft deep centred on y=5, z=7 (x 30..36), a second one along y beside its end (x=36.5,
+    // y 5.5..11.5) and a round column 1.5 ft across on x=45, y=5 (8 ft). Every dialog a button opens
+    // is answered with OK.
     public class FittingJobTests : JobTest
     {
         public FittingJobTests() : base("Fitting", Points()) { }
@@ -47,6 +48,9 @@ namespace CloudWorx.Tests
                         foreach (double x in new[] { 36.48, 36.52 })
                             lines.Add(FormattableString.Invariant($"{x} {5.5 + b * 0.3} {6.5 + a * 0.05}"));
                 }
+            for (int a = 0; a < 36; a++)
+                for (int b = 0; b <= 40; b++)
+                    lines.Add(FormattableString.Invariant($"{45 + 0.75 * Math.Cos(a * Math.PI / 18)} {5 + 0.75 * Math.Sin(a * Math.PI / 18)} {b / 5.0}"));
             return lines;
         }
 
@@ -114,6 +118,27 @@ namespace CloudWorx.Tests
             // The catalogue's types in the window are sorted by name.
             Assert.Equal("Beam splice", _document.GetElement(connection.GetTypeId()).Name);
             Assert.Equal(beams, connection.GetConnectedElementIds());
+        }
+
+        [Fact]
+        public void FitColumnStandsANewRoundTypeOfTheScannedDiameterOnTheColumnAxis()
+        {
+            // The new project has no column family: the button loads the shipped ones, and the round one is chosen.
+            _onDialog = form =>
+            {
+                if (form.Controls.Find("FamilyTypeComboBox", true).FirstOrDefault() is ComboBox families)
+                    families.SelectedItem = families.Items.Cast<Family>().Single(f => FitColumn.GetColumnType(_document, f) == ColumnType.Round);
+                if (form.Controls.Find("CreateNewTypeCheckBox", true).FirstOrDefault() is CheckBox box)
+                    box.Checked = true;
+            };
+            Assert.Equal(Result.Succeeded, Run(new FitColumn(), new XYZ(45.75, 5, 4)));
+
+            FamilyInstance column = new FilteredElementCollector(_document).OfClass(typeof(FamilyInstance)).Cast<FamilyInstance>().Single();
+            Curve axis = ((LocationCurve)column.Location).Curve;
+            foreach (XYZ end in new[] { axis.GetEndPoint(0), axis.GetEndPoint(1) })
+                Assert.True(Math.Abs(end.X - 45) < 0.01 && Math.Abs(end.Y - 5) < 0.01, end.ToString());
+            Assert.NotEqual("18\"", column.Symbol.Name); // a new type, not the shipped one of the same size
+            Assert.Equal(1.5, column.Symbol.LookupParameter("Diameter").AsDouble(), 2);
         }
     }
 }
