@@ -80,6 +80,49 @@ namespace CloudWorx.Tests
         }
 
         [Fact]
+        public void AlignToModelManualSetsAndRotatesTheCloudAndCancelPutsItBack()
+        {
+            void Fill(Form form, string box, string text) => ((TextBox)form.Controls.Find(box, true).Single()).Text = text;
+            void Press(Form form, string button) => ((Button)form.Controls.Find(button, true).Single()).PerformClick();
+            var steps = new Queue<Action<Form>>(new Action<Form>[]
+            {
+                // Position 3', 2', 1' with Set, then 90° about Top Z on the Relative rotation page; OK follows.
+                form =>
+                {
+                    Fill(form, "PositionXTextBox", "3'"); Fill(form, "PositionYTextBox", "2'"); Fill(form, "PositionZTextBox", "1'");
+                    Press(form, "ButtonSetTransformation");
+                    ((TabControl)form.Controls.Find("TransformationsTabControl", true).Single()).SelectedIndex = 2;
+                    Fill(form, "RotateZTextBox", "90°");
+                    Press(form, "RotateButton");
+                },
+                // Another position with Set, then Cancel instead of OK, pressed after this tick so that a later
+                // tick answers its modal confirmation with the default, Yes.
+                form =>
+                {
+                    Fill(form, "PositionXTextBox", "5'");
+                    Press(form, "ButtonSetTransformation");
+                    form.AcceptButton = null;
+                    form.BeginInvoke((Action)(() => Press(form, "ButtonCancel")));
+                },
+            });
+            _onDialog = form => { if (form is ManualTransformationForm && steps.Count > 0) steps.Dequeue()(form); };
+
+            // Where the engine's transformation p' = R(q) p + d puts the scanned wall point (0, 2, 2).
+            XYZ Placed()
+            {
+                SelviZa.CloudWorx.SCyRgdBdyTxf t = TransformUtils.GetTransformation();
+                XYZ q = new XYZ(t.mU, t.mV, t.mW), p = new XYZ(0, 2, 2);
+                return p + 2 * t.mS * q.CrossProduct(p) + 2 * q.CrossProduct(q.CrossProduct(p)) + new XYZ(t.mDx, t.mDy, t.mDz);
+            }
+            // The first run places the cloud; the second, cancelled, puts it back there.
+            for (int run = 0; run < 2; run++)
+            {
+                Assert.Equal(Result.Succeeded, Run(new ManualTransformationsCommand()));
+                Assert.True(new XYZ(1, 2, 3).IsAlmostEqualTo(Placed()), Placed().ToString());
+            }
+        }
+
+        [Fact]
         public void MoveObjectAndAlignObjectPutTheWallOntoThePickedCloudPoints()
         {
             Wall wall = NewWall(new XYZ(4, 1, 0), new XYZ(6, 7, 0));
