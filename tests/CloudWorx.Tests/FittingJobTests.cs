@@ -71,7 +71,7 @@ namespace CloudWorx.Tests
         [Fact]
         public void FitOverlapRoofLeavesNoModelLinesBehind()
         {
-            _onDialog = form => ((ComboBox)form.Controls.Find("OverlapTypeComboBox", true).Single()).SelectedValue = OverlapType.Roof;
+            _onDialog = form => Find<ComboBox>(form, "OverlapTypeComboBox").SelectedValue = OverlapType.Roof;
             Run(new FitOverlapCommand(), new XYZ(5, 5, 0));
 
             Assert.Single(new FilteredElementCollector(_document).OfClass(typeof(FootPrintRoof)));
@@ -110,7 +110,7 @@ namespace CloudWorx.Tests
             ElementId[] beams = new FilteredElementCollector(_document).OfClass(typeof(FamilyInstance)).ToElementIds().ToArray();
 
             // The window has no default button: OK is clicked, with the type it offers first.
-            _onDialog = form => ((Button)form.Controls.Find("ButtonOk", true).Single()).PerformClick();
+            _onDialog = form => Find<Button>(form, "ButtonOk").PerformClick();
             Assert.Equal(Result.Succeeded, Run(new ConnectSteelsTool(), beams[0], beams[1]));
 
             var connection = (StructuralConnectionHandler)new FilteredElementCollector(_document)

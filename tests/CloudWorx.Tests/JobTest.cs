@@ -69,6 +69,9 @@ namespace CloudWorx.Tests
             return printed.ToString();
         }
 
+        // The control of that name on a dialog, as a test sets it up or presses it.
+        protected static T Find<T>(Form dialog, string name) where T : Control => (T)dialog.Controls.Find(name, true).Single();
+
         // Types a file name into a file dialog's name box (the last plain ComboBox of Mono's dialog), as the user would.
         protected static void TypeFileName(Form dialog, string path)
         {

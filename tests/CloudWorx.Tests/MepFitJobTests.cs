@@ -79,7 +79,7 @@ namespace CloudWorx.Tests
             _onDialog = form =>
             {
                 if (form is FitCableHolderForm)
-                    ((ComboBox)form.Controls.Find("FamilyComboBox", true).Single()).SelectedItem = "Cable Tray with Fittings";
+                    Find<ComboBox>(form, "FamilyComboBox").SelectedItem = "Cable Tray with Fittings";
             };
             Assert.Equal(Result.Succeeded, Run(new FitCableHolder(), new XYZ(1, 20, 5), new XYZ(5, 20, 5)));
 

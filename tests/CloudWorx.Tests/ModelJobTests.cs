@@ -71,7 +71,7 @@ namespace CloudWorx.Tests
             XYZ modelPoint = new XYZ(4 - wall.WallType.Width / 2, 2, 1);
             // The dialog comes back after each mode; its OK button ends the command.
             var buttons = new Queue<string>(new[] { "ButtonMovePointCloud", "ButtonOk" });
-            _onDialog = form => ((Button)form.Controls.Find(buttons.Dequeue(), true).Single()).PerformClick();
+            _onDialog = form => Find<Button>(form, buttons.Dequeue()).PerformClick();
             Assert.Equal(Result.Succeeded, Run(new AutoTransformationsCommand(), new XYZ(0, 1, 1), new Reference(wall, modelPoint)));
 
             SelviZa.CloudWorx.SCyRgdBdyTxf txf = TransformUtils.GetTransformation();
@@ -82,27 +82,27 @@ namespace CloudWorx.Tests
         [Fact]
         public void AlignToModelManualSetsAndRotatesTheCloudAndCancelPutsItBack()
         {
-            void Fill(Form form, string box, string text) => ((TextBox)form.Controls.Find(box, true).Single()).Text = text;
-            void Press(Form form, string button) => ((Button)form.Controls.Find(button, true).Single()).PerformClick();
             var steps = new Queue<Action<Form>>(new Action<Form>[]
             {
                 // Position 3', 2', 1' with Set, then 90° about Top Z on the Relative rotation page; OK follows.
                 form =>
                 {
-                    Fill(form, "PositionXTextBox", "3'"); Fill(form, "PositionYTextBox", "2'"); Fill(form, "PositionZTextBox", "1'");
-                    Press(form, "ButtonSetTransformation");
-                    ((TabControl)form.Controls.Find("TransformationsTabControl", true).Single()).SelectedIndex = 2;
-                    Fill(form, "RotateZTextBox", "90°");
-                    Press(form, "RotateButton");
+                    Find<TextBox>(form, "PositionXTextBox").Text = "3'";
+                    Find<TextBox>(form, "PositionYTextBox").Text = "2'";
+                    Find<TextBox>(form, "PositionZTextBox").Text = "1'";
+                    Find<Button>(form, "ButtonSetTransformation").PerformClick();
+                    Find<TabControl>(form, "TransformationsTabControl").SelectedIndex = 2;
+                    Find<TextBox>(form, "RotateZTextBox").Text = "90°";
+                    Find<Button>(form, "RotateButton").PerformClick();
                 },
                 // Another position with Set, then Cancel instead of OK, pressed after this tick so that a later
                 // tick answers its modal confirmation with the default, Yes.
                 form =>
                 {
-                    Fill(form, "PositionXTextBox", "5'");
-                    Press(form, "ButtonSetTransformation");
+                    Find<TextBox>(form, "PositionXTextBox").Text = "5'";
+                    Find<Button>(form, "ButtonSetTransformation").PerformClick();
                     form.AcceptButton = null;
-                    form.BeginInvoke((Action)(() => Press(form, "ButtonCancel")));
+                    form.BeginInvoke((Action)(() => Find<Button>(form, "ButtonCancel").PerformClick()));
                 },
             });
             _onDialog = form => { if (form is ManualTransformationForm && steps.Count > 0) steps.Dequeue()(form); };

@@ -40,13 +40,13 @@ namespace CloudWorx.Tests
             Assert.Equal(Result.Succeeded, Run(new OpenProject()));
             File.Delete(cp3);
 
-            _onDialog = form => form.Controls.Find("DisplayMaxTextBox", true).Single().Text = "60";
+            _onDialog = form => Find<TextBox>(form, "DisplayMaxTextBox").Text = "60";
             Assert.Equal(Result.Succeeded, Run(new LoadMaxSetting()));
             CwApi.GetLoadMax(out int fill, out int memLimit, out int _);
             Assert.Equal(new[] { 60 << 20, 240 << 20 }, new[] { memLimit, fill });
 
             string shown = null;
-            _onDialog = form => shown = form.Controls.Find("DisplayMaxTextBox", true).Single().Text;
+            _onDialog = form => shown = Find<TextBox>(form, "DisplayMaxTextBox").Text;
             Run(new LoadMaxSetting());
             Assert.Equal("60", shown);
         }
