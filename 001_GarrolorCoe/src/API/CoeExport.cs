@@ -954,12 +954,12 @@ namespace Garrolor.Coe.API
             return 0;
         }
         /// <summary>
-        /// Skips the add only when there is no name and the parameter handle is zero. This lets the
+        /// Skips the add whenever the parameter handle is zero, whatever the name. This lets the
         /// default-skipping CoepCreateFrom helpers drop a value just by returning IntPtr.Zero.
         /// </summary>
         private static void CoeoParamUPDATE(IntPtr pObj, string param, IntPtr pParam)
         {
-            if (string.IsNullOrEmpty(param) && pParam == IntPtr.Zero)
+            if (pParam == IntPtr.Zero)
                 return;
             CoeUtils.CoeoAddParam(pObj, pParam);
         }
