@@ -37,7 +37,7 @@ namespace Garrolor.Coe.API
                 {
                     // Modelspace holds all the drawing elements (an area in which elements are placed)
                     nint ms = CoeUtils.CoeoCreateNamed("ModelSpace");
-                    CoeUtils.CoeoAddOrReplaceParam(CoeUtils.CoepCreateFromString("name", "Revit Export"), ms);
+                    CoeUtils.CoeoAddOrReplaceParam(ms, CoeUtils.CoepCreateFromString("name", "Revit Export"));
 
                     // Create a layer manager
                     nint layerMgr = CoeUtils.CoeoCreateNamed("LayerMgr");
@@ -54,7 +54,7 @@ namespace Garrolor.Coe.API
                     // line.
                     var lines = new List<nint>();
                     lines.Add(line3d);
-                    CoeUtils.CoepCreateFromUintArray("modelSpaceViewList", lines.ToUintArray());
+                    CoeUtils.CoeoAddOrReplaceParam(ms, CoeUtils.CoepCreateFromUintArray("modelSpaceViewList", lines.ToUintArray()));
 
                     // Write it out
                     CoeUtils.CoewWriteObject(_wrt, ms);
@@ -68,7 +68,7 @@ namespace Garrolor.Coe.API
             if (_wrt != 0)
             {
                 // The handle is zeroed after closing so repeated Close calls do nothing.
-                CoeUtils.CoerClose(ref _wrt);
+                CoeUtils.CoewClose(ref _wrt);
                 _wrt = 0;
             }
         }
