@@ -301,7 +301,7 @@ namespace Garrolor.Coe.API
 
         public static bool IsIdentity(this Quaternion rotation)
         {
-            System.Numerics.Quaternion q =  new System.Numerics.Quaternion((float)rotation.Axis.X, (float)rotation.Axis.Y, (float)rotation.Axis.Z, (float)rotation.Angle);
+            System.Numerics.Quaternion q =  new System.Numerics.Quaternion((float)rotation.Uvw.X, (float)rotation.Uvw.Y, (float)rotation.Uvw.Z, (float)rotation.Scalar);
 
             return q.IsIdentity;
         }
@@ -1062,7 +1062,7 @@ namespace Garrolor.Coe.API
                                 s = e.Name;
                             }
                         }
-                        return s;
+                        return s ?? string.Empty;
                     }
                     else
                     {
