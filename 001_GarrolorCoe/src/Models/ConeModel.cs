@@ -145,7 +145,7 @@ namespace Garrolor.Coe.Models
       // their arc order.
       XYZ basisZ = (centers[IsColumn() ? 3 : 2] - centers[0]).Normalize();
       // The helper must not be parallel to the axis, or the cross product would be zero.
-      XYZ helper = basisZ.IsAlmostEqualTo(XYZ.BasisX) ? XYZ.BasisY : XYZ.BasisX;
+      XYZ helper = basisZ.IsAlmostEqualTo(XYZ.BasisX) || basisZ.Negate().IsAlmostEqualTo(XYZ.BasisX) ? XYZ.BasisY : XYZ.BasisX;
       XYZ basisY = basisZ.CrossProduct(helper);
       // This completes a right-handed frame (X = Y × Z) for the pose.
       XYZ basisX = basisY.CrossProduct(basisZ);
