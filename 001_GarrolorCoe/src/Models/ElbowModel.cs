@@ -123,6 +123,8 @@ namespace Garrolor.Coe.Models
           if (trans != null)
             trans.Dispose();
         }
+        MajorRadius = CenterRadius;
+        MinorRadius = Radius;
         Offset = MajorRadius - MinorRadius;
         double a;
         // At 180 degrees tan(sweep/2) is infinite, so twice the offset is used instead.
