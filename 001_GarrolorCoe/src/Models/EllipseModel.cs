@@ -68,8 +68,8 @@ namespace Garrolor.Coe.Models
 
       XYZ dirZ = XYZ.BasisZ;
       XYZ vectorFrom = normal;
-      // For a tilted plane, the end vectors are rotated into the XY plane and their angles
-      // measured from X.
+      // For a tilted plane, the end vectors are rotated into the XY plane, and the angles stay
+      // the ellipse's own parameters.
       if (!vectorFrom.IsAlmostEqualTo(dirZ) && !vectorFrom.IsAlmostEqualTo(-dirZ))
       {
         XYZ axis = vectorFrom.CrossProduct(dirZ).Normalize();
@@ -78,9 +78,9 @@ namespace Garrolor.Coe.Models
         Transform t = CoePose.ToTransform();
         vecStart = t.OfVector(vecStart);
         vecEnd = t.OfVector(vecEnd);
-        // Measuring about -Z gives clockwise angles.
-        double newStart = vecStart.AngleOnPlaneTo(XYZ.BasisX, -XYZ.BasisZ);
-        double newEnd = vecEnd.AngleOnPlaneTo(XYZ.BasisX, -XYZ.BasisZ);
+        // The pose set below uses the ellipse's own frame, so its parameters are kept.
+        double newStart = startAngle;
+        double newEnd = endAngle;
         startAngle = newStart;
         endAngle = newEnd;
       }
