@@ -76,8 +76,8 @@ namespace Garrolor.Coe.Models
                     fi.FacingOrientation.Normalize();
                     var direction = fi.HandOrientation.Normalize();
                     // The pose is measured against -Y; when the hand direction is parallel to it
-                    // the cross product would be zero, so an identity rotation about Z is used
-                    // instead.
+                    // the cross product would be zero, so a rotation about Z by the same formula
+                    // is used instead.
                     var xDir = -XYZ.BasisY;
                     if (!(direction.IsAlmostEqualTo(xDir) || direction.IsAlmostEqualTo(-xDir)))
                     {
@@ -89,7 +89,7 @@ namespace Garrolor.Coe.Models
                         CoePose = new LA.Quaternion(axis.ToVector3D(), Math.PI - angle);
                     }
                     else
-                        CoePose = new LA.Quaternion(XYZ.BasisZ.ToVector3D(), 0);
+                        CoePose = new LA.Quaternion(XYZ.BasisZ.ToVector3D(), direction.IsAlmostEqualTo(xDir) ? Math.PI : 0);
 
                     // A fixed -90 degree turn about X is appended to the measured rotation; the
                     // import path applies the inverse turn about Y before the pose rotation.
