@@ -65,10 +65,10 @@ namespace Garrolor.Coe.Models
                     XYZ x = fi.FacingOrientation.Normalize();
                     XYZ z = fi.HandOrientation.Normalize();
                     XYZ y = z.CrossProduct(x).Normalize();
-                    XYZ p = -XYZ.BasisY;
-                    // When the hand direction is vertical, the cross product basis degenerates, so
-                    // the pose falls back to the identity rotation.
-                    if (!z.IsAlmostEqualTo(p) && !z.IsAlmostEqualTo(-p))
+                    XYZ p = XYZ.BasisZ;
+                    // When the hand direction is already +Z, the pose falls back to the identity
+                    // rotation, which points the reducer the same way.
+                    if (!z.IsAlmostEqualTo(p))
                     {
                         Matrix3x3 m = new Matrix3x3(x.ToVector3D(), y.ToVector3D(), z.ToVector3D());
                         // The rows are the instance axes, so the transpose maps local to world.
