@@ -250,10 +250,9 @@ namespace Garrolor.Coe.Models
                 Tf = CoeTf.MToApi();
                 Tw = CoeTw.MToApi();
 
-                // Both camber values are gated on length > 12, so a record with exactly 13
-                // parameters fails when index 13 is read.
+                // Each camber value is read only when the record holds its index.
                 CamberDistance = (entity._Parameters.Length > 12) ? entity._Parameters[12].ToDouble() : 0; // Camber distance from start/end points to Arc
-                CamberDirection = (entity._Parameters.Length > 12) ? (bool)entity._Parameters[13] : false; // Camber distance direction From XAxis
+                CamberDirection = (entity._Parameters.Length > 13) ? (bool)entity._Parameters[13] : false; // Camber distance direction From XAxis
 
                 FamilySymbol steelFamilySymbol = GetSteelSectionFamilySymbol(categoryName, decimalSeparator, CoeSectionShape, CoeSectionType, CoeCountry, ref _families, doc, bSkipCatalog);
                 
@@ -516,7 +515,7 @@ namespace Garrolor.Coe.Models
                 {
                     par = fs.GetParameterByName("hl");
                 }
-                par.SetParameterValue(Bf, decimalSeparator);
+                par?.SetParameterValue(Bf, decimalSeparator);
 
                 par = fs.GetParameterByName("d");
                 if (par == null)
@@ -527,17 +526,17 @@ namespace Garrolor.Coe.Models
                 {
                     par = fs.GetParameterByName("vl");
                 }
-                par.SetParameterValue(D, decimalSeparator);
+                par?.SetParameterValue(D, decimalSeparator);
 
                 par = fs.GetParameterByName("tf");
                 if (par == null)
                 {
                     par = fs.GetParameterByName("t");
                 }
-                par.SetParameterValue(Tf, decimalSeparator);
+                par?.SetParameterValue(Tf, decimalSeparator);
 
                 par = fs.GetParameterByName("tw");
-                par.SetParameterValue(Tw, decimalSeparator);
+                par?.SetParameterValue(Tw, decimalSeparator);
             }
         }
 
