@@ -15,7 +15,7 @@ namespace Garrolor.Coe.Models
     /// Renaming is excluded so member names stay stable for JSON serialisation.
     /// </summary>
     [Obfuscation(Feature = "renaming", ApplyToMembers = true)]
-    [JsonObject(MemberSerialization.OptIn)]
+    [JsonObject(MemberSerialization.OptOut)]
     public class SteelLibModel
     {
         public string? FileName { get; set; }
