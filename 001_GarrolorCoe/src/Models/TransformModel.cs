@@ -18,8 +18,7 @@ namespace Garrolor.Coe.Models
         public TransformModel() { }
         public TransformModel(double value)
         {
-            this.TransformObj = Transform.Identity;
-            this.TransformObj.ScaleBasis(value);
+            this.TransformObj = Transform.Identity.ScaleBasis(value);
         }
         public TransformModel(Quaternion rotation)
         {
