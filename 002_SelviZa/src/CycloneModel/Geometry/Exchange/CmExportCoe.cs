@@ -319,10 +319,10 @@ namespace SelviZa.CycloneModel.Geometry.Exchange
                     if (_NeedTransform)
                     {
                         // This records the forward transform, which undoes the inverse applied to
-                        // each entity in AddEntity. Scale 0 is passed, so no scale entry is
-                        // written here. A zero result (identity rotation and near-zero
-                        // translation) adds nothing.
-                        var cfTempl = CoepCreateFromTRANS("currCoordSys", Rotation, (Point3D)Translation, 0);
+                        // each entity in AddEntity. The export scale is passed, so a scale
+                        // entry is written when it differs from 1. A zero result (identity
+                        // rotation, near-zero translation and unit scale) adds nothing.
+                        var cfTempl = CoepCreateFromTRANS("currCoordSys", Rotation, (Point3D)Translation, Scale);
                         if (cfTempl != IntPtr.Zero)
                         {
                             CoeUtils.CoeoAddParam(cfObj, cfTempl);
