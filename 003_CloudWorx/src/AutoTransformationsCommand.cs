@@ -155,12 +155,12 @@ public class AutoTransformationsCommand : CwExternalCommand
         this.ApplyTransform(ref origin2);
         this.ApplyRotationTransform(ref axis2);
 
-        // Cosine of 5 degrees, about 0.996; two fitted pipe axes or two picked model axes closer
-        // than 5 degrees in the same direction are rejected because their cross product, and hence
+        // Cosine of 5 degrees, about 0.996; two fitted pipe axes or two picked model axes within
+        // 5 degrees of parallel, in either direction, are rejected because their cross product, and hence
         // the rotation, becomes unstable.
         double limitDot = Math.Cos(1 * Math.PI / 180 * 5);
-        if (normal1FirstCloud.DotProduct(normal2FirstCloud) > limitDot
-            || axis1.DotProduct(axis2) > limitDot)
+        if (Math.Abs(normal1FirstCloud.DotProduct(normal2FirstCloud)) > limitDot
+            || Math.Abs(axis1.DotProduct(axis2)) > limitDot)
         {
             CrLog.ErrorBox(
                 ResManager.GetString(Resources.Error),
