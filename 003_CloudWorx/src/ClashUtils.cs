@@ -255,6 +255,10 @@ namespace CloudWorx
 						// become active.
 						_LastView = docView;
 					}
+					else
+					{
+						group.Assimilate();
+					}
 				}
 				catch (Exception e)
 				{
@@ -283,7 +287,7 @@ namespace CloudWorx
 		{
 			using (SafeTransaction trans = new SafeTransaction(uiDoc.Document, "SetTransparency " + value))
 			{
-				View view = GetActiveView(uiDoc);
+				View view = GetActiveView(uiDoc) ?? _LastView;
 				try
 				{
 					trans.Start();
