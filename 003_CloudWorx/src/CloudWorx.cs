@@ -125,10 +125,11 @@ namespace CloudWorx
             // Quick slice x axis
             XYZ v1 = view.RightDirection;
 
-            // Directions are passed through the point conversion; this only keeps them correct
-            // while that conversion adds no translation.
-            PNT3D dir0 = CrCvt.ToPNT3D(ConvertToDocumentBasis.FromXYZPoint(d, v0));
-            PNT3D dir1 = CrCvt.ToPNT3D(ConvertToDocumentBasis.FromXYZPoint(d, v1));
+            // Directions are passed through the point conversion, and the converted origin is
+            // subtracted so any translation of the basis cancels out.
+            PNT3D basisOrigin = CrCvt.ToPNT3D(ConvertToDocumentBasis.FromXYZPoint(d, XYZ.Zero));
+            PNT3D dir0 = CrCvt.ToPNT3D(ConvertToDocumentBasis.FromXYZPoint(d, v0)) - basisOrigin;
+            PNT3D dir1 = CrCvt.ToPNT3D(ConvertToDocumentBasis.FromXYZPoint(d, v1)) - basisOrigin;
 
             // Get previous origin, normal.
             if (0 != CwApi.QuickSliceFromSlice(dir0, dir1))
