@@ -83,9 +83,9 @@ namespace CloudWorx
                 return EqualsWithinAbsoluteTolerance(p1, p2);
             }
 
-            // The tolerance scales with the separation of the two points, not with their
-            // magnitude.
-            double tolerance = length * epsilon;
+            // The tolerance scales with the magnitude of the two points, not with their
+            // separation.
+            double tolerance = Math.Max(p1.Length, p2.Length) * epsilon;
             return EqualsWithinAbsoluteTolerance(p1, p2, tolerance);
         }
 
@@ -150,7 +150,7 @@ namespace CloudWorx
             }
             else
             {
-                return EqualsWithinAbsoluteTolerance(p1, p2, diff * _DistanceRelativeError);
+                return EqualsWithinAbsoluteTolerance(p1, p2, Math.Max(Math.Abs(p1), Math.Abs(p2)) * epsilon);
             }
         }
 
