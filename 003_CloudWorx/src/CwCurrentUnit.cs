@@ -422,11 +422,11 @@ public class CwCurrentUnit
         if (string.Compare(unit, "grad", true) == 0)
         {
             // "grad" and "gon" use the same factor as each other.
-            return 63.66197723675813;
+            return 0.9;
         }
         if (string.Compare(unit, "gon", true) == 0)
         {
-            return 63.66197723675813;
+            return 0.9;
         }
         // An unknown suffix is taken as degrees.
         return 1.0;
@@ -515,9 +515,8 @@ public class CwCurrentUnit
 
     public double AngleFromString(string value)
     {
-        // Unlike FromString, no spaces are skipped between the number and the suffix. "10 rad"
-        // gives the unit " rad", which does not match any known suffix and so falls back to
-        // degrees.
+        // As in FromString, spaces between the number and the suffix are skipped, so "10 rad"
+        // gives the unit "rad".
         string ls = value.TrimStart();
         int i = 0, ilen = ls.Length;
         for (; i < ilen; i++)
@@ -529,6 +528,10 @@ public class CwCurrentUnit
         }
 
         string sv = ls.Substring(0, i);
+        for (; i < ilen && ls[i] == ' '; i++)
+        {
+            continue;
+        }
         string unit = ls.Substring(i);
         double dv = double.Parse(sv);
 
