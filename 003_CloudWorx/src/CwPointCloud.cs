@@ -7,8 +7,8 @@ using SelviZa.CloudWorx.Interface;
 namespace CloudWorx
 {
 	/// <summary>
-	/// Point cloud source for the host renderer. It keeps a single iterator and reuses it across
-	/// CreatePointSetIterator calls instead of building a new one each time.
+	/// Point cloud source for the host renderer. It keeps the latest iterator and builds a new
+	/// one on each CreatePointSetIterator call.
 	/// </summary>
 	public class CwPointCloud : IPointCloudAccess
 	{
@@ -48,9 +48,9 @@ namespace CloudWorx
 				_cwPointIterator = new CwPointCloudIterator(this, rFilter, viewId);
 			}
 			else {
-				// The same iterator object is returned again, so resetting it also restarts any
-				// iterator handed out earlier. Only one read pass is live at a time.
-				_cwPointIterator.ResetIterator(this, rFilter, viewId);
+				// A separate iterator object is handed out, so freeing an iterator handed out
+				// earlier does not end this read pass.
+				_cwPointIterator = new CwPointCloudIterator(this, rFilter, viewId);
 			}
 			return _cwPointIterator;
 		}
@@ -62,7 +62,7 @@ namespace CloudWorx
 			}
 			else
 			{
-				_cwPointIterator.ResetIterator(this, rFilter, viewId);
+				_cwPointIterator = new CwPointCloudIterator(this, rFilter, viewId);
 			}
 			
 			return _cwPointIterator;
