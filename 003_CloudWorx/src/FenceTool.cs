@@ -773,9 +773,17 @@ namespace CloudWorx
                 int i = _Vertices.Count >= num ? num - 1 : _Vertices.Count;
                 string prompt = num == 0 ? ResManager.GetString(Resources.PickPoint) : str[i];
                 Selection sel = _UIDoc.Selection;
-                // PickObject throws when the user cancels, so the loop ends through that exception
-                // instead of through the null check.
-                Element revitElem = _UIDoc.Document.GetElement(sel.PickObject(ObjectType.Element, prompt));
+                // PickObject throws when the user cancels; that ends the loop and the ids picked so
+                // far are returned.
+                Element revitElem;
+                try
+                {
+                    revitElem = _UIDoc.Document.GetElement(sel.PickObject(ObjectType.Element, prompt));
+                }
+                catch (Autodesk.Revit.Exceptions.OperationCanceledException)
+                {
+                    break;
+                }
 
                 if (revitElem is null) break;
                 // The dictionary keeps element ids unique, so a curve picked twice is listed once.
