@@ -248,7 +248,7 @@ namespace CloudWorx
 
                         // The size is added only when no existing nominal diameter equals the
                         // entered one.
-                        if (conduitSizes.All(v => Math.Abs(v.NominalDiameter - _diameter) > double.Epsilon))
+                        if (conduitSizes == null || conduitSizes.All(v => Math.Abs(v.NominalDiameter - _diameter) > double.Epsilon))
                         {
                             conduitSizeSettings.AddSize(conduitStandard, new ConduitSize(_diameter, _diameter,
                                 _diameter, _diameter / 2.0, true, true));
