@@ -319,26 +319,30 @@ namespace CloudWorx
                     Vector3D extrusionVectorCW;
                     {
                         Vector3D extrusionVtne;
-                        extrusionVtne = vtEnd - vtStart;
+                        // offset direction perpendicular to the chord, in the vertical plane through it
+                        var perp = XYZ.BasisZ - extrusionVector * extrusionVector.Z;
+                        if (perp.GetLength() < 1e-9)
+                            perp = XYZ.BasisX;
+                        perp = perp.Normalize();
+                        extrusionVtne = new Point3D(start.X + perp.X, start.Y + perp.Y, start.Z + perp.Z) - vtStart;
 
                         // normalize
                         extrusionVtne = extrusionVtne.UnitVector();
                         extrusionVectorCW = extrusionVtne;
                     }
 
-                    // The offset direction along the axis is flipped so its Z sign matches the
+                    // The offset direction perpendicular to the axis is flipped so its Z sign matches the
                     // direction flag: true means Z is not negative, false means Z is not positive.
-                    // If the axis is horizontal (Z of 0), no flip happens.
+                    // If the axis is vertical (offset Z of 0), no flip happens.
                     if (direction == false && extrusionVectorCW.Z > 0.0 ||
                         direction == true && extrusionVectorCW.Z < 0.0)
                     {
                         extrusionVectorCW *= -1;
                     }
 
-                    // The arc's middle point is offset from the chord midpoint along the axis
-                    // direction by distance, and this vector also comes from the start-to-end
-                    // line. For example, with start (0,0,0), end (0,0,10) and distance 2, the
-                    // middle point is (0,0,7).
+                    // The arc's middle point is offset from the chord midpoint perpendicular to
+                    // the chord by distance. For example, with start (0,0,0), end (10,0,0),
+                    // distance 2 and direction true, the middle point is (5,0,2).
                     var mid = (start + end) / 2 + (extrusionVectorCW * distance).ToXYZ();
 
                     var path = Arc.Create(start, end, mid);
