@@ -221,7 +221,7 @@ namespace CloudWorx
 
           // Outer placement hangs the whole vertical thickness below the patch; inner adds back
           // the plain layer width, not the slope-scaled one.
-          var offset = _overlapZ - thickness;
+          var offset = _overlapZ - thickness - (_settings.AutoOffset ? _settings.Level.Elevation : 0.0);
           if (_settings.Orientation == OverlapOrientation.AlongBottoms)
           {
             offset += GetThickness();
@@ -368,7 +368,7 @@ namespace CloudWorx
         if (_slopeAngle <= HorizontalFloorMaxSlope)
         {
           // Turns a slightly tilted patch flat about its horizontal in-plane axis.
-          var rotation = Transform.CreateRotation(planeLeftWardVector, -_slopeAngle);
+          var rotation = Transform.CreateRotationAtPoint(planeLeftWardVector, -_slopeAngle, _lowestPoint);
           pointsOnPatchPlane = pointsOnPatchPlane.Select(v => rotation.OfPoint(v)).ToList();
         }
         else
