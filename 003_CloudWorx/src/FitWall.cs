@@ -165,9 +165,9 @@ namespace CloudWorx
 
 
                 // The cosine of about 85 (the constant is in radians) is near 0.087, so a normal
-                // more than roughly 5 degrees above horizontal is treated as slanted. Only an
-                // upward tilt counts, because the dot product is not taken as an absolute value.
-                this._slantedByPatch = this._side1Data.normal.DotProduct(XYZ.BasisZ) >= Math.Cos(VerticalWallSlopeLimit);
+                // more than roughly 5 degrees above horizontal is treated as slanted. A tilt either
+                // way counts, because the dot product is taken as an absolute value.
+                this._slantedByPatch = Math.Abs(this._side1Data.normal.DotProduct(XYZ.BasisZ)) >= Math.Cos(VerticalWallSlopeLimit);
 
                 XYZ side2Point;
                 if (!this.GetWallThickness(out this._thicknessFitted, out this._fittedWallThickness, out side2Point))
@@ -310,6 +310,10 @@ namespace CloudWorx
             if (this.Slanted)
             {
                 Util.DoTransaction(this._document, "Slanted wall creation", () => wall = Wall.Create(this._document, this._baseLine, this._wallSettings.baseLevel.Id, structural));
+                if (wall != null)
+                {
+                    Util.DoTransaction(this._document, "Setting wall type", () => (wall as Wall).WallType = this._wallType);
+                }
             }
             else
             {
@@ -322,7 +326,7 @@ namespace CloudWorx
                 }
 
                 // The type is set in a second transaction, after the wall exists. Slanted walls
-                // keep the default type here.
+                // get their type the same way in their own branch.
                 if (Util.DoTransaction(this._document, "Setting wall type", () => (wall as Wall).WallType = this._wallType) == TransactionStatus.RolledBack)
                 {
                     return null;
@@ -513,7 +517,7 @@ namespace CloudWorx
                 {
                     // The cross section is set in its own transaction before the slant angle, so
                     // the slant parameter is only set after the wall has been switched to slanted.
-                    this.wall.get_Parameter(BuiltInParameter.WALL_CROSS_SECTION).Set(0);
+                    this.wall.get_Parameter(BuiltInParameter.WALL_CROSS_SECTION).Set((int)WallCrossSection.SingleSlanted);
                 }
                 );
 
