@@ -185,6 +185,20 @@ namespace CloudWorx
                 }
             }
 
+            // the second pipe is committed but unusable: remove it before falling back
+            if (pipe != null)
+            {
+                using (var tx = new SafeTransaction(_document, "remove pipe axis"))
+                {
+                    tx.Start();
+                    _document.Delete(pipe.Id);
+                    if (tx.Commit() != TransactionStatus.Committed)
+                    {
+                        throw new Exception($"failed to commit transaction [{tx.GetName()}]");
+                    }
+                }
+            }
+
             // create a single PipeCylinder flag in a placeholder segment: only useful to get the synchonization status right
             try
             {
