@@ -306,6 +306,12 @@ namespace CloudWorx
                                 return pipe;
                             }
                         }
+                        using (SafeTransaction delTrans = new SafeTransaction(_document, "remove pipe axis"))
+                        {
+                            delTrans.Start();
+                            _document.Delete(pipe.Id);
+                            delTrans.Commit();
+                        }
                     }
                 }
             }
