@@ -251,7 +251,7 @@ public class FittingSection : CwExternalCommandModeling
                             CwDouble3D center = ConvertToDocumentBasis
                                 .FromXYZPoint(uidoc.Document, arc.Center);
                             CwDouble3D normal = ConvertToDocumentBasis
-                                .FromXYZPoint(uidoc.Document, arc.Normal);
+                                .FromXYZVector(uidoc.Document, arc.Normal);
 
                             Vector3D tempVec = new Vector3D(normal.X, normal.Y,
                                 normal.Z);
