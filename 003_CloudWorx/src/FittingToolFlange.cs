@@ -470,9 +470,13 @@ namespace CloudWorx
                 XYZ xAxis = XYZ.BasisX;
                 XYZ upAxis = Util.ToXYZ(_FlangeState._Axis).Normalize();
                 XYZ axis = xAxis.CrossProduct(upAxis).Normalize();
+                if (axis.IsAlmostEqualTo(XYZ.Zero) && upAxis.DotProduct(xAxis) < 0)
+                {
+                    axis = XYZ.BasisZ;
+                }
 
-                // If the flange axis is parallel to X, the cross product is zero and no rotation
-                // is needed or possible.
+                // If the flange axis points along +X, the cross product is zero and no rotation
+                // is needed. Along -X, it is turned half a turn about Z.
                 if (!axis.IsAlmostEqualTo(XYZ.Zero))
                 {
                     Line rotationAxis = Line.CreateBound(point, point + axis);
