@@ -41,10 +41,11 @@ namespace CloudWorx
             using (var transactionGroup = new TransactionGroup(doc))
             {
                 transactionGroup.Start("Import COE");
+                ImportCoeController controller = null;
 
                 try
                 {
-                    var controller = new ImportCoeController(app);
+                    controller = new ImportCoeController(app);
 
                     // The path starts out empty, so the file dialog is always shown. Closing it
                     // without a choice skips the import but still cleans up and commits.
@@ -105,12 +106,17 @@ namespace CloudWorx
                 {
                     try
                     {
-                        transactionGroup.Assimilate();
+                        if (controller != null)
+                        {
+                            controller.Cleanup();
+                        }
                     }
-                    catch (Exception)
+                    finally
                     {
-                        transactionGroup.RollBack();
-                        return Autodesk.Revit.UI.Result.Failed;
+                        if (transactionGroup.GetStatus() != Autodesk.Revit.DB.TransactionStatus.RolledBack)
+                        {
+                            transactionGroup.RollBack();
+                        }
                     }
                     return Autodesk.Revit.UI.Result.Failed;
                 }
