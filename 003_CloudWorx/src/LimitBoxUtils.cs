@@ -65,13 +65,17 @@ namespace CloudWorx
             // quaternion is of unit length. 
             // So we only need to use corner2 - corner0 and corner3 - corner0 to get the whole picture
             var cornerPoints = GetLimitBoxCorners(center, size, quaternion);
-            // Max is read component-wise from the three adjacent corners, so it matches the real
-            // box only when the rotation keeps the axes along X, Y and Z; any other rotation gives
-            // a wrong box.
+            // All eight corners are built from the three edges, and Min and Max are taken
+            // component-wise over them, so the axis-aligned box encloses the rotated box.
+            var o = cornerPoints[0];
+            var a = cornerPoints[1] - o;
+            var b = cornerPoints[2] - o;
+            var c = cornerPoints[3] - o;
+            var all = new[] { o, o + a, o + b, o + c, o + a + b, o + a + c, o + b + c, o + a + b + c };
             return new BoundingBoxXYZ()
             {
-                Min = cornerPoints[0],
-                Max = new XYZ(cornerPoints[1].X, cornerPoints[2].Y, cornerPoints[3].Z)
+                Min = new XYZ(all.Min(p => p.X), all.Min(p => p.Y), all.Min(p => p.Z)),
+                Max = new XYZ(all.Max(p => p.X), all.Max(p => p.Y), all.Max(p => p.Z))
             };
         }
     }
