@@ -255,12 +255,12 @@ namespace CloudWorx
 
             // Decode the attributes
             int promptsCount = prompts == null ? 0 : prompts.Length;
-            int[] attrib_props = new int[promptsCount];
+            int[] attrib_props = new int[Math.Max(promptsCount, 1)];
             // Each prompt takes two bits of toolParam, lowest bits first. For example 0b0110 gives
             // prompt 0 the value 2 and prompt 1 the value 1. A value of 1 means pick from the
             // model. Any other value means fit from the point cloud.
             int attrib = toolParam;
-            for (int i = 0; i < promptsCount; ++i)
+            for (int i = 0; i < attrib_props.Length; ++i)
             {
                 attrib_props[i] = attrib & 3;
                 attrib >>= 2;
@@ -270,7 +270,7 @@ namespace CloudWorx
             {
                 // Once the picks outnumber the prompts, the last prompt is repeated for every
                 // further pick.
-                int index = _Vertices.Count / 2 >= promptsCount ? promptsCount - 1 : _Vertices.Count / 2;
+                int index = _Vertices.Count / 2 >= promptsCount ? Math.Max(promptsCount - 1, 0) : _Vertices.Count / 2;
 
                 string msg;
                 if (promptsCount == 0)
@@ -375,9 +375,9 @@ namespace CloudWorx
 
             // Decode the attributes
             int promptsCount = prompts == null ? 0 : prompts.Length;
-            int[] attrib_props = new int[promptsCount];
+            int[] attrib_props = new int[Math.Max(promptsCount, 1)];
             int attrib = toolParam;
-            for (int i = 0; i < promptsCount; ++i)
+            for (int i = 0; i < attrib_props.Length; ++i)
             {
                 attrib_props[i] = attrib & 3;
                 attrib >>= 2;
@@ -385,7 +385,7 @@ namespace CloudWorx
 
             while (true)
             {
-                int index = _Vertices.Count / 2 >= promptsCount ? promptsCount - 1 : _Vertices.Count / 2;
+                int index = _Vertices.Count / 2 >= promptsCount ? Math.Max(promptsCount - 1, 0) : _Vertices.Count / 2;
 
                 string msg;
                 if (promptsCount == 0)
@@ -482,9 +482,9 @@ namespace CloudWorx
             bool mustConfirm = false;
             // Decode the attributes
             int promptsCount = prompts == null ? 0 : prompts.Length;
-            int[] attrib_props = new int[promptsCount];
+            int[] attrib_props = new int[Math.Max(promptsCount, 1)];
             int attrib = toolParam;
-            for (int i = 0; i < promptsCount; ++i)
+            for (int i = 0; i < attrib_props.Length; ++i)
             {
                 attrib_props[i] = attrib & 3;
                 attrib >>= 2;
@@ -492,7 +492,7 @@ namespace CloudWorx
             while (true)
             {
                 // As the 3D vertices keep growing, the prompt will remain the last one
-                int index = _Vertices.Count >= promptsCount ? promptsCount - 1 : _Vertices.Count;
+                int index = _Vertices.Count >= promptsCount ? Math.Max(promptsCount - 1, 0) : _Vertices.Count;
 
                 string msg;
                 if (promptsCount == 0)
