@@ -23,7 +23,7 @@ public class QuickSliceWorkplaneSwitcher : IDisposable
         }
             
         View curView = CloudWorxProj.GetActiveView(_uidoc);
-        prevPlane = curView.SketchPlane.GetPlane();
+        prevPlane = curView.SketchPlane?.GetPlane();
         view3d = curView as View3D;
         prevOrient = view3d?.GetOrientation();
         SketchUtils.OrientQuickSlice(_uidoc);
@@ -36,7 +36,10 @@ public class QuickSliceWorkplaneSwitcher : IDisposable
     {
         if (uidoc != null)
         {
-            WorkPlaneUtils.SetCurrentWorkPlane(uidoc, prevPlane.Origin, prevPlane.XVec, prevPlane.YVec, prevPlane.Normal);
+            if (prevPlane != null)
+            {
+                WorkPlaneUtils.SetCurrentWorkPlane(uidoc, prevPlane.Origin, prevPlane.XVec, prevPlane.YVec, prevPlane.Normal);
+            }
             // The orientation is restored only when the active view was a 3D view.
             view3d?.SetOrientation(prevOrient);
         }
