@@ -156,7 +156,7 @@ public class RenderPointList {
     newbudg = Math.Max (newbudg, 32);
     if (_PrefetchVisualPoints == null) {
       _PrefetchVisualPoints = new CloudPoint[newbudg];
-    } else if (_PrefetchBudget > _PrefetchVisualPoints.Length) {
+    } else if (newbudg > _PrefetchVisualPoints.Length) {
       _PrefetchVisualPoints = new CloudPoint[newbudg];
     }
     _PrefetchCount = 0;
