@@ -29,10 +29,9 @@ namespace CloudWorx
             CreateMassExtrusion(massDoc, polygonPoints, normal);
 
 
-            // The random file name has no directory, so the family is saved relative to the
-            // process working directory, and its name without extension becomes the family name
-            // looked up after loading.
-            string temp_path = Path.GetRandomFileName();
+            // The family is saved under a random .rfa name in the user's temp directory, and its
+            // name without extension becomes the family name looked up after loading.
+            string temp_path = Path.Combine(Path.GetTempPath(), Path.ChangeExtension(Path.GetRandomFileName(), ".rfa"));
             string _family_name = Path.GetFileNameWithoutExtension(temp_path);
             var _temp_rfa_path = temp_path;
             if (File.Exists(_temp_rfa_path))
