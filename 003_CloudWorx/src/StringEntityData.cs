@@ -32,7 +32,14 @@ namespace CloudWorx
 
             //documentation https://knowledge.autodesk.com/search-result/caas/simplecontent/content/schemabuilder-class.html#
             // GUID is generated in that URL as well
-            var builder = new SchemaBuilder(new Guid("2E453C22-B8FF-466B-A76D-AB25EF8E32E2"));
+            var schemaGuid = new Guid("2E453C22-B8FF-466B-A76D-AB25EF8E32E2");
+            _Schema = Schema.Lookup(schemaGuid);
+            if (_Schema != null)
+            {
+                return _Schema;
+            }
+
+            var builder = new SchemaBuilder(schemaGuid);
             builder.SetReadAccessLevel(AccessLevel.Public);
             builder.SetWriteAccessLevel(AccessLevel.Public);
             // The schema and field name must stay unchanged, together with the GUID, or entities
