@@ -31,13 +31,13 @@ namespace CloudWorx.Tools.AlignToModel.Manual
       if (CompareUtils.EqualsWithinAbsoluteTolerance(Math.Abs(yAxisRotationAngle), invalidYAngleInRadians, acceptableToleranceForGimbalLock)
             || CompareUtils.EqualsWithinAbsoluteTolerance(Math.Abs(yAxisRotationAngle), invalidYAngleInRadiansPlusHalfOfCircle, acceptableToleranceForGimbalLock))
       {
-        // An angle just above the locked value is pushed further up, and any other is pushed down,
+        // An angle whose magnitude is just above the locked value is pushed further up, and any other is pushed down,
         // by the tolerance. For example, π/2 − 1e-7 becomes π/2 − 1e-6.
-        if(Math.Abs(yAxisRotationAngle) > invalidYAngleInRadians || Math.Abs(yAxisRotationAngle) > invalidYAngleInRadiansPlusHalfOfCircle)
+        if(Math.Abs(yAxisRotationAngle) > (Math.Abs(yAxisRotationAngle) > Math.PI ? invalidYAngleInRadiansPlusHalfOfCircle : invalidYAngleInRadians))
         {
-          return yAxisRotationAngle + acceptableToleranceForGimbalLock;
+          return yAxisRotationAngle + Math.Sign(yAxisRotationAngle) * acceptableToleranceForGimbalLock;
         }
-        return yAxisRotationAngle - acceptableToleranceForGimbalLock;
+        return yAxisRotationAngle - Math.Sign(yAxisRotationAngle) * acceptableToleranceForGimbalLock;
       }
       return yAxisRotationAngle;
     }
