@@ -79,8 +79,8 @@ namespace CloudWorx.Tools.ConnectMepCurves.ConnectorAnalyzers
         PipeInsulation? pipeInsulation = GetPipeInslationFromPipe(pipeToGetParameters);   
         if (pipeInsulation != null) 
         {
-            // Only the thickness is copied, and no explicit insulation type is given.
-            PipeInsulation.Create(_document, pipe.Id, ElementId.InvalidElementId, pipeInsulation.Thickness);
+            // The thickness and the insulation type of the source insulation are copied.
+            PipeInsulation.Create(_document, pipe.Id, pipeInsulation.GetTypeId(), pipeInsulation.Thickness);
         }
       });
       return pipe!;
