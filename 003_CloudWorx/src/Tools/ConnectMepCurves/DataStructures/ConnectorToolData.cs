@@ -171,14 +171,15 @@ namespace CloudWorx.Tools.ConnectMepCurves.DataStructures
                     break;
                 case MepSystemType.Conduit:
                     centerRadiusFamilyName = "Conduit Elbow - without Fittings - RNC";
+                    isForProject = true;
                     break;
                 default:
                     throw new UnsupportedMepTypeException(MepSystemType);
             }
 
-            // Only the library duct families get the "M_" prefix in imperial documents. The pipe,
-            // conduit and oval names stay unchanged.
-            if (Document.DisplayUnitSystem == DisplayUnit.IMPERIAL && isForProject)
+            // Only the library duct and conduit families get the "M_" prefix in metric documents.
+            // The pipe and oval names stay unchanged.
+            if (Document.DisplayUnitSystem == DisplayUnit.METRIC && isForProject)
                 centerRadiusFamilyName = "M_" + centerRadiusFamilyName;
 
             return centerRadiusFamilyName;
