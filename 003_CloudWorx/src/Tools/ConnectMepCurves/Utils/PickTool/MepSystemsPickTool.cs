@@ -101,13 +101,13 @@ namespace CloudWorx.Tools.ConnectMepCurves.Utils.PickTool
                 {
                     InsulationLiningBase = pipeInsulation;
                     ElementId elementId = pipeInsulation.HostElementId;
-                    mepCurve = (Pipe)_document.GetElement(elementId);
+                    mepCurve = _document.GetElement(elementId) as Pipe;
                 }
                 else if (element is DuctInsulation ductInsulation)
                 {
                     InsulationLiningBase = ductInsulation;
                     ElementId elementId = ductInsulation.HostElementId;
-                    mepCurve = (Duct)_document.GetElement(elementId);
+                    mepCurve = _document.GetElement(elementId) as Duct;
                 }
                 else if (element is MEPCurve curve)
                 {
@@ -122,7 +122,7 @@ namespace CloudWorx.Tools.ConnectMepCurves.Utils.PickTool
 
                 // Curved or arc-based elements are rejected, because the later helpers cast the
                 // location to a Line.
-                if (mepCurve.Location is LocationCurve { Curve: Line })
+                if (mepCurve?.Location is LocationCurve { Curve: Line })
                 {
                     return true;
                 }
