@@ -216,7 +216,10 @@ public abstract partial class BaseFamilySymbolChooseForm : Form, IChooseFamilySy
     if (!CreateNewFamilySymbol)
     {
       int firstRow = TypesDataGridView.Rows.GetFirstRow(DataGridViewElementStates.Selected);
-      SelectedFamilySymbol = (FamilySymbol)_sortedTypes[firstRow].Type;
+      if (firstRow >= 0)
+      {
+        SelectedFamilySymbol = (FamilySymbol)_sortedTypes[firstRow].Type;
+      }
     }
   }
 
