@@ -75,13 +75,13 @@ namespace CloudWorx.UIDialog.Helpers
             {
                 if (value != null)
                 {
-                    // Index i is off by one here: this combo box starts with the "Unconnected"
+                    // The item index is shifted by one here: this combo box starts with the "Unconnected"
                     // entry, so level i sits at item i + 1.
                     for (int i = 0; i < _levels.Count; ++i)
                     {
                         if (_levels[i].LevelName == value.Name)
                         {
-                            _topConstraintLevelComboBox.SelectedIndex = i;
+                            _topConstraintLevelComboBox.SelectedIndex = i + 1;
                         }
                     }
                 }
