@@ -324,9 +324,16 @@ namespace CloudWorx.UIDialog
             if (!CreateNewType)
             {
                 // Relies on row index matching RectObjectDatas order; with no rows selected
-                // GetFirstRow returns -1 and the lookup would fail.
+                // GetFirstRow returns -1, SelectedType stays null and the dialog counts as cancelled.
                 var firstRow = this.TypesDataGridView.Rows.GetFirstRow(DataGridViewElementStates.Selected);
-                SelectedType = _data.RectObjectDatas[firstRow].Type;
+                if (firstRow >= 0)
+                {
+                    SelectedType = _data.RectObjectDatas[firstRow].Type;
+                }
+                else
+                {
+                    DialogResult = DialogResult.Cancel;
+                }
             }
         }
 
