@@ -868,7 +868,9 @@ namespace CloudWorx
         {
             return document
                 .GetElements<InsulationLiningBase>()
-                .SingleOrDefault(v => v.HostElementId == element.Id);
+                .Where(v => v.HostElementId == element.Id)
+                .OrderBy(v => v is Autodesk.Revit.DB.Mechanical.DuctLining)
+                .FirstOrDefault();
         }
 
         public static void EnsureFamilyImported(this Document _document, string familyName, string pathToRfa, out Family family, BuiltInCategory category = BuiltInCategory.INVALID)
