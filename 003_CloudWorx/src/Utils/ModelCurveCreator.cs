@@ -90,12 +90,19 @@ namespace CloudWorx.Utils
             var xPoint = RevitUtil.ProjectOnto(_planeToProjectOn, ellipse.Center + ellipse.XDirection * ellipse.RadiusX);
             var yPoint = RevitUtil.ProjectOnto(_planeToProjectOn, ellipse.Center + ellipse.YDirection * ellipse.RadiusY);
 
-            // The first half runs from 0 to PI whatever the source's bounds are, and an unbound
-            // ellipse gets a second half from PI to 2PI.
-            curves.Add(CreateEllipseModelCurve(centerPoint, xPoint, yPoint, 0, System.Math.PI));
-            if (!ellipse.IsBound)
+            // A bound ellipse keeps its own parameter range and an unbound one runs from 0 to 2PI.
+            // A closed range is split into two halves at its middle parameter.
+            var startParameter = ellipse.IsBound ? ellipse.GetEndParameter(0) : 0;
+            var endParameter = ellipse.IsBound ? ellipse.GetEndParameter(1) : 2 * System.Math.PI;
+            if (endParameter - startParameter >= 2 * System.Math.PI - 1e-9)
             {
-                curves.Add(CreateEllipseModelCurve(centerPoint, xPoint, yPoint, System.Math.PI, 2 * System.Math.PI));
+                var midParameter = (startParameter + endParameter) / 2;
+                curves.Add(CreateEllipseModelCurve(centerPoint, xPoint, yPoint, startParameter, midParameter));
+                curves.Add(CreateEllipseModelCurve(centerPoint, xPoint, yPoint, midParameter, endParameter));
+            }
+            else
+            {
+                curves.Add(CreateEllipseModelCurve(centerPoint, xPoint, yPoint, startParameter, endParameter));
             }
 
             return curves;
