@@ -107,7 +107,7 @@ namespace CloudWorx.Utils.PickTools
 
         private int GetTotalElementsCount()
         {
-            return new FilteredElementCollector(_document, _activeVIew.Id).Count();
+            return new FilteredElementCollector(_document, _activeVIew.Id).WhereElementIsNotElementType().GetElementCount();
         }
     }
 }
