@@ -76,11 +76,10 @@ namespace CloudWorx.Utils.WallUtils
             {
                 var sbuilder = new System.Text.StringBuilder(200);
                 sbuilder.Append("Error map:\n");
-                // Aggregate throws on an empty sequence, so this needs at least one entry in each
-                // map.
-                sbuilder.Append(errorMap.Select(v => $"{v.Key} {v.Value}").Aggregate((s1, s2) => $"{s1}\n{s2}"));
+                // Each map is joined into text; an empty map adds nothing.
+                sbuilder.Append(string.Join("\n", errorMap.Select(v => $"{v.Key} {v.Value}")));
                 sbuilder.Append("\nTwo layer errors map:\n");
-                sbuilder.Append(twoLayerErrorMap.Select(v => $"{v.Key} {v.Value}").Aggregate((s1, s2) => $"{s1}{s2}"));
+                sbuilder.Append(string.Concat(twoLayerErrorMap.Select(v => $"{v.Key} {v.Value}")));
                 CrLog.ErrorBox("CompoundStructure is Invalid", $"WallType = {wallType.Name} Thickness={thickness}", sbuilder.ToString());
                 return;
             }
