@@ -187,11 +187,14 @@ public class WallFromModelCurves
                         Wall wall = Wall.Create(_document, offset, wallTypeId,
                             levelElementId, _wallHeight, _wallOffset, false,
                             _document.ActiveView.Discipline == ViewDiscipline.Structural);
-                        // This stores the enum's integer value directly into the key reference
-                        // parameter, so the order of the enum members matters.
+                        // The location line is the face lying on the curve: the body was shifted
+                        // off it, so it is the face on the side away from the body.
+                        WallLocationLine keyRef = wallLocationOffset == 0.0 ? WallLocationLine.WallCenterline
+                            : (offset.Evaluate(0.5, true) - crv.Evaluate(0.5, true)).DotProduct(wall.Orientation) > 0
+                                ? WallLocationLine.FinishFaceInterior : WallLocationLine.FinishFaceExterior;
                         wall.get_Parameter(BuiltInParameter
                                 .WALL_KEY_REF_PARAM)
-                            .Set((int)_wallLocation);
+                            .Set((int)keyRef);
 
                         _wallCreatorUtil.SetWallTopConstraint(wall, _wallTopConstraintLevel);
                         n++;
