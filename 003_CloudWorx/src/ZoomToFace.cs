@@ -74,7 +74,7 @@ public class ZoomToFace : IExternalCommand
         var viewOrientation = new ViewOrientation3D(XYZ.Zero, upVec, -normalVector);
         //make sure the camera faces the surface
         //the view orientation only sets the directions
-        activeView.SetOrientation(viewOrientation);
+        Util.DoTransaction(_document, "View orientation", () => activeView.SetOrientation(viewOrientation));
 
         // The UIView for the active view is looked up again because the zoom has to be done
         // through the open UI view, not the View element.
