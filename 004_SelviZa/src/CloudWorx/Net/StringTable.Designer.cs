@@ -504,6 +504,21 @@ namespace CloudWorx.Net {
         /// Looks up a localized string similar to Matrix: [{0} x {1}]({2}, {3}) . and returns it.
         /// </summary>
         /// <remarks>
+        /// MatrixFormat can take 4 string parameters.
+        /// </remarks>
+        internal static string MatrixFormat(object arg0, object arg1, object arg2, object arg3) {
+            object[] args = new object[4];
+            args[0] = arg0;
+            args[1] = arg1;
+            args[2] = arg2;
+            args[3] = arg3;
+            return string.Format(StringTable.Culture, global::CloudWorx.Net.StringTable.ResourceManager.GetString(StringTable.Matrix.ResourceId, StringTable.Culture), args[0], args[1], args[2], args[3]);
+        }
+
+        /// <summary>
+        /// Looks up a localized string similar to Matrix: [{0} x {1}]({2}, {3}) . and returns it.
+        /// </summary>
+        /// <remarks>
         /// MatrixFormat can take 2 string parameters.
         /// </remarks>
         internal static string MatrixFormat(global::System.Globalization.CultureInfo overrideCulture, object arg0, object arg1) {
@@ -2330,6 +2345,19 @@ namespace CloudWorx.Net {
         /// ({0}). and returns it.
         /// </summary>
         /// <remarks>
+        /// MissingConstructorsFormat can take 1 string parameter.
+        /// </remarks>
+        internal static string MissingConstructorsFormat(object arg0) {
+            object[] args = new object[1];
+            args[0] = arg0;
+            return string.Format(StringTable.Culture, global::CloudWorx.Net.StringTable.ResourceManager.GetString(StringTable.MissingConstructors.ResourceId, StringTable.Culture), args[0]);
+        }
+
+        /// <summary>
+        /// Looks up a localized string similar to Subclass does not have one or more of the following constructors:
+        /// ({0}). and returns it.
+        /// </summary>
+        /// <remarks>
         /// MissingConstructorsFormat can take no parameters.
         /// </remarks>
         internal static string MissingConstructorsFormat(global::System.Globalization.CultureInfo overrideCulture) {
@@ -2442,6 +2470,18 @@ namespace CloudWorx.Net {
         /// Looks up a localized string similar to String ({0}). and returns it.
         /// </summary>
         /// <remarks>
+        /// String1Format can take 1 string parameter.
+        /// </remarks>
+        internal static string String1Format(object arg0) {
+            object[] args = new object[1];
+            args[0] = arg0;
+            return string.Format(StringTable.Culture, global::CloudWorx.Net.StringTable.ResourceManager.GetString(StringTable.String1.ResourceId, StringTable.Culture), args[0]);
+        }
+
+        /// <summary>
+        /// Looks up a localized string similar to String ({0}). and returns it.
+        /// </summary>
+        /// <remarks>
         /// String1Format can take no parameters.
         /// </remarks>
         internal static string String1Format(global::System.Globalization.CultureInfo overrideCulture) {
@@ -2471,6 +2511,19 @@ namespace CloudWorx.Net {
         internal static string WrongNumStringsFormat() {
             object[] args = new object[0];
             return string.Format(StringTable.Culture, global::CloudWorx.Net.StringTable.ResourceManager.GetString(StringTable.WrongNumStrings.ResourceId, StringTable.Culture), args);
+        }
+
+        /// <summary>
+        /// Looks up a localized string similar to Wrong number of strings. Found {0}, but expected {1}. and returns it.
+        /// </summary>
+        /// <remarks>
+        /// WrongNumStringsFormat can take 2 string parameters.
+        /// </remarks>
+        internal static string WrongNumStringsFormat(object arg0, object arg1) {
+            object[] args = new object[2];
+            args[0] = arg0;
+            args[1] = arg1;
+            return string.Format(StringTable.Culture, global::CloudWorx.Net.StringTable.ResourceManager.GetString(StringTable.WrongNumStrings.ResourceId, StringTable.Culture), args[0], args[1]);
         }
 
         /// <summary>
