@@ -48,6 +48,9 @@ namespace SelviZa.CloudWorx.UIControls
         [DllImport("user32.Dll")]
         public static extern IntPtr RemoveMenu(int hMenu, int nPosition, long wFlags);
 
+        [DllImport("user32.Dll", EntryPoint = "RemoveMenu")]
+        private static extern IntPtr RemoveMenuItem(int hMenu, int nPosition, int wFlags);
+
         [DllImport("User32.Dll")]
         public static extern IntPtr GetSystemMenu(int hWnd, bool bRevert);
 
@@ -71,8 +74,8 @@ namespace SelviZa.CloudWorx.UIControls
             IntPtr menucount = GetMenuItemCount(hMenu.ToInt32());
             // The last entry is removed first, so position count-2 still refers to the original
             // second-to-last entry.
-            RemoveMenu(hMenu.ToInt32(), menucount.ToInt32() - 1, MF_BYPOSITION | MF_DISABLED);
-            RemoveMenu(hMenu.ToInt32(), menucount.ToInt32() - 2, MF_BYPOSITION | MF_DISABLED);
+            RemoveMenuItem(hMenu.ToInt32(), menucount.ToInt32() - 1, MF_BYPOSITION | MF_DISABLED);
+            RemoveMenuItem(hMenu.ToInt32(), menucount.ToInt32() - 2, MF_BYPOSITION | MF_DISABLED);
             DrawMenuBar(hWnd);
         }
     }
