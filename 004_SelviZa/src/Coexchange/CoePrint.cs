@@ -505,7 +505,10 @@ namespace SelviZa.Coexchange
 						if (string.Compare(name, 0, "Header", 0, 6) == 0 ||
 							string.Compare(name, 0, "Layer", 0, 5) == 0 ||
 							string.Compare(name, 0, "ModelSpace", 0, 10) == 0)
+						{
+							CoeUtils.CoeoUnRef(ref pObj);
 							continue;
+						}
 					}
 
 					// prefix is passed as the format string, so it is written before each object.
