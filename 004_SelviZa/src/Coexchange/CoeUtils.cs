@@ -796,7 +796,7 @@ namespace SelviZa.Coexchange
         }
 
         /// <summary>
-        /// Each element is read as a 2-byte managed char from the native buffer.
+        /// Each element is read as one ANSI byte from the native buffer and widened to a managed char.
         /// </summary>
         public unsafe static int CoepGetCharArray(IntPtr pParam, out char[] pArray)
         {
@@ -807,9 +807,9 @@ namespace SelviZa.Coexchange
             if (1 == CoepGetCharArray(pParam, ref unmanagedArray, out count))
             {
                 pArray = new char[count];
-                char* unmanagedArrayPtr = (char*)unmanagedArray;
+                byte* unmanagedArrayPtr = (byte*)unmanagedArray;
                 for (int i = 0; i < count; i++)
-                    pArray[i] = unmanagedArrayPtr[i];
+                    pArray[i] = (char)unmanagedArrayPtr[i];
                 return 1;
             }
             else
