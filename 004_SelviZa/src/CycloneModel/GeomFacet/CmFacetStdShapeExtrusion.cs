@@ -181,7 +181,7 @@ namespace SelviZa.CycloneModel.GeomFacet
 			int startId = 2*Element.VertexCount;
 			int endId = numVertexs - 4;
 
-			for (int i=startId; i < endId; i += 4)
+			for (int i=startId; i <= endId; i += 4)
 				tri.AddTriStrip(CmTriStrip.CreateFanStrip(i, i+1, 3));
 
 			Tesselations.Add(tri);
