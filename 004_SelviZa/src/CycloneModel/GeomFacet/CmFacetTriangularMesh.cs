@@ -27,7 +27,7 @@ namespace SelviZa.CycloneModel.GeomFacet
 			// approximated.
 			const double maxError = 1E-5;
 
-			var tri = new CmTriTesselation(Element.Origin, Element.Vertices, Element.Colors, Element.Normals, Element.Appearance.DiffusionColor);
+			var tri = new CmTriTesselation(Element.Origin - Offset, Element.Vertices, Element.Colors, Element.Normals, Element.Appearance.DiffusionColor);
 			tri.EntityId = Element.GetHashCode();
 			tri.ApproximationError = maxError;
 
@@ -59,7 +59,7 @@ namespace SelviZa.CycloneModel.GeomFacet
 
 			Tesselations.Add(tri);
 
-			var line = new CmLineTesselation(Element.Origin, Element.Vertices);
+			var line = new CmLineTesselation(Element.Origin - Offset, Element.Vertices);
 			line.EntityId = Element.GetHashCode();
 			line.ApproximationError = maxError;
 
