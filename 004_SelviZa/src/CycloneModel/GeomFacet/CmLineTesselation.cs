@@ -323,14 +323,15 @@ namespace SelviZa.CycloneModel.GeomFacet
 					}
 				}
 
-				// A root counts only when it lies within the segment, 0 <= t <= length; root1 is
+				// A root counts only when it lies within the segment, 0 <= t <= length, and on the
+				// front half of the cone; root1 is
 				// tried before root2, so the first root in range is returned.
-				if (root1 >= 0 && root1 <= length)
+				if (root1 >= 0 && root1 <= length && ((p1 + root1 * r) - O).Dot(d) <= 0)
 				{
 					pt = p1 + root1 * r;
 					return true;
 				}
-				if (root2 >= 0 && root2 <= length)
+				if (root2 >= 0 && root2 <= length && ((p1 + root2 * r) - O).Dot(d) <= 0)
 				{
 					pt = p1 + root2 * r;
 					return true;
