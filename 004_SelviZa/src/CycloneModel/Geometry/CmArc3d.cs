@@ -182,6 +182,7 @@ namespace SelviZa.CycloneModel.Geometry
             _Rotation = temp.Rotation;
             // Assumes uniform scale. The sweep angle is kept unchanged.
             _Radius *= transform.Scale;
+            _BoundingBox = null;
         }
 
         #endregion
@@ -207,8 +208,7 @@ namespace SelviZa.CycloneModel.Geometry
         #region - CmRenderable -
 
         /// <summary>
-        /// The result is cached after the first call. A later transform leaves the cached box as it
-        /// was.
+        /// The result is cached after the first call. A later transform clears the cached box.
         /// </summary>
         public override bool GetBoundingBox(out CmBbox3d pBbox)
         {
