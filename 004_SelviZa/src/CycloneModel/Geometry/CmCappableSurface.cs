@@ -240,8 +240,10 @@ namespace SelviZa.CycloneModel.Geometry
                 if (!HasEllipticCapAt(j))
 					continue;
                 CmSurface pCap = GetCapAt(j);
-				if (pCap == null || !pCap.GetBoundingBox(out pBbox))
+				CmBbox3d capBox;
+				if (pCap == null || !pCap.GetBoundingBox(out capBox))
 					continue;
+				pBbox = capBox;
 
 				if (j == 0)
 				{
@@ -255,7 +257,8 @@ namespace SelviZa.CycloneModel.Geometry
 				}
 			}
 
-			_BoundingBox = pBbox;
+			if (bSuccess)
+				_BoundingBox = pBbox;
 
 			return bSuccess;
 		}
