@@ -196,7 +196,7 @@ namespace SelviZa.CycloneModel.Geometry
 
             // Per axis i, a circle of radius r in the X/Y plane extends r * sqrt(X[i]^2 + Y[i]^2);
             // e.g. with Z along world z, the extent in z is 0 and in x is r.
-            double maxRad = MinRadius;
+            double maxRad = Radius1;
             for (int i = 0; i < 3; i++)
             {
                 double dist = maxRad * Math.Sqrt(bV[i] * bV[i] + nV[i] * nV[i]);
@@ -206,9 +206,9 @@ namespace SelviZa.CycloneModel.Geometry
 
             Vector3D offset = Height * aV;
             or = or + offset;
-            // The top circle's extent is computed from MaxRadius, and the bottom one's above from
-            // MinRadius.
-            maxRad = MaxRadius;
+            // The top circle's extent is computed from Radius2, and the bottom one's above from
+            // Radius1.
+            maxRad = Radius2;
             for (int i = 0; i < 3; i++)
             {
                 double dist = maxRad * Math.Sqrt(bV[i] * bV[i] + nV[i] * nV[i]);
