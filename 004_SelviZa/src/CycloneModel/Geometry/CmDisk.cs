@@ -78,7 +78,13 @@ namespace SelviZa.CycloneModel.Geometry
             double distRadSqr = vecZAxis.LengthSquared;
             // Over the disk, the answer is the signed axial distance; beyond the outer radius, it
             // is the unsigned distance to the rim, e.g. radial gap 3 and height 4 give 5.
-            if (distRadSqr < _EndRadius * _EndRadius)
+            if (distRadSqr < _StartRadius * _StartRadius)
+            {
+                double currRad = _StartRadius - Math.Sqrt(distRadSqr);
+                rDistance = Math.Sqrt(currRad * currRad + distAlongAxis * distAlongAxis);
+                return true;
+            }
+            else if (distRadSqr < _EndRadius * _EndRadius)
             {
                 rDistance = distAlongAxis;
                 return true;
