@@ -246,6 +246,7 @@ namespace SelviZa.CycloneModel.Geometry
                 for (i = 0; i < 3; i++)
                 {
                     Vector3D ext = new Vector3D(0.0);
+                    tmpVec = new Vector3D(0.0);
                     ext[i] = majorRangeDir[i];
                     tmpVec[i] = wholeRangeDir[i];
 
