@@ -221,6 +221,7 @@ namespace SelviZa.CycloneModel.Geometry
             double scale = transform.Scale;
             _RadiusX *= scale;
             _RadiusY *= scale;
+            _BoundingBox = null;
         }
 
         /// <summary>
