@@ -19,7 +19,16 @@ namespace SelviZa.CycloneModel.Geometry
             // Both the getter and the setter copy the plane, so outside code never shares the
             // instance stored here.
             get { return new CmPlaneWBasis(_PlaneWBasis); }
-            set { _PlaneWBasis = new CmPlaneWBasis(value); }
+            set
+            {
+                _PlaneWBasis = new CmPlaneWBasis(value);
+                Origin = _PlaneWBasis.PlaneOrigin;
+                Vector3D normal = _PlaneWBasis.Normal;
+                Vector3D x = normal.PerpendicularVectorAligned();
+                Vector3D y = normal.Cross(x);
+                Rotation = new Quaternion(new Matrix3x3(x, y, normal).Transpose());
+                _BoundingBox = null;
+            }
         }
         private double _Height;
         /// <summary>
@@ -28,7 +37,7 @@ namespace SelviZa.CycloneModel.Geometry
         public double Height
         {
             get { return _Height; }
-            set { _Height = value; }
+            set { _Height = value; _BoundingBox = null; }
         }
 
         /// <summary>
@@ -172,7 +181,7 @@ namespace SelviZa.CycloneModel.Geometry
             #endregion
 
             pRBbox = new CmBbox3d(4, vertices);
-            // This is cached on first use and never reset here. Changing PlaneWBasis, Height or
+            // This is cached on first use and reset when PlaneWBasis or Height is set. Changing
             // the radii afterwards leaves this box stale.
             _BoundingBox = pRBbox;
             return true;
