@@ -128,8 +128,9 @@ namespace SelviZa.CycloneModel.Geometry
                 return 0;
 
             // Two divisions are used rather than dividing by l1*l2. Round-off can still push the
-            // argument slightly past ±1, and Math.Acos then returns NaN.
+            // argument slightly past ±1, so it is clamped before Math.Acos.
             double arg = (v1.Dot(v2) / l1) / l2;
+            arg = Math.Max(-1.0, Math.Min(1.0, arg));
             return Math.Acos(arg);
         }
 
