@@ -193,9 +193,9 @@ namespace SelviZa.CycloneModel.Geometry
         /// </summary>
         public virtual bool GetSignedDistanceToSurface(ref Point3D point, out double distance, double distSqrCutOff)
         {   // if not overriden, we better do not say we found a distance
-            // The base class returns false with a distance of 0. Callers must check the return
-            // value, because 0 would otherwise read as touching the surface.
-            distance = 0;
+            // The base class returns false with a distance of double.MaxValue, so a caller that
+            // reads the distance, as IsInterfering does, does not take it as touching the surface.
+            distance = double.MaxValue;
             return false;
         }
         #endregion
