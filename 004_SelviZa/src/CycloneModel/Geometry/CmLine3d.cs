@@ -114,10 +114,11 @@ namespace SelviZa.CycloneModel.Geometry
         /// <param name="transform">Transform to be applied to this line.</param>
         public override void TransformBy(CmTransform transform)
         {
-            // The bounding box is not cleared here, so a box cached before the transform is still
-            // what GetBoundingBox returns afterwards.
+            // The cached bounding box is cleared here, so GetBoundingBox recomputes it after the
+            // transform.
             _StartPoint = transform * _StartPoint;
             _EndPoint = transform * _EndPoint;
+            _BoundingBox = null;
         }
 
         /// <summary>
@@ -141,9 +142,9 @@ namespace SelviZa.CycloneModel.Geometry
 
             pBbox = new CmBbox3d();
             pBbox.Set(pts);
-            // The box handed back is stored as the cache itself, so a caller that changes it on
-            // this first call also changes the cache.
-            _BoundingBox = pBbox;
+            // A copy of the box handed back is stored as the cache, so a caller that changes it on
+            // this first call does not change the cache.
+            _BoundingBox = new CmBbox3d(pBbox);
             return true;
         }
 
