@@ -51,8 +51,8 @@ namespace SelviZa.CycloneModel.Geometry
         {
             if (_Vertices3D == null)
             {
-                // The 3D vertices are cached on first use. Nothing shown rebuilds this cache when
-                // the vertices, Origin or Rotation change later.
+                // The 3D vertices are cached on first use. TransformBy clears this cache; setting
+                // Origin or Rotation directly does not.
                 _Vertices3D = new Point3D[_Vertices.Length];
 
                 for (int i = 0; i < _Vertices.Length; i++)
@@ -300,7 +300,7 @@ namespace SelviZa.CycloneModel.Geometry
 
             // The first two points must differ, or this axis has zero length.
             Vector3D AxisX = points[1] - points[0];
-            AxisX = AxisX.UnitVector();
+            AxisX = normal.Cross(AxisX).Cross(normal).UnitVector();
 
             Vector3D AxisYTemp = normal.Cross(AxisX);
 
@@ -380,11 +380,14 @@ namespace SelviZa.CycloneModel.Geometry
         {
             base.TransformBy(transform);
             // The 2D vertices are scaled by the transform's uniform scale, while the base class
-            // handles Origin and Rotation. The cached 3D vertices and bounding box are not
-            // refreshed here.
+            // handles Origin and Rotation. The cached 3D vertices, knot vectors and bounding box
+            // are cleared so they are rebuilt on next use.
             double scale = transform.Scale;
             for (int i = 0; i < _Vertices.Length; i++)
                 _Vertices[i] *= scale;
+            _Vertices3D = null;
+            _KnotVectors = null;
+            _BoundingBox = null;
         }
         #endregion
         #region Geometry
