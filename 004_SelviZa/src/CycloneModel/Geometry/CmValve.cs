@@ -233,7 +233,7 @@ namespace SelviZa.CycloneModel.Geometry
 			}
 			rPlane = new CmPlaneWBasis();
 			rPlane.Set(point, normal);
-			rPlane.SetFirstOrt(ZAxis);
+			rPlane.SetFirstOrt(XAxis);
 			
 			
 			return true;
@@ -264,7 +264,7 @@ namespace SelviZa.CycloneModel.Geometry
 				}
 				pBbox.Add(bbs);
 			}
-			_BoundingBox = pBbox;
+			_BoundingBox = new CmBbox3d(pBbox);
 			return true;
 		}
 
@@ -324,7 +324,7 @@ namespace SelviZa.CycloneModel.Geometry
 				CmSurface pSurf = null;
 
 				// Calculate distance to the cap
-				if (pProjection < 0)
+				if (pProjection <= halfH)
 				{
 					if (HasEllipticCapAt(0))
 						pSurf = GetCapAt(0);
