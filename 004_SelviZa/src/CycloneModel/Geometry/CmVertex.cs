@@ -65,6 +65,7 @@ namespace SelviZa.CycloneModel.Geometry
 		public override void TransformBy(CmTransform transform)
 		{
 			_Vertex = transform*_Vertex;
+			_BoundingBox = null;
 		}
 		
 		public override bool  GetBoundingBox(out CmBbox3d pBox)
@@ -78,7 +79,7 @@ namespace SelviZa.CycloneModel.Geometry
 			// The box collapses to the single point and is cached.
 			pBox = new CmBbox3d();
 			pBox.Add(_Vertex);
-			_BoundingBox = pBox;			
+			_BoundingBox = new CmBbox3d(pBox);			
 			return true;			
 		}
 
