@@ -266,13 +266,10 @@ namespace SelviZa.CycloneModel.Geometry.Exchange
 
                     if (_NeedTransform)
                     {
-                        // The view's transform has scale 0.0, which CoepCreateFromTRANS treats as
-                        // "no scale", so the view carries only the rotation and translation even
-                        // when Scale is not 1.
-                        IntPtr pTransform = CoepCreateFromTRANS("currCoordSys", Rotation, (Point3D)Translation, 0.0);
-                        // CoepCreateFromTRANS returns zero when rotation is identity and
-                        // translation is below tolerance, which can happen when only Scale differs
-                        // from 1.
+                        // The view's transform carries the rotation, translation and Scale.
+                        IntPtr pTransform = CoepCreateFromTRANS("currCoordSys", Rotation, (Point3D)Translation, Scale);
+                        // CoepCreateFromTRANS returns zero when rotation is identity, translation
+                        // is below tolerance and scale is 1.
                         if (pTransform != IntPtr.Zero)
                         {
                             CoeUtils.CoeoAddParam(cfObject, pTransform);
@@ -903,12 +900,12 @@ namespace SelviZa.CycloneModel.Geometry.Exchange
         }
 
         /// <summary>
-        /// A zero parameter, meaning "same as default" or "nothing to write", is skipped only when
-        /// no parameter name is given; with a name it is still passed on.
+        /// A zero parameter, meaning "same as default" or "nothing to write", is skipped whether or
+        /// not a parameter name is given.
         /// </summary>
         private static void CoeoParamUPDATE(IntPtr pObj, string param, IntPtr pParam)
         {
-            if (string.IsNullOrEmpty(param) && pParam == IntPtr.Zero)
+            if (pParam == IntPtr.Zero)
                 return;
 
             CoeUtils.CoeoAddParam(pObj, pParam);
