@@ -1352,7 +1352,7 @@ namespace SelviZa.CycloneModel.Geometry.Exchange
                     minMappedValue = minIntensity;
                     maxMappedValue = maxIntensity;
                 }
-                else if (intensityList != null)
+                else if (intensityList != null && intensityList.Length > 0)
                 {
                     Int16 maxListVal = Int16.MinValue;
                     Int16 minListVal = Int16.MaxValue;
