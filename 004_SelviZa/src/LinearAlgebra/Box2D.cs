@@ -88,8 +88,8 @@ namespace SelviZa.LinearAlgebra
         public Box2D Union(Box2D box)
         {
             if (box == null) throw LGExceptionFactory<NullArgumentException>.ConstructFromResource(StringTable.NullArgument);
-            //Note: we don't worry about combining empty boxes because they're empty by
-            // convention and our code handles it either way.
+            //Note: an empty box adds nothing, so its marker corners are not added as points.
+            if (box.IsEmpty) return this;
             Add(box._Min);
             Add(box._Max);
 
