@@ -293,7 +293,7 @@ namespace SelviZa.LinearAlgebra
             // difference is the rotation that takes other to this.
             Quaternion difference = this * (-other);
 
-            double angle = Math.Abs(difference.Angle);
+            double angle = Math.Abs(Math.Acos(MathUtilities.BoundValue<double>(difference.Scalar, -1.0, 1.0)) * 2);
 
             if( angle <= angleTolerance )
                 return true;
@@ -384,7 +384,8 @@ namespace SelviZa.LinearAlgebra
         //--------------------------------------------------------------------------------------
         public override int GetHashCode()
         {
-            int hashCode = _UvwVector.GetHashCode()^_MemberScalar.GetHashCode();
+            int hashCode = Math.Abs(_UvwVector.X).GetHashCode() ^ Math.Abs(_UvwVector.Y).GetHashCode()
+                           ^ Math.Abs(_UvwVector.Z).GetHashCode() ^ Math.Abs(_MemberScalar).GetHashCode();
             return hashCode;
         }
 
