@@ -89,6 +89,12 @@ namespace Autodesk.Revit.DB.ExtensibleStorage
         {
         }
 
+        public static Schema Lookup(Guid guid)
+        {
+            lock (s_schemas)
+                return s_schemas.TryGetValue(guid, out Schema schema) ? schema : null;
+        }
+
         internal static Schema Register(SchemaBuilder builder)
         {
             lock (s_schemas)

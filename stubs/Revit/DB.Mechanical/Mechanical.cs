@@ -115,6 +115,13 @@ namespace Autodesk.Revit.DB.Mechanical
         }
     }
 
+    public class DuctLining : InsulationLiningBase
+    {
+        internal DuctLining()
+        {
+        }
+    }
+
     public class Space : Element
     {
         internal Space()
