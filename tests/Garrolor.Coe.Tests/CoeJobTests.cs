@@ -135,6 +135,26 @@ namespace Garrolor.Coe.Tests
             Assert.Equal(new[] { 1.0, 2.0, 10.0 }, new[] { size.X, size.Y, size.Z }.Select(d => Math.Round(d, 6)).OrderBy(d => d));
         }
 
+        [Fact]
+        public void ExportWritesAnExtrudedCylinderAlongMinusXAsACylinder()
+        {
+            var (uiapp, doc) = NewHost();
+            using (var t = new Transaction(doc, "Cylinder"))
+            {
+                t.Start();
+                Plane plane = Plane.CreateByNormalAndOrigin(XYZ.BasisX, XYZ.Zero);
+                var circle = CurveLoop.Create(new List<Curve> { Arc.Create(plane, 1, 0, Math.PI), Arc.Create(plane, 1, Math.PI, 2 * Math.PI) });
+                Solid solid = GeometryCreationUtilities.CreateExtrusionGeometry(new List<CurveLoop> { circle }, -XYZ.BasisX, 10);
+                DirectShape.CreateElement(doc, new ElementId(BuiltInCategory.OST_GenericModel)).SetShape(new List<GeometryObject> { solid });
+                t.Commit();
+            }
+
+            GeometricObj cylinder = Assert.Single(Export(uiapp, m => { }));
+            Assert.Equal("Cylinder", cylinder._Type);
+            Assert.True(((Point3D)cylinder._Parameters[0]).ToXYZ().IsAlmostEqualTo(XYZ.Zero));
+            Assert.True(((Point3D)cylinder._Parameters[1]).ToXYZ().IsAlmostEqualTo(new XYZ(-10, 0, 0)));
+        }
+
         private static ImportCoeController Import(UIApplication uiapp, params CmGeometricObj[] objects)
         {
             string file = TempFile(".coe");
