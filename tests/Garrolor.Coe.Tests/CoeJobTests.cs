@@ -102,6 +102,18 @@ namespace Garrolor.Coe.Tests
         }
 
         [Fact]
+        public void ImportedTiltedEllipticArcKeepsItsAnglesOnExport()
+        {
+            var (uiapp, _) = NewHost();
+            Import(uiapp, new CmEllipticArc3d(new Point3D(1, 2, 3), new Quaternion(Vector3D.XAxis, Math.PI / 4), 2, 1, 0.5, 1.2));
+
+            GeometricObj arc = Assert.Single(Export(uiapp, m => { }));
+            Assert.Equal("EllipticArc3d", arc._Type);
+            Assert.Equal(0.5, arc._Parameters[4].ToDouble(), 6);
+            Assert.Equal(1.2, arc._Parameters[5].ToDouble(), 6);
+        }
+
+        [Fact]
         public void ExportWritesAStructuralColumnAsABox()
         {
             var (uiapp, doc) = NewHost();
