@@ -102,6 +102,18 @@ namespace Garrolor.Coe.Tests
         }
 
         [Fact]
+        public void ImportedFlangeAlongMinusYKeepsItsDirectionOnExport()
+        {
+            var (uiapp, _) = NewHost();
+            Import(uiapp, new CmFlange(new Point3D(4, 0, 1), new Point3D(4, -1, 1), 0.05, 0.1, 0.02));
+
+            GeometricObj flange = Assert.Single(Export(uiapp, m => m.ExportNativePiping = true));
+            Assert.Equal("Flange", flange._Type);
+            Vector3D axis = (Quaternion)flange._Parameters[1] * Vector3D.ZAxis;
+            Assert.True(axis.ToXYZ().IsAlmostEqualTo(-XYZ.BasisY));
+        }
+
+        [Fact]
         public void ImportedTiltedEllipticArcKeepsItsAnglesOnExport()
         {
             var (uiapp, _) = NewHost();
