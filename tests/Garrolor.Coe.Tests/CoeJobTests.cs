@@ -113,6 +113,20 @@ namespace Garrolor.Coe.Tests
             Assert.True(axis.ToXYZ().IsAlmostEqualTo(-XYZ.BasisY));
         }
 
+        [Theory]
+        [InlineData(0, 1, 0)]
+        [InlineData(0, 0, -1)]
+        public void ImportedReducerKeepsItsDirectionOnExport(double x, double y, double z)
+        {
+            var (uiapp, _) = NewHost();
+            Import(uiapp, new CmReducer(new Point3D(4, 0, 1), new Point3D(4 + x, y, 1 + z), new Vector3D(x, y, z), 0.1, 0.05));
+
+            GeometricObj reducer = Assert.Single(Export(uiapp, m => m.ExportNativePiping = true));
+            Assert.Equal("Reducer", reducer._Type);
+            Vector3D axis = (Quaternion)reducer._Parameters[1] * Vector3D.ZAxis;
+            Assert.True(axis.ToXYZ().IsAlmostEqualTo(new XYZ(x, y, z)));
+        }
+
         [Fact]
         public void ImportedTiltedEllipticArcKeepsItsAnglesOnExport()
         {
