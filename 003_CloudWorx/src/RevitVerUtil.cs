@@ -369,9 +369,8 @@ namespace CloudWorx
                             if (result == null)
                                 result = elm.Name;
                         }
-                        // Returns directly, so a missing element yields null rather than an empty
-                        // string.
-                        return result;
+                        // Returns directly; a missing element yields an empty string.
+                        return result ?? string.Empty;
                     }
                     else
                     {
