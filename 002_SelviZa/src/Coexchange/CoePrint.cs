@@ -515,10 +515,14 @@ namespace SelviZa.Coexchange
 			       {
 				      name = CoeUtils.CoeoGetName(pObj);
 				      // Each test compares only the name's prefix for the length given, so
-				      // "Header" matches any name that starts with it. Skipped objects are not
-				      // passed to CoeoUnRef.
+				      // "Header" matches any name that starts with it. Skipped objects are
+				      // released too.
 				      if (String.Compare(name, 0, "Header", 0, 6) == 0 || String.Compare(name, 0, "Layer", 0, 5) == 0 ||
-				          String.Compare(name, 0, "ModelSpace", 0, 10) == 0) continue;
+				          String.Compare(name, 0, "ModelSpace", 0, 10) == 0)
+				      {
+				          CoeUtils.CoeoUnRef(ref pObj);
+				          continue;
+				      }
 			      }
 			      // The prefix is passed as the format string, so braces in it are read as format
 			      // items.
