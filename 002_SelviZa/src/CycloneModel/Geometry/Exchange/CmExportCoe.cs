@@ -514,13 +514,12 @@ namespace SelviZa.CycloneModel.Geometry.Exchange
         }
 
         /// <summary>
-        /// Adds the parameter unless both the name is empty and the pointer is zero. Calls with a
-        /// null name and a zero parameter, such as default-valued values, are therefore dropped
-        /// silently.
+        /// Adds the parameter unless the pointer is zero. A zero parameter, such as a
+        /// default-valued value, is dropped silently whether or not a name is given.
         /// </summary>
         static void CoeoParamUPDATE(IntPtr pObj, string param, IntPtr pParam)
         {
-            if (string.IsNullOrEmpty(param) && pParam == IntPtr.Zero)
+            if (pParam == IntPtr.Zero)
             {
                 return;
             }
