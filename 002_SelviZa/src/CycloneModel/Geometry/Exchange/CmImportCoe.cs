@@ -939,7 +939,7 @@ namespace SelviZa.CycloneModel.Geometry.Exchange
                     maxMappedValue = maxIntensity;
                 }
                 // Get value range from the actual intensity list.
-                else if (intensityList != null)
+                else if (intensityList != null && intensityList.Length > 0)
                 {
                     short currentMaxVal = -32768;
                     short currentMinVal = 32767;
