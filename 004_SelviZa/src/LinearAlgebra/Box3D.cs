@@ -192,8 +192,8 @@ namespace SelviZa.LinearAlgebra
         }
         public Box3D Union(Box3D box)
         {
-            //Note: we don't worry about combining empty boxes because they're empty by
-            // convention and our code handles it either way.
+            //Note: an empty box adds nothing, so its marker corners are not added as points.
+            if (box.IsEmpty) return this;
             Add(box._Min);
             Add(box._Max);
             return this;
