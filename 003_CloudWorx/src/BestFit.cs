@@ -406,8 +406,8 @@ namespace CloudWorx
             View activeView = CloudWorxProj.GetActiveView(_uiDoc);
             // The negated view direction and the view's right direction are passed as the left and
             // up axes of the slice.
-            PNT3D left = CrCvt.ToPNT3D(ConvertToDocumentBasis.FromXYZPoint(_document, -activeView.ViewDirection));
-            PNT3D up = CrCvt.ToPNT3D(ConvertToDocumentBasis.FromXYZPoint(_document, activeView.RightDirection));
+            PNT3D left = CrCvt.ToPNT3D(ConvertToDocumentBasis.FromXYZVector(_document, -activeView.ViewDirection));
+            PNT3D up = CrCvt.ToPNT3D(ConvertToDocumentBasis.FromXYZVector(_document, activeView.RightDirection));
             CwApi.QuickSliceFromSlice(left, up);
             if (0 == CwApi.PlineBegin(bGrow))
             {
