@@ -17,8 +17,8 @@ namespace CloudWorx.Tests
     // Fitting and line tool buttons run as the host runs them, on a floor z=0 (10x10 ft), a wall x=0
     // (8 ft), a 2x2 ft table top at z=4 (x 20..22, y 0..2) and a wide flange beam 0.5 ft wide and
     // 1 ft deep centred on y=5, z=7 (x 30..36), a second one along y beside its end (x=36.5,
-    // y 5.5..11.5) and a round column 1.5 ft across on x=45, y=5 (8 ft). Every dialog a button opens
-    // is answered with OK.
+    // y 5.5..11.5), a round column 1.5 ft across on x=45, y=5 (8 ft) and an 8x8 ft slab at x 50..58,
+    // y 20..28 rising 3 degrees along x from z=20. Every dialog a button opens is answered with OK.
     public class FittingJobTests : JobTest
     {
         public FittingJobTests() : base("Fitting", Points()) { }
@@ -48,6 +48,9 @@ namespace CloudWorx.Tests
                         foreach (double x in new[] { 36.48, 36.52 })
                             lines.Add(FormattableString.Invariant($"{x} {5.5 + b * 0.3} {6.5 + a * 0.05}"));
                 }
+            for (int a = 0; a <= 16; a++)
+                for (int b = 0; b <= 16; b++)
+                    lines.Add(FormattableString.Invariant($"{50 + a / 2.0} {20 + b / 2.0} {20 + a / 2.0 * Math.Tan(Math.PI / 60)}"));
             for (int a = 0; a < 36; a++)
                 for (int b = 0; b <= 40; b++)
                     lines.Add(FormattableString.Invariant($"{45 + 0.75 * Math.Cos(a * Math.PI / 18)} {5 + 0.75 * Math.Sin(a * Math.PI / 18)} {b / 5.0}"));
@@ -77,6 +80,34 @@ namespace CloudWorx.Tests
             Assert.Single(new FilteredElementCollector(_document).OfClass(typeof(FootPrintRoof)));
             // The footprint curves are the roof's sketch, not model lines.
             Assert.Empty(new FilteredElementCollector(_document).OfClass(typeof(CurveElement)));
+        }
+
+        [Fact]
+        public void FitOverlapRoofWithAutoOffsetOnAnUpperLevelLiesOnTheScannedTableTop()
+        {
+            _onDialog = form =>
+            {
+                Find<ComboBox>(form, "OverlapTypeComboBox").SelectedValue = OverlapType.Roof;
+                ComboBox levels = Find<ComboBox>(form, "LevelComboBox");
+                levels.SelectedItem = levels.Items.Cast<Level>().Single(l => l.Elevation > 0);
+                Find<CheckBox>(form, "AutoOffsetCheckBox").Checked = true;
+            };
+            Run(new FitOverlapCommand(), new XYZ(21, 1, 4));
+
+            BoundingBoxXYZ box = new FilteredElementCollector(_document).OfClass(typeof(FootPrintRoof)).Single().get_BoundingBox(null);
+            // One face of the roof on the table top at z=4, not 10 ft higher by the level's elevation.
+            Assert.True(Math.Abs(box.Min.Z - 4) < 1e-6 || Math.Abs(box.Max.Z - 4) < 1e-6, box.Min + " " + box.Max);
+        }
+
+        [Fact]
+        public void FitOverlapFloorOnASlightlyTiltedSlabCoversTheSlab()
+        {
+            Run(new FitOverlapCommand(), new XYZ(54, 24, 20 + 4 * Math.Tan(Math.PI / 60)));
+
+            // The slab is laid flat about its own lowest edge, not about an axis through the model origin.
+            BoundingBoxXYZ box = new FilteredElementCollector(_document).OfClass(typeof(Floor)).Single().get_BoundingBox(null);
+            Assert.True(new XYZ(50, 20, 0).IsAlmostEqualTo(new XYZ(box.Min.X, box.Min.Y, 0), 0.05)
+                && new XYZ(58, 28, 0).IsAlmostEqualTo(new XYZ(box.Max.X, box.Max.Y, 0), 0.05), box.Min + " " + box.Max);
         }
 
         [Fact]
