@@ -41,7 +41,8 @@ public class QuickSliceWorkplaneSwitcher : IDisposable
                 WorkPlaneUtils.SetCurrentWorkPlane(uidoc, prevPlane.Origin, prevPlane.XVec, prevPlane.YVec, prevPlane.Normal);
             }
             // The orientation is restored only when the active view was a 3D view.
-            view3d?.SetOrientation(prevOrient);
+            if (view3d != null)
+                Util.DoTransaction(uidoc.Document, "Restore view orientation", () => view3d.SetOrientation(prevOrient));
         }
     }
 }
