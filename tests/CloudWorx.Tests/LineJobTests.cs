@@ -84,6 +84,49 @@ namespace CloudWorx.Tests
             Assert.Equal(new[] { 0, 10 - w, 10, 10 }, Plan(walls[1].get_BoundingBox(null)));
         }
 
+        [Fact]
+        public void LinesToWallsOnTheLeftKeepsTheWallsLocationLineOnThePickedLine()
+        {
+            ModelCurve line;
+            using (var t = new Transaction(_document, "line"))
+            {
+                t.Start();
+                SketchPlane plane = SketchPlane.Create(_document, Plane.CreateByNormalAndOrigin(XYZ.BasisZ, XYZ.Zero));
+                line = _document.Create.NewModelCurve(Line.CreateBound(new XYZ(0, 0, 0), new XYZ(0, 10, 0)), plane);
+                t.Commit();
+            }
+
+            // Location "Left": the body is left of the line and its face on the line is the location line.
+            _onDialog = form => { if (form is UIDialog.PolylineToWallForm) Find<ComboBox>(form, "_WallLocationCombo").SelectedIndex = 1; };
+            Assert.Equal(Result.Succeeded, Run(new LinesToWallsTool(), line.Id));
+
+            Wall wall = All<Wall>().Single();
+            double w = Math.Round(wall.WallType.Width, 6);
+            Assert.Equal(new[] { -w, 0, 0, 10 }, Plan(wall.get_BoundingBox(null)));
+            Curve location = ((LocationCurve)wall.Location).Curve;
+            Assert.Equal(new[] { 0.0, 0, 0, 10 }, new[] { location.GetEndPoint(0), location.GetEndPoint(1) }.SelectMany(p => new[] { p.X, p.Y }).Select(v => Math.Round(v, 6)));
+        }
+
+        [Fact]
+        public void LinesToWallsOnAnEllipticalArcFollowsThePickedQuarter()
+        {
+            ModelCurve arc;
+            using (var t = new Transaction(_document, "arc"))
+            {
+                t.Start();
+                SketchPlane plane = SketchPlane.Create(_document, Plane.CreateByNormalAndOrigin(XYZ.BasisZ, XYZ.Zero));
+                arc = _document.Create.NewModelCurve(Ellipse.CreateCurve(new XYZ(5, 5, 0), 4, 2, XYZ.BasisX, XYZ.BasisY, Math.PI / 2, Math.PI), plane);
+                t.Commit();
+            }
+
+            // Location "Centerline": the wall runs along the quarter from (5, 7) to (1, 5).
+            _onDialog = form => { if (form is UIDialog.PolylineToWallForm) Find<ComboBox>(form, "_WallLocationCombo").SelectedIndex = 0; };
+            Assert.Equal(Result.Succeeded, Run(new LinesToWallsTool(), arc.Id));
+
+            Curve location = ((LocationCurve)All<Wall>().Single().Location).Curve;
+            Assert.Equal(new[] { 5.0, 7, 1, 5 }, new[] { location.GetEndPoint(0), location.GetEndPoint(1) }.SelectMany(p => new[] { p.X, p.Y }).Select(v => Math.Round(v, 6)));
+        }
+
         private static IEnumerable<double> Plan(BoundingBoxXYZ box) => new[] { box.Min.X, box.Min.Y, box.Max.X, box.Max.Y }.Select(v => Math.Round(v, 6));
 
         [Fact]

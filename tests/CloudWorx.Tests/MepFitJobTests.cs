@@ -74,6 +74,21 @@ namespace CloudWorx.Tests
         }
 
         [Fact]
+        public void FitDuctWithNoCatalogueRowSelectedMakesNoDuctAndShowsNoError()
+        {
+            _onDialog = form =>
+            {
+                if (form is DuctCatalogForm)
+                    foreach (DataGridViewRow row in Find<DataGridView>(form, "TypesDataGridView").Rows)
+                        row.Selected = false;
+            };
+            string printed = RunPrinting(new FitDuct(), new XYZ(2, 10, 5.5));
+
+            Assert.DoesNotContain("Exception", printed);
+            Assert.Empty(new FilteredElementCollector(_document).OfClass(typeof(Duct)));
+        }
+
+        [Fact]
         public void FitCableHolderMakesACableTrayOfTheScannedSizeAlongItsAxis()
         {
             _onDialog = form =>
