@@ -143,7 +143,7 @@ namespace SelviZa.CycloneModel.Geometry
 
             // The angle at the centre between p1 and p3. It becomes the reflex angle when p3 lies
             // on the clockwise side, so the arc always runs counter-clockwise from p1.
-            sweep = Math.Acos( (center_2d - p3_2d).Dot((Vector2D)center_2d) / radius / radius);
+            sweep = Math.Acos( Math.Max(-1.0, Math.Min(1.0, (center_2d - p3_2d).Dot((Vector2D)center_2d) / radius / radius)));
             if( center_2d.Y * p3_2d.X - center_2d.X * p3_2d.Y < 0 ) sweep = 2*Math.PI - sweep;
             
             center = plane.Point3d(center_2d);

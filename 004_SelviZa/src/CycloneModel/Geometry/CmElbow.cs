@@ -120,7 +120,7 @@ namespace SelviZa.CycloneModel.Geometry
 
             // Acos only gives 0 to pi; the sign test against the normal picks the reflex angle 2pi
             // - angle when the turn from start to end runs clockwise.
-            double angle = Math.Acos(vec.Dot((start - cntr).UnitVector()));
+            double angle = Math.Acos(Math.Max(-1.0, Math.Min(1.0, vec.Dot((start - cntr).UnitVector()))));
             vec = start - cntr;
             vec = vec.Cross(end - start);
             vec = vec.UnitVector();
