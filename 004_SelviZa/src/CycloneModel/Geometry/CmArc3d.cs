@@ -276,7 +276,7 @@ namespace SelviZa.CycloneModel.Geometry
                 }
                 pBbox.Set(min, max);
             }
-            _BoundingBox = pBbox;
+            _BoundingBox = new CmBbox3d(pBbox);
             return true;
         }
 

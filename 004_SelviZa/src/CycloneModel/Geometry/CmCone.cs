@@ -220,7 +220,7 @@ namespace SelviZa.CycloneModel.Geometry
             if (GetBoundingBoxOfCaps(out CmBbox3d capsBbox))
                 pBbox.Add(capsBbox);
 
-            _BoundingBox = pBbox;
+            _BoundingBox = new CmBbox3d(pBbox);
 
             return true;
         }

@@ -183,7 +183,7 @@ namespace SelviZa.CycloneModel.Geometry
                 rBbox.Add(capsBbox);
 
             // Result is cached until the cylinder changes.
-            _BoundingBox = rBbox;
+            _BoundingBox = new CmBbox3d(rBbox);
 
             return true;
         }

@@ -333,7 +333,7 @@ namespace SelviZa.CycloneModel.Geometry
                 rBbox.Set(minCorner, maxCorner);
             }
 
-            _BoundingBox = rBbox;
+            _BoundingBox = new CmBbox3d(rBbox);
 
             return true;
         }

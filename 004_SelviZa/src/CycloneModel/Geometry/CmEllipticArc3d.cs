@@ -317,7 +317,7 @@ namespace SelviZa.CycloneModel.Geometry
                 }
                 pBbox.Set(minCorner, maxCorner);
             }
-            _BoundingBox = pBbox;
+            _BoundingBox = new CmBbox3d(pBbox);
             return true;
         }
 

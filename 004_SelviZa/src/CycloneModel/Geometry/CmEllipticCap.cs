@@ -183,7 +183,7 @@ namespace SelviZa.CycloneModel.Geometry
             pRBbox = new CmBbox3d(4, vertices);
             // This is cached on first use and reset when PlaneWBasis or Height is set. Changing
             // the radii afterwards leaves this box stale.
-            _BoundingBox = pRBbox;
+            _BoundingBox = new CmBbox3d(pRBbox);
             return true;
         }
     }

@@ -255,7 +255,7 @@ namespace SelviZa.CycloneModel.Geometry
                 }
             }
             // This is cached and never reset here, even though TransformBy changes the dimensions.
-            _BoundingBox = pBbox;
+            _BoundingBox = new CmBbox3d(pBbox);
             return true;
         }
 

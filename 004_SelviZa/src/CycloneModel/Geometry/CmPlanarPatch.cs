@@ -414,7 +414,7 @@ namespace SelviZa.CycloneModel.Geometry
             }
             pBbox.Set(points3d);
 
-            _BoundingBox = pBbox;
+            _BoundingBox = new CmBbox3d(pBbox);
             return true;
         }
 
