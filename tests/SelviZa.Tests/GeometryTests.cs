@@ -147,5 +147,76 @@ namespace SelviZa.Tests
             Assert.True(box.Contains(new Point3D(1.5, -0.5, 6)));
             Assert.False(box.Contains(new Point3D(0, 0, 6.5)));
         }
+
+        [Fact]
+        public void CachedBoxesFollowTheShape()
+        {
+            CmGeometricObj[] shapes =
+            {
+                new CmLine3d(Point3D.Origin, new Point3D(4, 0, 0)),
+                new CmArc3d(Point3D.Origin, new Quaternion(), 2, Math.PI / 2),
+                new CmEllipticArc3d(Point3D.Origin, new Quaternion(), 2, 1, 0, Math.PI / 2),
+                new CmVertex(new Point3D(1, 2, 3)),
+                new CmCylinder(1, 4, Point3D.Origin, Vector3D.ZAxis, CmCappableSurface.CapType.Disc),
+                new CmElbow(Point3D.Origin, new Quaternion(), 1, 5, Math.PI / 2, 0),
+                new CmPlanarPatch(new[] { new Point3D(0, 0, 1), new Point3D(2, 0, 1), new Point3D(0, 2, 1) })
+            };
+            foreach (CmGeometricObj shape in shapes)
+            {
+                // The interference test inflates the box it gets; a clone has no cached box.
+                shape.IsInterfering(1, Point3D.Origin, out double distance);
+                Assert.True(shape.GetBoundingBox(out CmBbox3d box));
+                Assert.True(shape.Clone().GetBoundingBox(out CmBbox3d fresh));
+                Near(fresh.MinCorner, box.MinCorner);
+                Near(fresh.MaxCorner, box.MaxCorner);
+
+                shape.TransformBy(new CmTransform(new Vector3D(10, 0, 0)));
+                Assert.True(shape.GetBoundingBox(out CmBbox3d moved));
+                Near(fresh.MinCorner + new Vector3D(10, 0, 0), moved.MinCorner);
+                Near(fresh.MaxCorner + new Vector3D(10, 0, 0), moved.MaxCorner);
+            }
+        }
+
+        [Fact]
+        public void ConeAndElbowBoxesFitTheirShape()
+        {
+            // Axis (0.8, 0, 0.6): radius 2 at the origin, radius 1 at (4, 0, 3).
+            Assert.True(new CmCone(Point3D.Origin, new Point3D(4, 0, 3), 2, 1).GetBoundingBox(out CmBbox3d cone));
+            Near(new Point3D(-1.2, -2, -1.6), cone.MinCorner);
+            Near(new Point3D(4.6, 2, 3.8), cone.MaxCorner);
+
+            // Swept from 45° to 135°: the arc passes the +Y extreme only.
+            double c = Math.Cos(Math.PI / 4);
+            CmElbow elbow = new CmElbow(Point3D.Origin, new Quaternion(Vector3D.ZAxis, Math.PI / 4), 1, 5, Math.PI / 2, 0);
+            Assert.True(elbow.GetBoundingBox(out CmBbox3d bounds));
+            Near(new Point3D(-6 * c, 4 * c, -1), bounds.MinCorner);
+            Near(new Point3D(6 * c, 6, 1), bounds.MaxCorner);
+        }
+
+        [Fact]
+        public void OnlyShapesThatMeasureADistanceInterfere()
+        {
+            CmRectangularBox box = new CmRectangularBox(Point3D.Origin, new Quaternion(), new Vector3D(2, 2, 2));
+            Assert.False(box.IsInterfering(0, new Point3D(0.9, 0.9, 0.9), out double distance));
+            CmCylinder solid = new CmCylinder(2, 4, Point3D.Origin, Vector3D.ZAxis, CmCappableSurface.CapType.Disc);
+            Assert.True(solid.IsInterfering(0, new Point3D(0, 0, 2), out distance));
+            Assert.Equal(-2.0, distance, 9);
+        }
+
+        [Fact]
+        public void ArcThroughAHalfCircleSweepsHalfATurn()
+        {
+            CmArc3d arc = new CmArc3d(new Point3D(0.3, 0, 0), new Point3D(0.4, 0.1, 0), new Point3D(0.5, 0, 0));
+            Assert.Equal(Math.PI, arc.SweepAngle, 9);
+            Near(new Point3D(0.5, 0, 0), arc.GetEndPoint());
+        }
+
+        [Fact]
+        public void PatchOfNearlyCoplanarPointsLiesOnItsBestFitPlane()
+        {
+            CmPlanarPatch patch = new CmPlanarPatch(new[] { Point3D.Origin, new Point3D(4, 0, 0.3), new Point3D(4, 3, 0), new Point3D(0, 3, 0.3) });
+            Assert.True(patch.ZAxis.IsParallel(Vector3D.ZAxis));
+            Near(new Point3D(4, 0, 0.15), patch.Vertex(1));
+        }
     }
 }

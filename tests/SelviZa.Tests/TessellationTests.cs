@@ -137,6 +137,19 @@ namespace SelviZa.Tests
         }
 
         [Fact]
+        public void SteelSectionsCloseEverySide()
+        {
+            foreach (string name in new[] { "SteelWideFlange", "SteelTee", "SteelChannel", "SteelRectangularTube", "SteelAngle", "SteelBar" })
+            {
+                CmStdShapeExtrusion beam = new CmStdShapeExtrusion(Point3D.Origin, new Quaternion(), name, 10, 4, 3, 0.5, 0.25);
+                var surface = CmTesselationSet.Create(beam).Tesselations.OfType<CmTriTesselation>().Single();
+                int sides = surface.TriStrips.Where(s => s.FaceCount == 2)
+                    .Count(s => Math.Abs(surface[s[0]].Z - surface[s[1]].Z) + Math.Abs(surface[s[0]].Z - surface[s[2]].Z) > 1e-9);
+                Assert.True(beam.VertexCount == sides, name + ": " + sides + " of " + beam.VertexCount + " sides");
+            }
+        }
+
+        [Fact]
         public void SteelSectionOutlineIsClosedAndCounterClockwise()
         {
             CmPlanarPolyline outline = new CmPlanarPolyline(Point3D.Origin, new Quaternion(), "SteelWideFlange", 4, 3, 0.5, 0.25);
@@ -187,6 +200,15 @@ namespace SelviZa.Tests
             Assert.False(line.HitTest(away, out hit));
             Assert.True(CmPickCone.Cylinder(new Point3D(0, 0, 10), -Vector3D.ZAxis, 0.5).Contains(new Point3D(0.4, 0, -3)));
             Assert.False(cone.Contains(new Point3D(0.2, 0, 11)));
+        }
+
+        [Fact]
+        public void PickConeIgnoresALineBehindIt()
+        {
+            var set = CmTesselationSet.Create(new CmLine3d(new Point3D(-1, 0, 20), new Point3D(1, 0, 20)));
+            var line = set.Tesselations.First(t => !(t is CmTriTesselation));
+            CmPickCone cone = new CmPickCone(new Point3D(0, 0, 10), -Vector3D.ZAxis, 0.01);
+            Assert.False(line.HitTest(cone, out Point3D hit));
         }
 
         [Fact]
