@@ -12,33 +12,33 @@ internal static class WorkPlaneUtils
 	{
 		oOrigin = XYZ.Zero;
 		oNormal = XYZ.BasisZ;
-		XYZ xYZ = PickTool.PickPointCloud(uiDoc, prompt, false);
-		if (xYZ == null)
+		XYZ pick = PickTool.PickPointCloud(uiDoc, prompt, false);
+		if (pick == null)
 		{
 			return false;
 		}
-		CwDouble3D cwDouble3D = ConvertToDocumentBasis.FromXYZPoint(uiDoc.Document, xYZ);
-		CrLog.WriteLine("Fit patch from seed [{0}]", new object[1] { cwDouble3D });
-		PNT3D[] array = new PNT3D[1] { CrCvt.ToPNT3D(cwDouble3D) };
+		CwDouble3D seed = ConvertToDocumentBasis.FromXYZPoint(uiDoc.Document, pick);
+		CrLog.WriteLine("Fit patch from seed [{0}]", seed);
+		PNT3D[] seeds = new PNT3D[1] { CrCvt.ToPNT3D(seed) };
 		LoggerWithTimer.WriteStartMessage("GrowPatchInRangeA");
-		int num = CwApi.GrowPatchInRangeA(array, 1, 1.0 * CwApi.GetLengthScale(), FitParameters.RmsError, 1, out var _, out var ptrPtsUsed, out var patchCenter, out var patchNormal);
+		int status = CwApi.GrowPatchInRangeA(seeds, 1, 1.0 * CwApi.GetLengthScale(), FitParameters.RmsError, 1, out var _, out var ptrPtsUsed, out var patchCenter, out var patchNormal);
 		LoggerWithTimer.WriteFinishMessage("GrowPatchInRangeA");
-		if (num == 0)
+		if (status == 0)
 		{
 			// Only the centre and normal are used, so the returned point buffer is released right
 			// away.
 			CwUtil.FreeMem(ref ptrPtsUsed);
-			XYZ xYZ2 = ConvertToDocumentBasis.ToXYZPoint(uiDoc.Document, new CwDouble3D(patchCenter.x, patchCenter.y, patchCenter.z));
-			XYZ          xYZ3  = ConvertToDocumentBasis.ToXYZVector(uiDoc.Document, new CwDouble3D(patchNormal.x, patchNormal.y, patchNormal.z));
-			xYZ3 = xYZ3.Normalize();
+			XYZ origin = ConvertToDocumentBasis.ToXYZPoint(uiDoc.Document, new CwDouble3D(patchCenter.x, patchCenter.y, patchCenter.z));
+			XYZ normal = ConvertToDocumentBasis.ToXYZVector(uiDoc.Document, new CwDouble3D(patchNormal.x, patchNormal.y, patchNormal.z));
+			normal = normal.Normalize();
 			// The picked point is moved onto the fitted patch, so the origin stays under the
 			// cursor rather than at the patch centre.
-			xYZ2 = ProjectPointOnPlane(xYZ, xYZ2, xYZ3);
-			oOrigin = xYZ2;
-			oNormal = xYZ3;
+			origin = ProjectPointOnPlane(pick, origin, normal);
+			oOrigin = origin;
+			oNormal = normal;
 			return true;
 		}
-		CrLog.WriteLine("Failed to grow patch from seed.", Array.Empty<object>());
+		CrLog.WriteLine("Failed to grow patch from seed.");
 		return false;
 	}
 
@@ -48,17 +48,17 @@ internal static class WorkPlaneUtils
 		// shallow for a reliable hinge line.
 		if (Math.Abs(planeNormals[0].DotProduct(planeNormals[1])) > 0.866)
 		{
-			CrLog.MessageBox(IDS.Information, IDS.WPAngleFWTooSmall, Array.Empty<object>());
+			CrLog.MessageBox(IDS.Information, IDS.WPAngleFWTooSmall);
 			return false;
 		}
-		XYZ xYZ = FlipToViewRightDirection(uiDoc, planeNormals[0].CrossProduct(planeNormals[1]).Normalize());
-		XYZ xYZ2 = XYZ.BasisZ;
-		XYZ xYZ3 = xYZ2.CrossProduct(xYZ).Normalize();
+		XYZ xAxis = FlipToViewRightDirection(uiDoc, planeNormals[0].CrossProduct(planeNormals[1]).Normalize());
+		XYZ zAxis = XYZ.BasisZ;
+		XYZ yAxis = zAxis.CrossProduct(xAxis).Normalize();
 		// Rebuilds the X axis so X, Y and the vertical Z form an orthonormal right-handed frame.
-		xYZ = xYZ3.CrossProduct(xYZ2);
+		xAxis = yAxis.CrossProduct(zAxis);
 		GetHingeLine(origins, planeNormals, out var hingePoint, out var hingeDir);
 		XYZ origin = ProjectPointOnLine(origins[0], hingePoint, hingeDir);
-		SetCurrentWorkPlane(uiDoc, origin, xYZ, xYZ3, xYZ2);
+		SetCurrentWorkPlane(uiDoc, origin, xAxis, yAxis, zAxis);
 		return true;
 	}
 
@@ -66,15 +66,15 @@ internal static class WorkPlaneUtils
 	{
 		if (Math.Abs(planeNormals[0].DotProduct(planeNormals[1])) > 0.866)
 		{
-			CrLog.MessageBox(IDS.Information, IDS.WPAngleWWTooSmall, Array.Empty<object>());
+			CrLog.MessageBox(IDS.Information, IDS.WPAngleWWTooSmall);
 			return false;
 		}
 		XYZ basisZ = XYZ.BasisZ;
-		XYZ xYZ = FlipToViewRightDirection(uiDoc, planeNormals[0].CrossProduct(basisZ).Normalize());
-		XYZ xYZ2 = basisZ.CrossProduct(xYZ).Normalize();
+		XYZ xAxis = FlipToViewRightDirection(uiDoc, planeNormals[0].CrossProduct(basisZ).Normalize());
+		XYZ yAxis = basisZ.CrossProduct(xAxis).Normalize();
 		GetHingeLine(origins, planeNormals, out var hingePoint, out var hingeDir);
 		XYZ origin = ProjectPointOnLine(origins[0], hingePoint, hingeDir);
-		SetCurrentWorkPlane(uiDoc, origin, xYZ, xYZ2, basisZ);
+		SetCurrentWorkPlane(uiDoc, origin, xAxis, yAxis, basisZ);
 		return true;
 	}
 
@@ -86,21 +86,21 @@ internal static class WorkPlaneUtils
 		if (Math.Abs(planeNormal.DotProduct(basisZ)) > 0.866)
 		{
 			XYZ basisX = XYZ.BasisX;
-			XYZ xYZ = planeNormal;
-			XYZ xYZ2 = xYZ.CrossProduct(basisX).Normalize();
-			basisX = FlipToViewRightDirection(uiDoc, xYZ2.CrossProduct(xYZ));
-			xYZ = basisX.CrossProduct(xYZ2).Normalize();
-			SetCurrentWorkPlane(uiDoc, origin, basisX, xYZ2, xYZ);
+			XYZ zAxis = planeNormal;
+			XYZ yAxis = zAxis.CrossProduct(basisX).Normalize();
+			basisX = FlipToViewRightDirection(uiDoc, yAxis.CrossProduct(zAxis));
+			zAxis = basisX.CrossProduct(yAxis).Normalize();
+			SetCurrentWorkPlane(uiDoc, origin, basisX, yAxis, zAxis);
 		}
 		else
 		{
-			XYZ basisZ2 = XYZ.BasisZ;
-			XYZ xYZ2 = planeNormal;
-			XYZ xYZ = basisZ2.CrossProduct(xYZ2).Normalize();
-			basisZ2 = xYZ2.CrossProduct(xYZ);
-			xYZ = FlipToViewRightDirection(uiDoc, xYZ);
-			xYZ2 = xYZ.CrossProduct(basisZ2).Normalize();
-			SetCurrentWorkPlane(uiDoc, origin, xYZ, basisZ2, xYZ2);
+			XYZ yAxis = XYZ.BasisZ;
+			XYZ zAxis = planeNormal;
+			XYZ xAxis = yAxis.CrossProduct(zAxis).Normalize();
+			yAxis = zAxis.CrossProduct(xAxis);
+			xAxis = FlipToViewRightDirection(uiDoc, xAxis);
+			zAxis = xAxis.CrossProduct(yAxis).Normalize();
+			SetCurrentWorkPlane(uiDoc, origin, xAxis, yAxis, zAxis);
 		}
 		return true;
 	}
@@ -118,10 +118,10 @@ internal static class WorkPlaneUtils
 				safeTransaction.Start();
 				try
 				{
-					CrLog.WriteLine("WorkPlane Origin = {0}", new object[1] { origin });
-					CrLog.WriteLine("WorkPlane x Axis = {0}", new object[1] { xAxis });
-					CrLog.WriteLine("WorkPlane y Axis = {0}", new object[1] { yAxis });
-					CrLog.WriteLine("WorkPlane z Axis = {0}", new object[1] { zAxis });
+					CrLog.WriteLine("WorkPlane Origin = {0}", origin);
+					CrLog.WriteLine("WorkPlane x Axis = {0}", xAxis);
+					CrLog.WriteLine("WorkPlane y Axis = {0}", yAxis);
+					CrLog.WriteLine("WorkPlane z Axis = {0}", zAxis);
 					Plane plane = RevitVerUtil.CreatePlane(document, xAxis, yAxis, origin);
 					Autodesk.Revit.DB.SketchPlane sketchPlane = Autodesk.Revit.DB.SketchPlane.Create(document, plane);
 					activeView.SketchPlane = sketchPlane;
@@ -136,19 +136,19 @@ internal static class WorkPlaneUtils
 				}
 				safeTransaction.Commit();
 			}
-			using (SafeTransaction safeTransaction2 = new SafeTransaction(document, "orient workplane"))
+			using (SafeTransaction orientTransaction = new SafeTransaction(document, "orient workplane"))
 			{
-				safeTransaction2.Start();
+				orientTransaction.Start();
 				try
 				{
 					(activeView as View3D).SetOrientation(new ViewOrientation3D(origin, yAxis, -zAxis));
 				}
-				catch (Exception ex2)
+				catch (Exception ex)
 				{
-					CrLog.ErrorBox(CloudWorx.UI.ResManager.GetString(CloudWorx.Properties.Resources.Exception), ex2.Message, ex2.StackTrace);
+					CrLog.ErrorBox(CloudWorx.UI.ResManager.GetString(CloudWorx.Properties.Resources.Exception), ex.Message, ex.StackTrace);
 					return false;
 				}
-				safeTransaction2.Commit();
+				orientTransaction.Commit();
 			}
 			// Merges both transactions into one undo step.
 			transactionGroup.Assimilate();
@@ -180,10 +180,10 @@ internal static class WorkPlaneUtils
 
 	public static XYZ ProjectRayToPlane(XYZ pt, XYZ ray, XYZ origin, XYZ normal)
 	{
-		XYZ  xYZ  = origin - pt;
+		XYZ toOrigin = origin - pt;
 		// Signed distance from pt to the plane along its normal; dividing by ray·normal scales the
 		// ray to reach the plane. A ray parallel to the plane divides by zero.
-		double distance = xYZ.GetLength() * xYZ.Normalize().DotProduct(normal);
+		double distance = toOrigin.GetLength() * toOrigin.Normalize().DotProduct(normal);
 		return pt + distance / ray.DotProduct(normal) * ray;
 	}
 
@@ -191,34 +191,34 @@ internal static class WorkPlaneUtils
 	{
 		hingePoint = XYZ.Zero;
 		hingeDir = XYZ.BasisZ;
-		double num = normals[0].DotProduct(normals[1]);
+		double normalsDot = normals[0].DotProduct(normals[1]);
 		// Near-parallel normals (within about 18°) have no stable intersection line; callers then
 		// keep the defaults Zero and BasisZ.
-		if (Math.Abs(num) > 0.95)
+		if (Math.Abs(normalsDot) > 0.95)
 		{
 			return false;
 		}
 		hingeDir = normals[0].CrossProduct(normals[1]).Normalize();
-		XYZ xYZ = ProjectPointOnPlane(origins[0], origins[1], normals[1]);
-		double num2 = (xYZ - origins[0]).GetLength();
+		XYZ footOnSecondPlane = ProjectPointOnPlane(origins[0], origins[1], normals[1]);
+		double distanceToSecondPlane = (footOnSecondPlane - origins[0]).GetLength();
 		// The first origin already lies on the second plane, so it is itself on the hinge line.
-		if (num2 < 0.000001)
+		if (distanceToSecondPlane < 0.000001)
 		{
-			hingePoint = xYZ;
+			hingePoint = footOnSecondPlane;
 			return true;
 		}
-		XYZ xYZ2 = (xYZ - origins[0]).Normalize();
-		XYZ xYZ3 = hingeDir.CrossProduct(normals[0]).Normalize();
-		// xYZ3 lies in the first plane, perpendicular to the hinge; flip it so it points toward
+		XYZ towardSecondPlane = (footOnSecondPlane - origins[0]).Normalize();
+		XYZ inPlaneDir = hingeDir.CrossProduct(normals[0]).Normalize();
+		// inPlaneDir lies in the first plane, perpendicular to the hinge; flip it so it points toward
 		// the second plane, not away.
-		if (xYZ3.DotProduct(xYZ2) < 0.0)
+		if (inPlaneDir.DotProduct(towardSecondPlane) < 0.0)
 		{
-			xYZ3 = -xYZ3;
+			inPlaneDir = -inPlaneDir;
 		}
 		// Distance from the first origin to the second plane, divided by sin of the angle between
 		// normals, gives the distance in the first plane to the hinge. Example: walls at 90° (dot
-		// 0), 2 ft apart → hinge 2 ft along xYZ3; at 60° (dot 0.5) → 2/0.866 ≈ 2.31 ft.
-		hingePoint = origins[0] + num2 / Math.Sqrt(1.0 - num * num) * xYZ3;
+		// 0), 2 ft apart → hinge 2 ft along inPlaneDir; at 60° (dot 0.5) → 2/0.866 ≈ 2.31 ft.
+		hingePoint = origins[0] + distanceToSecondPlane / Math.Sqrt(1.0 - normalsDot * normalsDot) * inPlaneDir;
 		return true;
 	}
 }
