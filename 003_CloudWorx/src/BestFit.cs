@@ -294,18 +294,18 @@ namespace CloudWorx
         /// </summary>
         public void CreatePolyline()
         {
-            List<ModelCurve> list = new List<ModelCurve>();
+            List<ModelCurve> curves = new List<ModelCurve>();
             // The vertices are drawn into a separate list so that Dispose, which clears only
             // _ModelLines, leaves them alone. They are deleted only after walls are created from
             // them.
-            this.UpdatePolyline(list);
-            if (list.Count > 0)
+            this.UpdatePolyline(curves);
+            if (curves.Count > 0)
             {
-                WallFromModelCurves wallFromModelCurves = new WallFromModelCurves(_uiDoc, list);
+                WallFromModelCurves wallFromModelCurves = new WallFromModelCurves(_uiDoc, curves);
                 if (wallFromModelCurves.PrepareForWalls() == Result.Succeeded && wallFromModelCurves.CreateWalls(false) == Result.Succeeded)
                 {
                     CrLog.WriteLine("Walls created from the model lines.");
-                    this.DeletePolyline(list);
+                    this.DeletePolyline(curves);
                 }
             }
         }
@@ -319,15 +319,15 @@ namespace CloudWorx
 
         private void CreatePolylineFromExternalData(PNT3D[] vtx, int[] vtypes)
         {
-            List<ModelCurve> list = new List<ModelCurve>();
-            this.UpdatePolyline(vtx, vtypes, list);
-            if (list.Count > 0)
+            List<ModelCurve> curves = new List<ModelCurve>();
+            this.UpdatePolyline(vtx, vtypes, curves);
+            if (curves.Count > 0)
             {
-                WallFromModelCurves wallFromModelCurves = new WallFromModelCurves(_uiDoc, list);
+                WallFromModelCurves wallFromModelCurves = new WallFromModelCurves(_uiDoc, curves);
                 if (wallFromModelCurves.PrepareForWalls() == Result.Succeeded && wallFromModelCurves.CreateWalls(false) == Result.Succeeded)
                 {
                     CrLog.WriteLine("Walls created from the model lines.");
-                    this.DeletePolyline(list);
+                    this.DeletePolyline(curves);
                 }
             }
         }
@@ -338,13 +338,13 @@ namespace CloudWorx
             {
                 // dlist[index] holds a native pointer stored in the bits of a double, not a
                 // number; it is reinterpreted as an address to an int array of npt entries.
-                int* ptr2 = (int*)(*(IntPtr*)ptr);
-                int[] array = new int[npt];
+                int* values = (int*)(*(IntPtr*)ptr);
+                int[] result = new int[npt];
                 for (int i = 0; i < npt; i++)
                 {
-                    array[i] = ptr2[i];
+                    result[i] = values[i];
                 }
-                return array;
+                return result;
             }
         }
 
@@ -354,13 +354,13 @@ namespace CloudWorx
             {
                 // The slot holds a native pointer to npt packed X,Y,Z triples, so point i reads
                 // doubles 3i, 3i+1 and 3i+2; for example point 2 uses doubles 6, 7 and 8.
-                double* ptr2 = (double*)(*(IntPtr*)ptr);
-                PNT3D[] array = new PNT3D[npt];
+                double* coords = (double*)(*(IntPtr*)ptr);
+                PNT3D[] result = new PNT3D[npt];
                 for (int i = 0; i < npt; i++)
                 {
-                    array[i] = new PNT3D(ptr2[i * 3], ptr2[i * 3 + 1], ptr2[i * 3 + 2]);
+                    result[i] = new PNT3D(coords[i * 3], coords[i * 3 + 1], coords[i * 3 + 2]);
                 }
-                return array;
+                return result;
             }
         }
 
@@ -368,13 +368,13 @@ namespace CloudWorx
         {
             // Buffer layout read here: slot 0 is a mode, slot 1 the vertex count, slot 2 a pointer
             // to the vertices and slot 3 a pointer to the vertex types.
-            int num = (int)cbData.dlist[0];
-            int num2 = (int)cbData.dlist[1];
-            PNT3D[] vtx = PointArrayFromBuffer(num2, ref cbData, 2);
-            int[] vtypes = IntArrayFromBuffer(num2, ref cbData, 3);
+            int mode = (int)cbData.dlist[0];
+            int vertexCount = (int)cbData.dlist[1];
+            PNT3D[] vtx = PointArrayFromBuffer(vertexCount, ref cbData, 2);
+            int[] vtypes = IntArrayFromBuffer(vertexCount, ref cbData, 3);
             // Only modes 0 and 1 build curves; any other mode is ignored, and the method returns 0
             // either way.
-            if (num == 0 || num == 1)
+            if (mode == 0 || mode == 1)
             {
                 // The workplane switch is told whether any vertex has type 2, which marks an arc
                 // midpoint in UpdatePolyline.
@@ -431,43 +431,43 @@ namespace CloudWorx
             // Curves from the previous update are deleted first, so each call redraws the whole
             // polyline from the vertex list.
             this.DeletePolyline();
-            int num = vtypes.Length;
+            int vertexCount = vtypes.Length;
             // Fewer than two vertices cannot form a segment, so nothing is drawn; older curves are
             // still removed.
-            if (num < 2)
+            if (vertexCount < 2)
             {
                 return;
             }
             Document document = _uiDoc.Document;
-            var array = new XYZ[num];
+            var points = new XYZ[vertexCount];
             Transform projectTransform = PointCloudInstanceMaintain.GetProjectTransform(_document);
-            for (int i = 0; i < num; i++)
+            for (int i = 0; i < vertexCount; i++)
             {
-                array[i] = (projectTransform.OfPoint(Util.ToXYZ(vertices[i])));
+                points[i] = projectTransform.OfPoint(Util.ToXYZ(vertices[i]));
             }
             using (SafeTransaction safeTransaction = new SafeTransaction(document, "Create polyline"))
             {
                 safeTransaction.Start();
-                for (int j = 1; j < num; j++)
+                for (int j = 1; j < vertexCount; j++)
                 {
                     // Type 2 marks an arc: vertex j is a point on the arc and j + 1 is its end, so
                     // the loop skips j + 1 after handling it. A type 2 on the last vertex would
                     // read past the array.
                     if (vtypes[j] == 2)
                     {
-                        XYZ xYZ = array[j - 1];
-                        XYZ xYZ2 = array[j + 1];
-                        XYZ xYZ3 = array[j];
+                        XYZ arcStart = points[j - 1];
+                        XYZ arcEnd = points[j + 1];
+                        XYZ arcMid = points[j];
                         // When the arc ends are within the short curve tolerance, the arc is
                         // dropped and its end vertex is still skipped.
-                        if (!this.IsMoreThanMinLineTolerance(xYZ, xYZ2))
+                        if (!this.IsMoreThanMinLineTolerance(arcStart, arcEnd))
                         {
                             j++;
                             continue;
                         }
                         // Arc.Create takes the two ends first and the point on the arc last, so
                         // the middle vertex is passed third.
-                        Arc curve = Arc.Create(xYZ, xYZ2, xYZ3);
+                        Arc curve = Arc.Create(arcStart, arcEnd, arcMid);
                         ModelArc modelArc = document.Create.NewModelCurve(curve, SketchUtils.GetSketchPlane(document, curve)) as ModelArc;
                         CreateUtils.SetColor(document, modelArc, new Color(0, 255, 127));
                         StringEntityData.SetEntityName(modelArc, "CwCenterline");
@@ -488,9 +488,9 @@ namespace CloudWorx
                     {
                         // Both ends are moved to their mean Z so the line lies flat. For example,
                         // Z values 1.0 and 1.2 both become 1.1.
-                        double z = (array[j - 1].Z + array[j].Z) / 2.0;
-                        XYZ ptA = new XYZ(array[j - 1].X, array[j - 1].Y, z);
-                        XYZ ptB = new XYZ(array[j].X, array[j].Y, z);
+                        double z = (points[j - 1].Z + points[j].Z) / 2.0;
+                        XYZ ptA = new XYZ(points[j - 1].X, points[j - 1].Y, z);
+                        XYZ ptB = new XYZ(points[j].X, points[j].Y, z);
                         // Lines no longer than ShortCurveTolerance are skipped because Revit
                         // rejects curves that short.
                         if (!this.IsMoreThanMinLineTolerance(ptA, ptB))
@@ -499,11 +499,11 @@ namespace CloudWorx
                         }
                         // The sketch plane normal is taken perpendicular to the line direction so
                         // that the line lies in the plane.
-                        XYZ xYZ5 = CompareUtils.PerpendicularVector((ptB - ptA).Normalize());
-                        var plane = RevitVerUtil.CreatePlane(document, xYZ5, ptA);
+                        XYZ planeNormal = CompareUtils.PerpendicularVector((ptB - ptA).Normalize());
+                        var plane = RevitVerUtil.CreatePlane(document, planeNormal, ptA);
                         SketchPlane sketchPlane = SketchPlane.Create(document, plane);
-                        var curve2 = RevitVerUtil.NewLine(ptA, ptB, true);
-                        ModelLine modelLine = document.Create.NewModelCurve(curve2, sketchPlane) as ModelLine;
+                        var line = RevitVerUtil.NewLine(ptA, ptB, true);
+                        ModelLine modelLine = document.Create.NewModelCurve(line, sketchPlane) as ModelLine;
                         CreateUtils.SetColor(document, modelLine, new Color(0, 255, 127));
                         StringEntityData.SetEntityName(modelLine, "CwCenterline");
                         if (curves == null)
@@ -664,8 +664,8 @@ namespace CloudWorx
                 // endpoints.
                 if (CwApi.SketchFitLine(ref a, ref b) == 0)
                 {
-                    XYZ start = (ConvertToDocumentBasis.ToXYZPoint(document, a));
-                    XYZ end = (ConvertToDocumentBasis.ToXYZPoint(document, b));
+                    XYZ start = ConvertToDocumentBasis.ToXYZPoint(document, a);
+                    XYZ end = ConvertToDocumentBasis.ToXYZPoint(document, b);
                     SketchUtils.CreateLine(document, start, end);
                     return Result.Succeeded;
                 }
@@ -691,16 +691,16 @@ namespace CloudWorx
             }
             while (true)
             {
-                var array = new PNT3D[1];
-                if (!SketchUtils.PickCloudPoint(uiDoc, ResManager.GetString(Resources.PickPoint), out array[0]))
+                var seeds = new PNT3D[1];
+                if (!SketchUtils.PickCloudPoint(uiDoc, ResManager.GetString(Resources.PickPoint), out seeds[0]))
                 {
                     return Result.Cancelled;
                 }
                 // The grow is seeded with one picked point and returns the line ends in a and b.
-                if (CwApi.SketchGrowLine(array, 1, out PNT3D a, out PNT3D b) == 0)
+                if (CwApi.SketchGrowLine(seeds, 1, out PNT3D a, out PNT3D b) == 0)
                 {
-                    XYZ start = (ConvertToDocumentBasis.ToXYZPoint(document, a));
-                    XYZ end = (ConvertToDocumentBasis.ToXYZPoint(document, b));
+                    XYZ start = ConvertToDocumentBasis.ToXYZPoint(document, a);
+                    XYZ end = ConvertToDocumentBasis.ToXYZPoint(document, b);
                     SketchUtils.CreateLine(document, start, end);
                     return Result.Succeeded;
                 }
@@ -726,26 +726,26 @@ namespace CloudWorx
             }
             while (true)
             {
-                PNT3D[] array = new PNT3D[3];
-                if (!SketchUtils.PickCloudPoint(uiDoc, CwUtil.RscGetString(IDS.Arc3PStart), out array[0]))
+                PNT3D[] picks = new PNT3D[3];
+                if (!SketchUtils.PickCloudPoint(uiDoc, CwUtil.RscGetString(IDS.Arc3PStart), out picks[0]))
                 {
                     return Result.Cancelled;
                 }
-                if (!SketchUtils.PickCloudPoint(uiDoc, CwUtil.RscGetString(IDS.Arc3PSecond), out array[1]))
+                if (!SketchUtils.PickCloudPoint(uiDoc, CwUtil.RscGetString(IDS.Arc3PSecond), out picks[1]))
                 {
                     return Result.Cancelled;
                 }
-                if (!SketchUtils.PickCloudPoint(uiDoc, CwUtil.RscGetString(IDS.Arc3PEnd), out array[2]))
+                if (!SketchUtils.PickCloudPoint(uiDoc, CwUtil.RscGetString(IDS.Arc3PEnd), out picks[2]))
                 {
                     return Result.Cancelled;
                 }
                 // The three picked points are refined in place, then used as start, middle and end
                 // of the arc.
-                if (CwApi.SketchFitArc(array, out _) == 0)
+                if (CwApi.SketchFitArc(picks, out _) == 0)
                 {
-                    XYZ start = (ConvertToDocumentBasis.ToXYZPoint(document, array[0]));
-                    XYZ middle = (ConvertToDocumentBasis.ToXYZPoint(document, array[1]));
-                    XYZ end = (ConvertToDocumentBasis.ToXYZPoint(document, array[2]));
+                    XYZ start = ConvertToDocumentBasis.ToXYZPoint(document, picks[0]);
+                    XYZ middle = ConvertToDocumentBasis.ToXYZPoint(document, picks[1]);
+                    XYZ end = ConvertToDocumentBasis.ToXYZPoint(document, picks[2]);
                     SketchUtils.CreateArc3P(document, start, middle, end);
                     return Result.Succeeded;
                 }
@@ -771,18 +771,18 @@ namespace CloudWorx
             }
             while (true)
             {
-                var array = new PNT3D[1];
-                if (!SketchUtils.PickCloudPoint(uiDoc, ResManager.GetString(Resources.PickPoint), out array[0]))
+                var seeds = new PNT3D[1];
+                if (!SketchUtils.PickCloudPoint(uiDoc, ResManager.GetString(Resources.PickPoint), out seeds[0]))
                 {
                     return Result.Cancelled;
                 }
-                PNT3D[] array3 = new PNT3D[3];
-                // array3 receives the start, a middle point and the end of the grown arc.
-                if (CwApi.SketchGrowArc(array, 1, array3, out _) == 0)
+                PNT3D[] arcPoints = new PNT3D[3];
+                // arcPoints receives the start, a middle point and the end of the grown arc.
+                if (CwApi.SketchGrowArc(seeds, 1, arcPoints, out _) == 0)
                 {
-                    XYZ start = (ConvertToDocumentBasis.ToXYZPoint(document, array3[0]));
-                    XYZ middle = (ConvertToDocumentBasis.ToXYZPoint(document, array3[1]));
-                    XYZ end = (ConvertToDocumentBasis.ToXYZPoint(document, array3[2]));
+                    XYZ start = ConvertToDocumentBasis.ToXYZPoint(document, arcPoints[0]);
+                    XYZ middle = ConvertToDocumentBasis.ToXYZPoint(document, arcPoints[1]);
+                    XYZ end = ConvertToDocumentBasis.ToXYZPoint(document, arcPoints[2]);
                     SketchUtils.CreateArc3P(document, start, middle, end);
                     return Result.Succeeded;
                 }
