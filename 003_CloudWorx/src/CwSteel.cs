@@ -297,17 +297,17 @@ namespace CloudWorx
                         };
 
                         LoggerWithTimer.WriteStartMessage(GetType());
-                        // The call passes two bounds (the picked points). r1 and r2 are the fitted
-                        // end points, v3 the base direction, and v1 and v2 the section dimensions
-                        // that are checked against Tolerances.Length.
-                        int ok = CwApi.GrowSteel(standard, bounds, 2, FitParameters.RmsError, secType, out var r1, out var r2, out var v3, out var v1, out var v2, out var v3Dist, out var v4);
+                        // The call passes two bounds (the picked points). start and end are the
+                        // fitted end points, refX the base direction, and width and height the
+                        // section dimensions that are checked against Tolerances.Length.
+                        int ok = CwApi.GrowSteel(standard, bounds, 2, FitParameters.RmsError, secType, out var start, out var end, out var refX, out var width, out var height, out var flangeThickness, out var webThickness);
                         LoggerWithTimer.WriteFinishMessage(GetType());
 
                         if (ok == 0)
                         {
                             // If either section dimension is below the length tolerance, the fit
                             // is rejected instead of creating a degenerate member.
-                            if (v1 < Tolerances.Length || v2 < Tolerances.Length)
+                            if (width < Tolerances.Length || height < Tolerances.Length)
                             {
                                 CrLog.MessageBox(ResManager.GetString(Properties.Resources.Error), ResManager.GetString(Properties.Resources.FailGetSteelSection));
                                 continue;
@@ -319,7 +319,7 @@ namespace CloudWorx
                             {
                                 // item stays empty when the catalog lookup fails. The member is
                                 // then built by FitDirectShapes instead of from a family.
-                                if (CwApi.LastCatalogSpec(v1, out string itemName, out string catStandard) == 0)
+                                if (CwApi.LastCatalogSpec(width, out string itemName, out string catStandard) == 0)
                                 {
                                     if (catStandard.Length > 0)
                                     {
@@ -345,15 +345,15 @@ namespace CloudWorx
                                 CrLog.WriteLine("Grow steel successful. Catalog item: {0}", item);
                                 FitFamilyShapes fitFamilyShapes = new FitFamilyShapes(uiDoc);
 
-                                XYZ sectionStartPoint = ConvertToDocumentBasis.ToXYZPoint(_document, r1);
-                                XYZ sectionEndPoint = ConvertToDocumentBasis.ToXYZPoint(_document, r2);
-                                XYZ baseDirection = ConvertToDocumentBasis.ToXYZVector(_document, v3);
+                                XYZ sectionStartPoint = ConvertToDocumentBasis.ToXYZPoint(_document, start);
+                                XYZ sectionEndPoint = ConvertToDocumentBasis.ToXYZPoint(_document, end);
+                                XYZ baseDirection = ConvertToDocumentBasis.ToXYZVector(_document, refX);
 
                                 // This runs after the conversion to document coordinates, because
                                 // the elevations are compared and set as document Z values.
                                 ModifyVerticalSteelEndPoints(ref sectionStartPoint, ref sectionEndPoint, verticalSteelSettings);
 
-                                revitSteelElement = fitFamilyShapes.CreateSteelInRevit(sectionStartPoint, sectionEndPoint, baseDirection, secType, item, v1, v2, v3Dist, v4, camberDistance, camberDirection);
+                                revitSteelElement = fitFamilyShapes.CreateSteelInRevit(sectionStartPoint, sectionEndPoint, baseDirection, secType, item, width, height, flangeThickness, webThickness, camberDistance, camberDirection);
                             }
                             else
                             {
@@ -361,13 +361,13 @@ namespace CloudWorx
 
                                 FitDirectShapes fitDirectShapes = new FitDirectShapes(uiDoc);
 
-                                XYZ sectionStartPoint = ConvertToDocumentBasis.ToXYZPoint(_document, r1);
-                                XYZ sectionEndPoint = ConvertToDocumentBasis.ToXYZPoint(_document, r2);
-                                XYZ baseDirection = ConvertToDocumentBasis.ToXYZVector(_document, v3);
+                                XYZ sectionStartPoint = ConvertToDocumentBasis.ToXYZPoint(_document, start);
+                                XYZ sectionEndPoint = ConvertToDocumentBasis.ToXYZPoint(_document, end);
+                                XYZ baseDirection = ConvertToDocumentBasis.ToXYZVector(_document, refX);
 
                                 ModifyVerticalSteelEndPoints(ref sectionStartPoint, ref sectionEndPoint, verticalSteelSettings);
 
-                                revitSteelElement = fitDirectShapes.CreateSteelInRevit(sectionStartPoint, sectionEndPoint, baseDirection, secType, v1, v2, v3Dist, v4, camberDistance, camberDirection);
+                                revitSteelElement = fitDirectShapes.CreateSteelInRevit(sectionStartPoint, sectionEndPoint, baseDirection, secType, width, height, flangeThickness, webThickness, camberDistance, camberDirection);
                             }
 
                             if (level is not null && revitSteelElement is not null)
