@@ -101,12 +101,12 @@ namespace CloudWorx
                                                                    ynormal);
                                 newArc.MakeUnbound();
 
-                                ModelArc marc1 =
+                                ModelArc modelArc =
                                     _document.Create.NewModelCurve(newArc, sketchPlane) as ModelArc;
                                 if (i < segments.Count)
-                                    CreateUtils.SetColorFrom(_document, marc1, segments[i]);
+                                    CreateUtils.SetColorFrom(_document, modelArc, segments[i]);
 
-                                fitCurves.Add(marc1);
+                                fitCurves.Add(modelArc);
                             }
                             else
                             {
@@ -117,11 +117,11 @@ namespace CloudWorx
                                 // The arc always starts at angle 0 on the pose X axis and runs to
                                 // EndAngle toward the pose Y axis.
                                 var newArc = Arc.Create(xyz, cwArc3d.Radius, 0, cwArc3d.EndAngle, xnormal, ynormal);
-                                ModelArc marc1 =
+                                ModelArc modelArc =
                                     _document.Create.NewModelCurve(newArc, sketchPlane) as ModelArc;
                                 if (i < segments.Count)
-                                    CreateUtils.SetColorFrom(_document, marc1, segments[i]);
-                                fitCurves.Add(marc1);
+                                    CreateUtils.SetColorFrom(_document, modelArc, segments[i]);
+                                fitCurves.Add(modelArc);
                             }
                         }
                     }
@@ -254,7 +254,7 @@ namespace CloudWorx
                     bool inches;
                     // The fitted radius is doubled because the pipe is sized by diameter.
                     pipe = RevitVerUtil.CreatePipe(_document, pipeSystemId, pipeId, pipeSegmentId,
-                        level.Id, startPoint, endPoint, (double)(radius * 2), out inches);
+                        level.Id, startPoint, endPoint, radius * 2, out inches);
                     if (pipe != null)
                     {
                         CreateUtils.SetColor(_document, pipe, ModelPipeColor);
@@ -289,7 +289,7 @@ namespace CloudWorx
 
                     bool inches;
                     pipe = RevitVerUtil.CreatePipe(_document, pipeSystemId, pipeId, pipeSegmentId,
-                        level.Id, startPoint, endPoint, (double)(radius * 2), out inches);
+                        level.Id, startPoint, endPoint, radius * 2, out inches);
                     if (pipe != null)
                     {
                         CreateUtils.SetColor(_document, pipe, ModelPipeColor);
@@ -328,7 +328,7 @@ namespace CloudWorx
                     // A placeholder is returned without any size check, because that check applies
                     // only to real pipes.
                     Pipe placeholder = RevitVerUtil.CreatePlaceholder(_document, null, pipeId, pipeSegmentId,
-                        level.Id, startPoint, endPoint, (double)(radius * 2));
+                        level.Id, startPoint, endPoint, radius * 2);
                     if (placeholder != null)
                     {
                         CreateUtils.SetColor(_document, placeholder, ModelPipeColor);
@@ -539,10 +539,10 @@ namespace CloudWorx
                                 // so the edge from vertex 0 is not considered here.
                                 for (int i = 1; i < vertices.Length - 1; i++)
                                 {
-                                    XYZ psegangle = (vertices[i] - vertices[i + 1]).Normalize();
+                                    XYZ edgeDir = (vertices[i] - vertices[i + 1]).Normalize();
                                     // WallDeviationRad is 85° in radians, so cos ≈ 0.0872. An edge
                                     // qualifies when it is within 5° of horizontal.
-                                    if (Math.Abs(XYZ.BasisZ.DotProduct(psegangle)) <= Math.Cos(FittingResultInRevit.WallDeviationRad))
+                                    if (Math.Abs(XYZ.BasisZ.DotProduct(edgeDir)) <= Math.Cos(FittingResultInRevit.WallDeviationRad))
                                     {
                                         // Both ends are flattened to the height of the first
                                         // vertex, so the wall base line is exactly horizontal.
@@ -632,22 +632,20 @@ namespace CloudWorx
             // well.
             for (int i = 0; i < vertices.Length; i++)
             {
-                XYZ psegangle = vertices[i];
-                XYZ psegangle1 = vertices[(i + 1) % vertices.Length];
-                XYZ psegangle2 = (psegangle - psegangle1).Normalize();
-                if (Math.Abs(XYZ.BasisZ.DotProduct(psegangle2))
+                XYZ edgeStart = vertices[i];
+                XYZ edgeEnd = vertices[(i + 1) % vertices.Length];
+                XYZ edgeDir = (edgeStart - edgeEnd).Normalize();
+                if (Math.Abs(XYZ.BasisZ.DotProduct(edgeDir))
                     <= Math.Cos(FittingResultInRevit.WallDeviationRad))
                 {
-                    XYZ p1_ = psegangle;
-                    XYZ p2_ = psegangle1;
                     // An edge's height is the lower of its two ends. A strictly lower edge
                     // replaces an earlier one, so on ties the first edge found wins.
-                    var minzzz = Math.Min(p1_.Z, p2_.Z);
-                    if (minzzz < minz)
+                    var edgeMinZ = Math.Min(edgeStart.Z, edgeEnd.Z);
+                    if (edgeMinZ < minz)
                     {
-                        minz = minzzz;
-                        XYZ startPoint = WorkPlaneUtils.ProjectPointOnPlane(p1_, origin, XYZ.BasisZ);
-                        XYZ endPoint = WorkPlaneUtils.ProjectPointOnPlane(p2_, origin, XYZ.BasisZ);
+                        minz = edgeMinZ;
+                        XYZ startPoint = WorkPlaneUtils.ProjectPointOnPlane(edgeStart, origin, XYZ.BasisZ);
+                        XYZ endPoint = WorkPlaneUtils.ProjectPointOnPlane(edgeEnd, origin, XYZ.BasisZ);
                         baseLine = Line.CreateBound(startPoint, endPoint);
                         startPoint = vertices[i];
                         endPoint = vertices[(i + 1) % nVerts];
