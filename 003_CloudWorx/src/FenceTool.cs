@@ -190,15 +190,15 @@ namespace CloudWorx
                     if (vs is null) return false;
                     // The segment count grows with the pixel radius but is capped at 32, or 16
                     // under IsRecap: radius 3 gives min(32,12) = 12 points, radius 100 gives 32. A
-                    // radius of 0 gives num = 0 and an empty vertex array.
-                    int num = Math.Min(CloudWorxProj.IsRecap() ? 16 : 32, vs[2] * 4);
-                    vertices = new int[2 * num];
-                    for (int i = 0; i < num; i++)
+                    // radius of 0 gives segmentCount = 0 and an empty vertex array.
+                    int segmentCount = Math.Min(CloudWorxProj.IsRecap() ? 16 : 32, vs[2] * 4);
+                    vertices = new int[2 * segmentCount];
+                    for (int i = 0; i < segmentCount; i++)
                     {
                         // Points are spaced evenly around the circle, starting at angle 0 and
                         // going counter-clockwise in pixel space; the int casts truncate toward
                         // zero, so each vertex can be off by up to one pixel.
-                        double angle = i * Math.PI * 2.0 / num;
+                        double angle = i * Math.PI * 2.0 / segmentCount;
                         vertices[i * 2] = (int)(vs[0] + vs[2] * Math.Cos(angle));
                         vertices[i * 2 + 1] = (int)(vs[1] + vs[2] * Math.Sin(angle));
                     }
@@ -322,9 +322,9 @@ namespace CloudWorx
         /// <param name="cwViewCamera"></param>
         protected int[] GetLine2D(ICwViewCamera cwViewCamera)
         {
-            int num = _Vertices.Count;
-            int[] vs = new int[num * 2];
-            for (int i = 0; i < num; ++i)
+            int vertexCount = _Vertices.Count;
+            int[] vs = new int[vertexCount * 2];
+            for (int i = 0; i < vertexCount; ++i)
             {
                 cwViewCamera.ProjectPoint(ConvertToDocumentBasis.FromXYZPoint(_UIDoc.Document, _Vertices[i]), out int ux, out int uy);
                 vs[i * 2] = ux;
@@ -720,10 +720,10 @@ namespace CloudWorx
             CrLog.WriteLine("lineType {0} ", lineType);
             if (CreateFence(lineType, rIds, toolParam, out int[] vertices))
             {
-                int num = vertices.Length / 2;
-                SelviZa.CloudWorx.PNT3D[] farray = new SelviZa.CloudWorx.PNT3D[num];
+                int pointCount = vertices.Length / 2;
+                SelviZa.CloudWorx.PNT3D[] farray = new SelviZa.CloudWorx.PNT3D[pointCount];
                 CwDouble3D tmp = new CwDouble3D();
-                for (int i = 0; i < num; i++)
+                for (int i = 0; i < pointCount; i++)
                 {
                     view._ViewCamera.UnprojectPoint(vertices[2 * i], vertices[2 * i + 1], ref tmp);
                     farray[i] = CrCvt.ToPNT3D(tmp);
@@ -733,10 +733,10 @@ namespace CloudWorx
                 if (toolParam == 1)
                 {
                     farray[1] = farray[2];
-                    num = 2;
+                    pointCount = 2;
                 }
-                SelviZa.CloudWorx.PNT3D[] pnt = new SelviZa.CloudWorx.PNT3D[num];
-                for (int i = 0; i < num; i++)
+                SelviZa.CloudWorx.PNT3D[] pnt = new SelviZa.CloudWorx.PNT3D[pointCount];
+                for (int i = 0; i < pointCount; i++)
                     pnt[i] = new SelviZa.CloudWorx.PNT3D(farray[i].x, farray[i].y, farray[i].z);
                 DefineMultiLineFromPicks(pnt);
                 CwApi.ToolApply(view._ViewId);
@@ -749,29 +749,29 @@ namespace CloudWorx
 
         protected static string[] LoadStrings(int[] Ids)
         {
-            string[] str = null;
+            string[] strings = null;
             if (Ids is not null)
             {
-                str = new string[Ids.Length];
+                strings = new string[Ids.Length];
                 for (int i = 0; i < Ids.Length; i++)
-                    str[i] = CwUtil.RscGetString(Ids[i]);
+                    strings[i] = CwUtil.RscGetString(Ids[i]);
             }
-            return str;
+            return strings;
         }
 
         public IList<int> PickObjects(int[] Ids)
         {
-            string[] str = LoadStrings(Ids);
+            string[] prompts = LoadStrings(Ids);
             RevitViewCamera view = CloudWorxProj.GetCameraParameters(_UIDoc);
 
-            int num = str is null ? 0 : str.Length;
+            int promptCount = prompts is null ? 0 : prompts.Length;
             Dictionary<int, int> vs = new Dictionary<int, int>();
             for (; ; )
             {
                 // The prompt index follows the vertex count but is clamped to the last string, so
                 // later picks reuse the final prompt.
-                int i = _Vertices.Count >= num ? num - 1 : _Vertices.Count;
-                string prompt = num == 0 ? ResManager.GetString(Resources.PickPoint) : str[i];
+                int i = _Vertices.Count >= promptCount ? promptCount - 1 : _Vertices.Count;
+                string prompt = promptCount == 0 ? ResManager.GetString(Resources.PickPoint) : prompts[i];
                 Selection sel = _UIDoc.Selection;
                 // PickObject throws when the user cancels; that ends the loop and the ids picked so
                 // far are returned.
@@ -798,7 +798,7 @@ namespace CloudWorx
             RevitViewCamera view = CloudWorxProj.GetCameraParameters(_UIDoc);
             // A fixed 1000-point output buffer is passed, and results beyond it cannot be
             // returned.
-            CwApi.ToolGetLineDraw(view._ViewId, fence3d.Length, fence3d, new SelviZa.CloudWorx.PNT3D[1000], out int num, out int num2);
+            CwApi.ToolGetLineDraw(view._ViewId, fence3d.Length, fence3d, new SelviZa.CloudWorx.PNT3D[1000], out _, out _);
         }
 
         protected int ShowMultiLineFromPicks(SelviZa.CloudWorx.PNT3D[] fence3d, out bool acceptPoint)
@@ -807,19 +807,19 @@ namespace CloudWorx
             RevitViewCamera view = CloudWorxProj.GetCameraParameters(_UIDoc);
 
             SelviZa.CloudWorx.PNT3D[] lines = new SelviZa.CloudWorx.PNT3D[1000];
-            retVal = CwApi.ToolGetLineDraw(view._ViewId, fence3d.Length, fence3d, lines, out int num, out int num2);
+            retVal = CwApi.ToolGetLineDraw(view._ViewId, fence3d.Length, fence3d, lines, out int pointCount, out _);
             List<XYZ> vs = new List<XYZ>();
 
             // A positive count marks a closed outline. A negative count means the last point was
             // refused, and its absolute value is still the number of line points.
-            bool closed = (num > 0);
+            bool closed = (pointCount > 0);
             acceptPoint = true;
-            if (num < 0)
+            if (pointCount < 0)
             {
-                num = -num;
+                pointCount = -pointCount;
                 acceptPoint = false;
             }
-            for (int i = 0; i < num; i++)
+            for (int i = 0; i < pointCount; i++)
                 vs.Add(ConvertToDocumentBasis.ToXYZPoint(_UIDoc.Document, lines[i]));
             CloudWorxProj.ShowMultiLine(_UIDoc, vs.ToArray(), ToolId, closed, true);
 
