@@ -27,7 +27,7 @@ namespace CloudWorx
 			IList<int> selectionIntList = new List<int>();
 			foreach (ElementId id in ids)
 			{
-				selectionIntList.Add((int)(id.GetHashCode()));
+				selectionIntList.Add(id.GetHashCode());
 			}
 			return selectionIntList;
 		}
@@ -85,11 +85,11 @@ namespace CloudWorx
 		/// Reads the packed int as 0x00BBGGRR with red in the low byte. Example: 0x0000FF gives
 		/// pure red, and 0xFF0000 gives pure blue.
 		/// </summary>
-		private static Autodesk.Revit.DB.Color CreateColor(int color2)
+		private static Autodesk.Revit.DB.Color CreateColor(int packedBgr)
 		{
-			byte red = (byte)(color2 & 0xFF);
-			byte green = (byte)((color2 >> 8) & 0xFF);
-			byte blue = (byte)((color2 >> 16) & 0xFF);
+			byte red = (byte)(packedBgr & 0xFF);
+			byte green = (byte)((packedBgr >> 8) & 0xFF);
+			byte blue = (byte)((packedBgr >> 16) & 0xFF);
 
 			return new Autodesk.Revit.DB.Color(red, green, blue);
 		}
@@ -235,7 +235,7 @@ namespace CloudWorx
 								Remember(document);
 								// The point cloud is added to the isolation list so it stays
 								// visible next to the two elements.
-								idList.Add(((Element)pcElement).Id);
+								idList.Add(pcElement.Id);
 								elementList.Add(pcElement);
 								RevitVerUtil.UnhideElements(docView, elementList);
 								// NOTE: IsolateElementsTemporary re-hides elements that are not given in the elementIds list! 
@@ -370,7 +370,7 @@ namespace CloudWorx
 		private static void GetObjectBBox(Document doc, Element ele, PNT3D[] corners)
 		{
 			BoundingBoxXYZ bbox = ele.get_BoundingBox(null);
-			Transform BoxTrans1 = bbox.Transform;
+			Transform boxTransform = bbox.Transform;
 			XYZ[] pnts = new XYZ[4]; // Leave in Revit coordinates
 			pnts[0] = bbox.Min;
 			pnts[1] = new XYZ(bbox.Max.X, bbox.Min.Y, bbox.Min.Z);
@@ -378,9 +378,9 @@ namespace CloudWorx
 			pnts[3] = new XYZ(bbox.Min.X, bbox.Min.Y, bbox.Max.Z);
 			for (int i = 0; i < 4; i++)
 			{
-				XYZ pt = BoxTrans1.OfPoint(pnts[i]);
-				SelviZa.LinearAlgebra.Point3D pt130 = ConvertToDocumentBasis.FromRevit(doc, ConvertPoint.XYZToPoint3D(pt));
-				corners[i] = new PNT3D(pt130.X, pt130.Y, pt130.Z);
+				XYZ pt = boxTransform.OfPoint(pnts[i]);
+				SelviZa.LinearAlgebra.Point3D documentPoint = ConvertToDocumentBasis.FromRevit(doc, ConvertPoint.XYZToPoint3D(pt));
+				corners[i] = new PNT3D(documentPoint.X, documentPoint.Y, documentPoint.Z);
 			}
 		}
 		/// <summary>
