@@ -121,15 +121,15 @@ namespace CloudWorx
             }
 
             // Quick slice normal
-            XYZ v0 = -view.ViewDirection;
+            XYZ sliceNormal = -view.ViewDirection;
             // Quick slice x axis
-            XYZ v1 = view.RightDirection;
+            XYZ sliceXAxis = view.RightDirection;
 
             // Directions are passed through the point conversion, and the converted origin is
             // subtracted so any translation of the basis cancels out.
             PNT3D basisOrigin = CrCvt.ToPNT3D(ConvertToDocumentBasis.FromXYZPoint(d, XYZ.Zero));
-            PNT3D dir0 = CrCvt.ToPNT3D(ConvertToDocumentBasis.FromXYZPoint(d, v0)) - basisOrigin;
-            PNT3D dir1 = CrCvt.ToPNT3D(ConvertToDocumentBasis.FromXYZPoint(d, v1)) - basisOrigin;
+            PNT3D dir0 = CrCvt.ToPNT3D(ConvertToDocumentBasis.FromXYZPoint(d, sliceNormal)) - basisOrigin;
+            PNT3D dir1 = CrCvt.ToPNT3D(ConvertToDocumentBasis.FromXYZPoint(d, sliceXAxis)) - basisOrigin;
 
             // Get previous origin, normal.
             if (0 != CwApi.QuickSliceFromSlice(dir0, dir1))
