@@ -35,7 +35,7 @@ namespace CloudWorx
     private const double RoofBaselineMinAngle = Math.PI / 180;
 
     private Document _document;
-    private UIDocument _uIDocument;
+    private UIDocument _uiDocument;
 
     private FitOverlapSettings _settings;
 
@@ -67,8 +67,8 @@ namespace CloudWorx
 
     private Result ExecuteInternal(ExternalCommandData commandData)
     {
-      _uIDocument = commandData.Application.ActiveUIDocument;
-      _document = _uIDocument.Document;
+      _uiDocument = commandData.Application.ActiveUIDocument;
+      _document = _uiDocument.Document;
 
       _roofTypes = _document.GetElements<RoofType>();
 
@@ -87,7 +87,7 @@ namespace CloudWorx
 
       using (var fitOverlapUiForm = new FitOverlapForm(formInput))
       {
-        if (fitOverlapUiForm.ShowDialog(_uIDocument.GetRevitWindowHandle())
+        if (fitOverlapUiForm.ShowDialog(_uiDocument.GetRevitWindowHandle())
             != System.Windows.Forms.DialogResult.OK)
         {
           return Result.Cancelled;
@@ -107,7 +107,7 @@ namespace CloudWorx
 
     private Result DoFitting()
     {
-      if (!FitWall.PickPatch(_settings.PickType, _uIDocument, out _pickedPatchData))
+      if (!FitWall.PickPatch(_settings.PickType, _uiDocument, out _pickedPatchData))
         return Result.Cancelled;
 
       _structuralView = _document.ActiveView.Discipline == ViewDiscipline.Structural;

@@ -909,7 +909,7 @@ namespace CloudWorx
         /// Hosted family instances are replaced by their top host, so the result lists hosts rather
         /// than the selected instance. Ids are collected in a set, so each appears once.
         /// </summary>
-        public static List<ElementId> GetConnectedElements(Element selectedElement, UIDocument uIDocument)
+        public static List<ElementId> GetConnectedElements(Element selectedElement, UIDocument uiDocument)
         {
             var seenElements = new HashSet<ElementId>();
             var checkedElements = new HashSet<ElementId>();
@@ -924,7 +924,7 @@ namespace CloudWorx
                 // once, but the sets keep the result unique.
                 checkedElements.Add(currentElementId);
 
-                var currentElement = uIDocument.Document.GetElement(currentElementId);
+                var currentElement = uiDocument.Document.GetElement(currentElementId);
                 while (currentElement is FamilyInstance famInst && famInst.Host != null)
                 {
                     currentElement = famInst.Host;

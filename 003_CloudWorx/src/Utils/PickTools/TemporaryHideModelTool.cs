@@ -16,7 +16,7 @@ namespace CloudWorx.Utils.PickTools
         private bool _disposed;
         private const int maxAllowedElementsCount = 100;
         private readonly Document _document;
-        private readonly View _activeVIew;
+        private readonly View _activeView;
         private readonly bool isModelHidden;
 
         /// <summary>
@@ -59,7 +59,7 @@ namespace CloudWorx.Utils.PickTools
         internal TemporaryHideModelTool(UIDocument uiDocument)
         {
             _document = uiDocument.Document;
-            _activeVIew = uiDocument.ActiveView;
+            _activeView = uiDocument.ActiveView;
             // The count covers every element the view collector returns, not just model elements.
             isModelHidden = GetTotalElementsCount() >= maxAllowedElementsCount;
             if (isModelHidden)
@@ -86,7 +86,7 @@ namespace CloudWorx.Utils.PickTools
                     elementsToShow.AddRange(PointCloudInstanceMaintain.GetPointCloudInstances(_document, true).Select(p => p.Id));
                     elementsToShow.AddRange(ElementsToShow);
 
-                    _activeVIew.IsolateElementsTemporary(elementsToShow);
+                    _activeView.IsolateElementsTemporary(elementsToShow);
                 }
                 catch (Exception ex)
                 {
@@ -101,13 +101,13 @@ namespace CloudWorx.Utils.PickTools
             {
                 // This ends every temporary hide/isolate in the view, including ones set up before
                 // this tool.
-                _activeVIew.DisableTemporaryViewMode(TemporaryViewMode.TemporaryHideIsolate);
+                _activeView.DisableTemporaryViewMode(TemporaryViewMode.TemporaryHideIsolate);
             });
         }
 
         private int GetTotalElementsCount()
         {
-            return new FilteredElementCollector(_document, _activeVIew.Id).WhereElementIsNotElementType().GetElementCount();
+            return new FilteredElementCollector(_document, _activeView.Id).WhereElementIsNotElementType().GetElementCount();
         }
     }
 }
