@@ -453,21 +453,21 @@ namespace SelviZa.CloudWorx
         /// </summary>
         public static unsafe int GetScanWorlds(out int nSetup, out string[] names, out SCyRgdBdyTxf[] txfs)
         {
-            IntPtr intPtr1;
-            IntPtr intPtr2;
+            IntPtr namesBuffer;
+            IntPtr txfsBuffer;
             // The native side allocates both buffers. They are released with CwUtil.FreeMem after
             // the copy, so neither pointer may be used after that point.
-            int n = GetScanWorlds_(IntPtr.Zero, -1.0, out nSetup, out intPtr1, out intPtr2);
+            int n = GetScanWorlds_(IntPtr.Zero, -1.0, out nSetup, out namesBuffer, out txfsBuffer);
             names = new string[nSetup];
             txfs = new SCyRgdBdyTxf[nSetup];
-            CwUtil.IntPtrToStringArray(intPtr1, names);
-            SCyRgdBdyTxf* ps = (SCyRgdBdyTxf*)intPtr2.ToPointer();
+            CwUtil.IntPtrToStringArray(namesBuffer, names);
+            SCyRgdBdyTxf* ps = (SCyRgdBdyTxf*)txfsBuffer.ToPointer();
             for (int i = 0; i < nSetup; i++)
             {
                 txfs[i] = ps[i];
             }
-            CwUtil.FreeMem(ref intPtr1);
-            CwUtil.FreeMem(ref intPtr2);
+            CwUtil.FreeMem(ref namesBuffer);
+            CwUtil.FreeMem(ref txfsBuffer);
             return n;
         }
 
@@ -519,37 +519,37 @@ namespace SelviZa.CloudWorx
         /// </summary>
         public static unsafe int ImportModelSpaceView(string connectionName, ref double? pScale, ref SCyRgdBdyTxf? pTxf)
         {
-            IntPtr ptr1 = IntPtr.Zero;
-            IntPtr ptr2 = IntPtr.Zero;
+            IntPtr scaleBuffer = IntPtr.Zero;
+            IntPtr txfBuffer = IntPtr.Zero;
 
             if (pScale.HasValue)
             {
-                ptr1 = Marshal.AllocHGlobal(Marshal.SizeOf(pScale.Value));
-                Marshal.StructureToPtr(pScale.Value, ptr1, false);
+                scaleBuffer = Marshal.AllocHGlobal(Marshal.SizeOf(pScale.Value));
+                Marshal.StructureToPtr(pScale.Value, scaleBuffer, false);
             }
             if (pTxf.HasValue)
             {
-                ptr2 = Marshal.AllocHGlobal(Marshal.SizeOf(pTxf.Value));
-                Marshal.StructureToPtr(pTxf.Value, ptr2, false);
+                txfBuffer = Marshal.AllocHGlobal(Marshal.SizeOf(pTxf.Value));
+                Marshal.StructureToPtr(pTxf.Value, txfBuffer, false);
             }
 
             // The native call may overwrite the scale and the transform in place. Their new values
             // are read back before the unmanaged blocks are freed.
-            int res = ImportModelSpaceView_(connectionName, ptr1, ptr2);
+            int res = ImportModelSpaceView_(connectionName, scaleBuffer, txfBuffer);
 
             // The read-back and the release follow the same HasValue test as the allocation, so
             // every block that was allocated is read and then freed exactly once.
             if (pScale.HasValue)
             {
-                double* v1 = (double*)ptr1.ToPointer();
+                double* v1 = (double*)scaleBuffer.ToPointer();
                 pScale = *v1;
-                Marshal.FreeHGlobal(ptr1);
+                Marshal.FreeHGlobal(scaleBuffer);
             }
             if (pTxf.HasValue)
             {
-                SCyRgdBdyTxf* v2 = (SCyRgdBdyTxf*)ptr2.ToPointer();
+                SCyRgdBdyTxf* v2 = (SCyRgdBdyTxf*)txfBuffer.ToPointer();
                 pTxf = *v2;
-                Marshal.FreeHGlobal(ptr2);
+                Marshal.FreeHGlobal(txfBuffer);
             }
             return res;
         }
@@ -571,33 +571,33 @@ namespace SelviZa.CloudWorx
             ref double? pScale,
             ref SCyRgdBdyTxf? pTxf)
         {
-            IntPtr ptr1 = IntPtr.Zero;
-            IntPtr ptr2 = IntPtr.Zero;
+            IntPtr scaleBuffer = IntPtr.Zero;
+            IntPtr txfBuffer = IntPtr.Zero;
 
             if (pScale.HasValue)
             {
-                ptr1 = Marshal.AllocHGlobal(Marshal.SizeOf(pScale.Value));
-                Marshal.StructureToPtr(pScale.Value, ptr1, false);
+                scaleBuffer = Marshal.AllocHGlobal(Marshal.SizeOf(pScale.Value));
+                Marshal.StructureToPtr(pScale.Value, scaleBuffer, false);
             }
             if (pTxf.HasValue)
             {
-                ptr2 = Marshal.AllocHGlobal(Marshal.SizeOf(pTxf.Value));
-                Marshal.StructureToPtr(pTxf.Value, ptr2, false);
+                txfBuffer = Marshal.AllocHGlobal(Marshal.SizeOf(pTxf.Value));
+                Marshal.StructureToPtr(pTxf.Value, txfBuffer, false);
             }
 
-            int res = AddModelSpaceView_(interactive, connectionName, ptr1, ptr2);
+            int res = AddModelSpaceView_(interactive, connectionName, scaleBuffer, txfBuffer);
 
             if (pScale.HasValue)
             {
-                double* v1 = (double*)ptr1.ToPointer();
+                double* v1 = (double*)scaleBuffer.ToPointer();
                 pScale = *v1;
-                Marshal.FreeHGlobal(ptr1);
+                Marshal.FreeHGlobal(scaleBuffer);
             }
             if (pTxf.HasValue)
             {
-                SCyRgdBdyTxf* v2 = (SCyRgdBdyTxf*)ptr2.ToPointer();
+                SCyRgdBdyTxf* v2 = (SCyRgdBdyTxf*)txfBuffer.ToPointer();
                 pTxf = *v2;
-                Marshal.FreeHGlobal(ptr2);
+                Marshal.FreeHGlobal(txfBuffer);
             }
 
             return res;
@@ -640,46 +640,46 @@ namespace SelviZa.CloudWorx
              double? pDispScale,
             SCyRgdBdyTxf? pTxf)
         {
-            IntPtr ptr1 = IntPtr.Zero;
-            IntPtr ptr2 = IntPtr.Zero;
-            IntPtr ptr3 = IntPtr.Zero;
+            IntPtr scaleBuffer = IntPtr.Zero;
+            IntPtr dispScaleBuffer = IntPtr.Zero;
+            IntPtr txfBuffer = IntPtr.Zero;
 
             if (pScale.HasValue)
             {
-                ptr1 = Marshal.AllocHGlobal(Marshal.SizeOf(pScale.Value));
-                Marshal.StructureToPtr(pScale.Value, ptr1, false);
+                scaleBuffer = Marshal.AllocHGlobal(Marshal.SizeOf(pScale.Value));
+                Marshal.StructureToPtr(pScale.Value, scaleBuffer, false);
             }
             if (pDispScale.HasValue)
             {
-                ptr2 = Marshal.AllocHGlobal(Marshal.SizeOf(pDispScale.Value));
-                Marshal.StructureToPtr(pDispScale.Value, ptr2, false);
+                dispScaleBuffer = Marshal.AllocHGlobal(Marshal.SizeOf(pDispScale.Value));
+                Marshal.StructureToPtr(pDispScale.Value, dispScaleBuffer, false);
             }
             if (pTxf.HasValue)
             {
-                ptr3 = Marshal.AllocHGlobal(Marshal.SizeOf(pTxf.Value));
-                Marshal.StructureToPtr(pTxf.Value, ptr3, false);
+                txfBuffer = Marshal.AllocHGlobal(Marshal.SizeOf(pTxf.Value));
+                Marshal.StructureToPtr(pTxf.Value, txfBuffer, false);
             }
 
             int res = ImportModelSpaceView2_(nUcs, current, names, poses, useMSV,
-                connectionName, ptr1, ptr2, ptr3);
+                connectionName, scaleBuffer, dispScaleBuffer, txfBuffer);
 
             if (pScale.HasValue)
             {
-                double* v1 = (double*)ptr1.ToPointer();
+                double* v1 = (double*)scaleBuffer.ToPointer();
                 pScale = *v1;
-                Marshal.FreeHGlobal(ptr1);
+                Marshal.FreeHGlobal(scaleBuffer);
             }
             if (pDispScale.HasValue)
             {
-                double* v2 = (double*)ptr2.ToPointer();
+                double* v2 = (double*)dispScaleBuffer.ToPointer();
                 pDispScale = *v2;
-                Marshal.FreeHGlobal(ptr2);
+                Marshal.FreeHGlobal(dispScaleBuffer);
             }
             if (pTxf.HasValue)
             {
-                SCyRgdBdyTxf* v3 = (SCyRgdBdyTxf*)ptr3.ToPointer();
+                SCyRgdBdyTxf* v3 = (SCyRgdBdyTxf*)txfBuffer.ToPointer();
                 pTxf = *v3;
-                Marshal.FreeHGlobal(ptr3);
+                Marshal.FreeHGlobal(txfBuffer);
             }
 
             return res;
@@ -1467,29 +1467,29 @@ namespace SelviZa.CloudWorx
         /// </summary>
         public static unsafe int AddOrChangeNamedSlice(string name, PNT3D? center, PNT3D? normal, double thickness)
         {
-            IntPtr ptr1 = IntPtr.Zero;
-            IntPtr ptr2 = IntPtr.Zero;
+            IntPtr centerBuffer = IntPtr.Zero;
+            IntPtr normalBuffer = IntPtr.Zero;
 
             if (center.HasValue)
             {
-                ptr1 = Marshal.AllocHGlobal(Marshal.SizeOf(center.Value));
-                Marshal.StructureToPtr(center.Value, ptr1, false);
+                centerBuffer = Marshal.AllocHGlobal(Marshal.SizeOf(center.Value));
+                Marshal.StructureToPtr(center.Value, centerBuffer, false);
             }
             if (normal.HasValue)
             {
-                ptr2 = Marshal.AllocHGlobal(Marshal.SizeOf(normal.Value));
-                Marshal.StructureToPtr(normal.Value, ptr2, false);
+                normalBuffer = Marshal.AllocHGlobal(Marshal.SizeOf(normal.Value));
+                Marshal.StructureToPtr(normal.Value, normalBuffer, false);
             }
 
-            int res = AddOrChangeNamedSlice(name, ptr1, ptr2, thickness);
+            int res = AddOrChangeNamedSlice(name, centerBuffer, normalBuffer, thickness);
 
             if (center.HasValue)
             {
-                Marshal.FreeHGlobal(ptr1);
+                Marshal.FreeHGlobal(centerBuffer);
             }
             if (normal.HasValue)
             {
-                Marshal.FreeHGlobal(ptr2);
+                Marshal.FreeHGlobal(normalBuffer);
             }
 
             return res;
@@ -1624,35 +1624,35 @@ namespace SelviZa.CloudWorx
             out double pRadius,
             out double deviation)
         {
-            IntPtr ptr1 = IntPtr.Zero;
-            IntPtr ptr2 = IntPtr.Zero;
+            IntPtr radiusBuffer = IntPtr.Zero;
+            IntPtr axisBuffer = IntPtr.Zero;
 
             if (hRadius.HasValue)
             {
                 // 8 bytes is sizeof(double), which matches the BitConverter.GetBytes output copied
                 // next.
-                ptr1 = Marshal.AllocHGlobal(8);
+                radiusBuffer = Marshal.AllocHGlobal(8);
                 byte[] a = BitConverter.GetBytes(hRadius.Value);
-                Marshal.Copy(a, 0, ptr1, a.Length);
+                Marshal.Copy(a, 0, radiusBuffer, a.Length);
             }
             if (hAxis.HasValue)
             {
-                ptr2 = Marshal.AllocHGlobal(Marshal.SizeOf(hAxis.Value));
-                Marshal.StructureToPtr(hAxis.Value, ptr2, false);
+                axisBuffer = Marshal.AllocHGlobal(Marshal.SizeOf(hAxis.Value));
+                Marshal.StructureToPtr(hAxis.Value, axisBuffer, false);
             }
 
             int res = FitFenceCylinderConstrained_(
                 view, npoint, ptlist, rmsError,
-                ptr1, ptr2,
+                radiusBuffer, axisBuffer,
                 out pStart, out pEnd, out pRadius, out deviation);
 
             if (hRadius.HasValue)
             {
-                Marshal.FreeHGlobal(ptr1);
+                Marshal.FreeHGlobal(radiusBuffer);
             }
             if (hAxis.HasValue)
             {
-                Marshal.FreeHGlobal(ptr2);
+                Marshal.FreeHGlobal(axisBuffer);
             }
 
             return res;
@@ -1745,31 +1745,31 @@ namespace SelviZa.CloudWorx
             out PNT3D pEnd,
             out double pRadius)
         {
-            IntPtr ptr1 = IntPtr.Zero;
-            IntPtr ptr2 = IntPtr.Zero;
+            IntPtr radiusBuffer = IntPtr.Zero;
+            IntPtr axisBuffer = IntPtr.Zero;
 
             if (hRadius.HasValue)
             {
-                ptr1 = Marshal.AllocHGlobal(8);
+                radiusBuffer = Marshal.AllocHGlobal(8);
                 byte[] a = BitConverter.GetBytes(hRadius.Value);
-                Marshal.Copy(a, 0, ptr1, a.Length);
+                Marshal.Copy(a, 0, radiusBuffer, a.Length);
             }
             if (hAxis.HasValue)
             {
-                ptr2 = Marshal.AllocHGlobal(Marshal.SizeOf(hAxis.Value));
-                Marshal.StructureToPtr(hAxis.Value, ptr2, false);
+                axisBuffer = Marshal.AllocHGlobal(Marshal.SizeOf(hAxis.Value));
+                Marshal.StructureToPtr(hAxis.Value, axisBuffer, false);
             }
 
             int res = GrowCylinderConstrainedA_(seeds, seed, rmsError,
-                ptr1, ptr2,
+                radiusBuffer, axisBuffer,
                 out pStart, out pEnd, out pRadius);
             if (hRadius.HasValue)
             {
-                Marshal.FreeHGlobal(ptr1);
+                Marshal.FreeHGlobal(radiusBuffer);
             }
             if (hAxis.HasValue)
             {
-                Marshal.FreeHGlobal(ptr2);
+                Marshal.FreeHGlobal(axisBuffer);
             }
 
             return res;
@@ -2223,76 +2223,76 @@ namespace SelviZa.CloudWorx
         /// </summary>
         public static unsafe int GetModelFiles(string supportedTypes, ref string[] types, ref string[] names, ref string[] fileNames, ref SCyRgdBdyTxf[] txfs)
         {
-            IntPtr ptr1 = IntPtr.Zero;
-            IntPtr ptr2 = IntPtr.Zero;
-            IntPtr ptr3 = IntPtr.Zero;
-            IntPtr ptr4 = IntPtr.Zero;
+            IntPtr typesBuffer = IntPtr.Zero;
+            IntPtr namesBuffer = IntPtr.Zero;
+            IntPtr fileNamesBuffer = IntPtr.Zero;
+            IntPtr txfsBuffer = IntPtr.Zero;
 
             if (types != null)
             {
                 // 8 bytes holds one pointer in a 64-bit process.
-                ptr1 = Marshal.AllocHGlobal(8);
+                typesBuffer = Marshal.AllocHGlobal(8);
             }
             if (names != null)
             {
-                ptr2 = Marshal.AllocHGlobal(8);
+                namesBuffer = Marshal.AllocHGlobal(8);
             }
             if (fileNames != null)
             {
-                ptr3 = Marshal.AllocHGlobal(8);
+                fileNamesBuffer = Marshal.AllocHGlobal(8);
             }
             if (txfs != null)
             {
-                ptr4 = Marshal.AllocHGlobal(8);
+                txfsBuffer = Marshal.AllocHGlobal(8);
             }
-            int n = GetModelFiles_(supportedTypes, ref ptr1, ref ptr2, ref ptr3, ref ptr4);
+            int n = GetModelFiles_(supportedTypes, ref typesBuffer, ref namesBuffer, ref fileNamesBuffer, ref txfsBuffer);
             // A result of zero or less leaves the caller's arrays exactly as they were passed in.
             if (n > 0)
             {
                 if (types != null)
                 {
                     types = new string[n];
-                    CwUtil.IntPtrToStringArray(ptr1, types);
+                    CwUtil.IntPtrToStringArray(typesBuffer, types);
                 }
                 if (names != null)
                 {
                     names = new string[n];
-                    CwUtil.IntPtrToStringArray(ptr2, names);
+                    CwUtil.IntPtrToStringArray(namesBuffer, names);
                 }
                 if (fileNames != null)
                 {
                     fileNames = new string[n];
-                    CwUtil.IntPtrToStringArray(ptr3, fileNames);
+                    CwUtil.IntPtrToStringArray(fileNamesBuffer, fileNames);
                 }
                 if (txfs != null)
                 {
                     txfs = new SCyRgdBdyTxf[n];
-                    SCyRgdBdyTxf* p = (SCyRgdBdyTxf*)ptr4.ToPointer();
+                    SCyRgdBdyTxf* p = (SCyRgdBdyTxf*)txfsBuffer.ToPointer();
                     for (int i = 0; i < n; i++)
                     {
                         txfs[i] = p[i];
                     }
                 }
             }
-            if (ptr1 != IntPtr.Zero)
+            if (typesBuffer != IntPtr.Zero)
             {
-                CwUtil.FreeMem(ref ptr1);
-                Marshal.FreeHGlobal(ptr1);
+                CwUtil.FreeMem(ref typesBuffer);
+                Marshal.FreeHGlobal(typesBuffer);
             }
-            if (ptr2 != IntPtr.Zero)
+            if (namesBuffer != IntPtr.Zero)
             {
-                CwUtil.FreeMem(ref ptr2);
-                Marshal.FreeHGlobal(ptr2);
+                CwUtil.FreeMem(ref namesBuffer);
+                Marshal.FreeHGlobal(namesBuffer);
             }
-            if (ptr3 != IntPtr.Zero)
+            if (fileNamesBuffer != IntPtr.Zero)
             {
-                CwUtil.FreeMem(ref ptr3);
-                Marshal.FreeHGlobal(ptr3);
+                CwUtil.FreeMem(ref fileNamesBuffer);
+                Marshal.FreeHGlobal(fileNamesBuffer);
             }
-            if (ptr4 != IntPtr.Zero)
+            if (txfsBuffer != IntPtr.Zero)
             {
-                CwUtil.FreeMem(ref ptr4);
-                Marshal.FreeHGlobal(ptr4);
+                CwUtil.FreeMem(ref txfsBuffer);
+                Marshal.FreeHGlobal(txfsBuffer);
             }
             return n;
         }
@@ -2310,18 +2310,18 @@ namespace SelviZa.CloudWorx
             ref string[] modelNames,  // Leave modelNames to null if un-needed
             ref int[] modelVis) // Leave modelVis to null if un-needed
         {
-            IntPtr ptr1 = IntPtr.Zero;
-            IntPtr ptr2 = IntPtr.Zero;
+            IntPtr modelNamesBuffer = IntPtr.Zero;
+            IntPtr modelVisBuffer = IntPtr.Zero;
 
             if (modelNames != null)
             {
-                ptr1 = Marshal.AllocHGlobal(8);
+                modelNamesBuffer = Marshal.AllocHGlobal(8);
             }
             if (modelVis != null)
             {
-                ptr2 = Marshal.AllocHGlobal(8);
+                modelVisBuffer = Marshal.AllocHGlobal(8);
             }
-            int n = GetModelVisibles_(out numModel, ref ptr1, ref ptr2);
+            int n = GetModelVisibles_(out numModel, ref modelNamesBuffer, ref modelVisBuffer);
             // The arrays are sized from numModel, while the return code n is passed back
             // unchanged.
             if (numModel > 0)
@@ -2329,27 +2329,27 @@ namespace SelviZa.CloudWorx
                 if (modelNames != null)
                 {
                     modelNames = new string[numModel];
-                    CwUtil.IntPtrToStringArray(ptr1, modelNames);
+                    CwUtil.IntPtrToStringArray(modelNamesBuffer, modelNames);
                 }
                 if (modelVis != null)
                 {
                     modelVis = new int[numModel];
-                    int* p = (int*)ptr2.ToPointer();
+                    int* p = (int*)modelVisBuffer.ToPointer();
                     for (int i = 0; i < numModel; i++)
                     {
                         modelVis[i] = p[i];
                     }
                 }
             }
-            if (ptr1 != IntPtr.Zero)
+            if (modelNamesBuffer != IntPtr.Zero)
             {
-                CwUtil.FreeMem(ref ptr1);
-                Marshal.FreeHGlobal(ptr1);
+                CwUtil.FreeMem(ref modelNamesBuffer);
+                Marshal.FreeHGlobal(modelNamesBuffer);
             }
-            if (ptr2 != IntPtr.Zero)
+            if (modelVisBuffer != IntPtr.Zero)
             {
-                CwUtil.FreeMem(ref ptr2);
-                Marshal.FreeHGlobal(ptr2);
+                CwUtil.FreeMem(ref modelVisBuffer);
+                Marshal.FreeHGlobal(modelVisBuffer);
             }
 
             return n;
@@ -3628,11 +3628,11 @@ namespace SelviZa.CloudWorx
         out string pWkt,
         out SCyRgdBdyTxf pTxf)
     {
-        StringBuilder s1 = new StringBuilder(128);
-        StringBuilder s2 = new StringBuilder(1024);
-        int n = JsReaderMoveNextCoordSystems(reader, out pActive, s1, 128, s2, 1024, out pTxf);
-        pName = s1.ToString();
-        pWkt = s2.ToString();
+        StringBuilder nameBuffer = new StringBuilder(128);
+        StringBuilder wktBuffer = new StringBuilder(1024);
+        int n = JsReaderMoveNextCoordSystems(reader, out pActive, nameBuffer, 128, wktBuffer, 1024, out pTxf);
+        pName = nameBuffer.ToString();
+        pWkt = wktBuffer.ToString();
 
         return n;
     }
@@ -3940,19 +3940,19 @@ namespace SelviZa.CloudWorx
     public static unsafe int GetUcsList(string connectionStr, out int numUcs, out int current,
             out string[] names, out SCyRgdBdyTxf[] txfs)
     {
-        IntPtr ptr1;
-        IntPtr ptr2;
-        int n = GetUcsList_(connectionStr, out numUcs, out current, out ptr1, out ptr2);
+        IntPtr namesBuffer;
+        IntPtr txfsBuffer;
+        int n = GetUcsList_(connectionStr, out numUcs, out current, out namesBuffer, out txfsBuffer);
         names = new string[numUcs];
         txfs = new SCyRgdBdyTxf[numUcs];
-        CwUtil.IntPtrToStringArray(ptr1, names);
-        SCyRgdBdyTxf* p = (SCyRgdBdyTxf*)ptr2.ToPointer();
+        CwUtil.IntPtrToStringArray(namesBuffer, names);
+        SCyRgdBdyTxf* p = (SCyRgdBdyTxf*)txfsBuffer.ToPointer();
         for (int i = 0; i < numUcs; i++)
         {
             txfs[i] = p[i];
         }
-        CwUtil.FreeMem(ref ptr1);
-        CwUtil.FreeMem(ref ptr2);
+        CwUtil.FreeMem(ref namesBuffer);
+        CwUtil.FreeMem(ref txfsBuffer);
 
         return n;
     }
@@ -4091,29 +4091,29 @@ namespace SelviZa.CloudWorx
     /// </summary>
     public static int QuickSliceFromSlice(PNT3D? refViewDir, PNT3D? refX)
     {
-        IntPtr ptr1 = IntPtr.Zero;
-        IntPtr ptr2 = IntPtr.Zero;
+        IntPtr refViewDirBuffer = IntPtr.Zero;
+        IntPtr refXBuffer = IntPtr.Zero;
 
         if (refViewDir.HasValue)
         {
-            ptr1 = Marshal.AllocHGlobal(Marshal.SizeOf(refViewDir.Value));
-            Marshal.StructureToPtr(refViewDir.Value, ptr1, false);
+            refViewDirBuffer = Marshal.AllocHGlobal(Marshal.SizeOf(refViewDir.Value));
+            Marshal.StructureToPtr(refViewDir.Value, refViewDirBuffer, false);
         }
         if (refX.HasValue)
         {
-            ptr2 = Marshal.AllocHGlobal(Marshal.SizeOf(refX.Value));
-            Marshal.StructureToPtr(refX.Value, ptr2, false);
+            refXBuffer = Marshal.AllocHGlobal(Marshal.SizeOf(refX.Value));
+            Marshal.StructureToPtr(refX.Value, refXBuffer, false);
         }
 
-        int res = QuickSliceFromSlice_(ptr1, ptr2);
+        int res = QuickSliceFromSlice_(refViewDirBuffer, refXBuffer);
 
         if (refViewDir.HasValue)
         {
-            Marshal.FreeHGlobal(ptr1);
+            Marshal.FreeHGlobal(refViewDirBuffer);
         }
         if (refX.HasValue)
         {
-            Marshal.FreeHGlobal(ptr2);
+            Marshal.FreeHGlobal(refXBuffer);
         }
 
         return res;
