@@ -153,7 +153,7 @@ namespace CloudWorx
 					m_done = true;
 				}
 				m_total += pointsRead;
-				CrLog.WriteLine1($"Total points rendered to Revit: {m_total}", Array.Empty<object>());
+				CrLog.WriteLine1($"Total points rendered to Revit: {m_total}");
 				return pointsRead;
 			}
 
