@@ -315,7 +315,6 @@ namespace CloudWorx
                 if (isSweep)
                 {
                     Point3D vtStart = new Point3D(start.X, start.Y, start.Z);
-                    Point3D vtEnd = new Point3D(end.X, end.Y, end.Z);
                     Vector3D extrusionVectorCW;
                     {
                         Vector3D extrusionVtne;
