@@ -284,7 +284,6 @@ namespace SelviZa.CloudWorx
         public static int ArrayToStringArray(ushort[] array, int numItem, out string[] strs)
         {
             strs = new string[numItem];
-            int arrayLength = array.Length;
             int j = 0;
             for (int i = 0; i < numItem; i++)
             {
