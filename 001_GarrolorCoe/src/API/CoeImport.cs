@@ -1278,48 +1278,48 @@ namespace Garrolor.Coe.API
             int pType;
             CoeUtils.CoepGetType(pParam, out pType);
             switch(pType) {
-                case 1:     // bool
+                case CoeUtils.COE_BOOL:     // bool
                     int pInt;
                     count = CoeUtils.CoepGetBool(pParam, out pInt);
                     pVal = pInt;
                     break;
-                case 2:     // char
+                case CoeUtils.COE_CHAR:     // char
                     char pChar;
                     count = CoeUtils.CoepGetChar(pParam, out pChar);
                     pVal = pChar;
                     break;
-                case 3:     // unsigned char
+                case CoeUtils.COE_UCHAR:     // unsigned char
                     byte pByte;
                     count = CoeUtils.CoepGetUchar(pParam, out pByte);
                     pVal = pByte;
                     break;
-                case 4:     // short
+                case CoeUtils.COE_SHORT:     // short
                     short pShort;
                     count = CoeUtils.CoepGetShort(pParam, out pShort);
                     pVal = pShort;
                     break;
-                case 5:     // unsigned short
+                case CoeUtils.COE_USHORT:     // unsigned short
                     ushort pUShort;
                     count = CoeUtils.CoepGetUshort(pParam, out pUShort);
                     pVal = pUShort;
                     break;
-                case 6:     // int
+                case CoeUtils.COE_INT:     // int
                     int pI;
                     count = CoeUtils.CoepGetInt(pParam, out pI);
                     pVal = pI;
                     break;
-                case 7:     // unsigned int
+                case CoeUtils.COE_UINT:     // unsigned int
                     uint pUI;
                     count = CoeUtils.CoepGetUint(pParam, out pUI);
                     // Unsigned values above int.MaxValue wrap to negative numbers in this cast.
                     pVal = (int)pUI;
                     break;
-                case 8:     // long
+                case CoeUtils.COE_LONG:     // long
                     int pL;
                     count = CoeUtils.CoepGetLong(pParam, out pL);
                     pVal = pL;
                     break;
-                case 9:     // unsigned long
+                case CoeUtils.COE_ULONG:     // unsigned long
                     uint pUL;
                     count = CoeUtils.CoepGetUlong(pParam, out pUL);
                     pVal = (int)pUL;
@@ -1346,12 +1346,12 @@ namespace Garrolor.Coe.API
             int pType;
             CoeUtils.CoepGetType(pParam, out pType);
             switch(pType) {
-                case 10:    //float
+                case CoeUtils.COE_FLOAT:    //float
                     float fVal;
                     count = CoeUtils.CoepGetFloat(pParam, out fVal);
                     pVal = fVal;
                     break;
-                case 11:    //double
+                case CoeUtils.COE_DOUBLE:    //double
                     double dBuff;
                     count = CoeUtils.CoepGetDouble(pParam, out dBuff); ;
                     pVal = dBuff;
@@ -1377,7 +1377,7 @@ namespace Garrolor.Coe.API
             }
             int pType;
             CoeUtils.CoepGetType(pParam, out pType);
-            if(pType != 24) {
+            if(pType != CoeUtils.COE_DOUBLE_ARRAY) {
                 CoePrint.printf(Extensions.Translate("VEC-Incompatible type {0} in reading parameter {1}\n"), pType, CoeUtils.CoepGetName(pParam));
                 return 0;
             }
@@ -1404,7 +1404,7 @@ namespace Garrolor.Coe.API
             int pType;
             CoeUtils.CoepGetType(pParam, out pType);
             switch(pType) {
-                case 23:        // float
+                case CoeUtils.COE_FLOAT_ARRAY:        // float
                     float[] bfrFloat;
                     if(CoeUtils.CoepGetFloatArray(pParam, out bfrFloat) != 1 || bfrFloat.Length != 3) {
                         CoePrint.printf(Extensions.Translate("Float array length is not 3 in reading parameter {0}\n"), CoeUtils.CoepGetName(pParam));
@@ -1414,7 +1414,7 @@ namespace Garrolor.Coe.API
                     pVal = new Point3D(bfrFloat[0], bfrFloat[1], bfrFloat[2]);
                     return (bfrFloat.Length > 3) ? 0 : 1;
 
-                case 24:
+                case CoeUtils.COE_DOUBLE_ARRAY:
                     double[] bfrDouble;
                     if(CoeUtils.CoepGetDoubleArray(pParam, out bfrDouble) != 1 || bfrDouble.Length != 3) {
                         CoePrint.printf(Extensions.Translate("Double array length is not 3 in reading parameter {0}\n"), CoeUtils.CoepGetName(pParam));
@@ -1442,7 +1442,7 @@ namespace Garrolor.Coe.API
             int i, j;
             CoeUtils.CoepGetType(pParam, out pType);
             switch(pType) {
-                case 23:        // float
+                case CoeUtils.COE_FLOAT_ARRAY:        // float
                     float[] fbfr;
                     // Coordinates must come in whole triples. A length that is not a multiple of 3
                     // rejects the whole array and leaves the result null.
@@ -1457,7 +1457,7 @@ namespace Garrolor.Coe.API
                     }
                     return 1;
 
-                case 24:
+                case CoeUtils.COE_DOUBLE_ARRAY:
                     double[] dbfr;
                     if(CoeUtils.CoepGetDoubleArray(pParam, out dbfr) != 1 || dbfr.Length % 3 != 0) {
                         CoePrint.printf(Extensions.Translate("Double array length is not 3 times in reading parameter {0}\n"), CoeUtils.CoepGetName(pParam));
@@ -1487,7 +1487,7 @@ namespace Garrolor.Coe.API
             int i, j;
             CoeUtils.CoepGetType(pParam, out pType);
             switch(pType) {
-                case 23:    // TYPE_BFLOAT
+                case CoeUtils.COE_FLOAT_ARRAY:    // TYPE_BFLOAT
                     float[] fbfr;
                     if(CoeUtils.CoepGetFloatArray(pParam, out fbfr) != 1 || fbfr.Length % 2 != 0) {
                         CoePrint.printf(Extensions.Translate("Float array length is not 2 times in reading parameter {0}\n"), CoeUtils.CoepGetName(pParam));
@@ -1500,7 +1500,7 @@ namespace Garrolor.Coe.API
                     }
                     return 1;
 
-                case 24:    // TYPE_BDOUBLE
+                case CoeUtils.COE_DOUBLE_ARRAY:    // TYPE_BDOUBLE
                     double[] dbfr;
                     if(CoeUtils.CoepGetDoubleArray(pParam, out dbfr) != 1 || dbfr.Length % 2 != 0) {
                         CoePrint.printf(Extensions.Translate("Double array length is not 2 times in reading parameter {0}\n"), CoeUtils.CoepGetName(pParam));
