@@ -587,26 +587,26 @@ namespace SelviZa.CycloneModel.Geometry.Exchange
                 CoeUtils.CoepGetType(pInfo, out int tc);
                 switch (tc)
                 {
-                    case 1:
-                    case 2:
-                    case 3:
-                    case 4:
-                    case 5:
-                    case 6:
-                    case 7:
-                    case 8:
-                    case 9:
+                    case CoeUtils.COE_BOOL:
+                    case CoeUtils.COE_CHAR:
+                    case CoeUtils.COE_UCHAR:
+                    case CoeUtils.COE_SHORT:
+                    case CoeUtils.COE_USHORT:
+                    case CoeUtils.COE_INT:
+                    case CoeUtils.COE_UINT:
+                    case CoeUtils.COE_LONG:
+                    case CoeUtils.COE_ULONG:
                         CoepGetINT(pInfo, out int ecode, 0);
                         element.AnnotSetValue(pInfoName, ecode);
                         break;
 
-                    case 10:
-                    case 11:
+                    case CoeUtils.COE_FLOAT:
+                    case CoeUtils.COE_DOUBLE:
                         CoepGetDBL(pInfo, out double dbl, 0.0);
                         element.AnnotSetValue(pInfoName, dbl);
                         break;
 
-                    case 12:
+                    case CoeUtils.COE_STRING:
                         CoepGetSTR(pInfo, out var str, "");
                         element.AnnotSetValue(pInfoName, str);
                         break;
@@ -1706,49 +1706,49 @@ namespace SelviZa.CycloneModel.Geometry.Exchange
             CoeUtils.CoepGetType(pParam, out var tc);
             switch (tc)
             {
-                case 1:
+                case CoeUtils.COE_BOOL:
                     ecode = CoeUtils.CoepGetBool(pParam, out var pBool);
                     pVal = pBool;
                     break;
 
-                case 2:
+                case CoeUtils.COE_CHAR:
                     ecode = CoeUtils.CoepGetChar(pParam, out var pChar);
                     pVal = pChar;
                     break;
 
-                case 3:
+                case CoeUtils.COE_UCHAR:
                     ecode = CoeUtils.CoepGetUchar(pParam, out var pUchar);
                     pVal = pUchar;
                     break;
 
-                case 4:
+                case CoeUtils.COE_SHORT:
                     ecode = CoeUtils.CoepGetShort(pParam, out var pShort);
                     pVal = pShort;
                     break;
 
-                case 5:
+                case CoeUtils.COE_USHORT:
                     ecode = CoeUtils.CoepGetUshort(pParam, out var pUshort);
                     pVal = pUshort;
                     break;
 
-                case 6:
+                case CoeUtils.COE_INT:
                     ecode = CoeUtils.CoepGetInt(pParam, out var pInt);
                     pVal = pInt;
                     break;
 
-                case 7:
+                case CoeUtils.COE_UINT:
                     ecode = CoeUtils.CoepGetUint(pParam, out var pUint);
                     // Unsigned and 64-bit values are converted with a plain cast, so values
                     // outside the Int32 range wrap instead of being clamped.
                     pVal = (Int32)pUint;
                     break;
 
-                case 8:
+                case CoeUtils.COE_LONG:
                     ecode = CoeUtils.CoepGetLong(pParam, out var pLong);
                     pVal = pLong;
                     break;
 
-                case 9:
+                case CoeUtils.COE_ULONG:
                     ecode = CoeUtils.CoepGetUlong(pParam, out var pUlong);
                     pVal = (Int32)pUlong;
                     break;
@@ -1786,12 +1786,12 @@ namespace SelviZa.CycloneModel.Geometry.Exchange
             CoeUtils.CoepGetType(pParam, out var tc);
             switch (tc)
             {
-                case 10:
+                case CoeUtils.COE_FLOAT:
                     ecode = CoeUtils.CoepGetFloat(pParam, out var tempFloat);
                     pVal = tempFloat;
                     break;
 
-                case 11:
+                case CoeUtils.COE_DOUBLE:
                     ecode = CoeUtils.CoepGetDouble(pParam, out var pDbl);
                     pVal = pDbl;
                     break;
@@ -1824,7 +1824,7 @@ namespace SelviZa.CycloneModel.Geometry.Exchange
                 return defValue.HasValue ? 1 : 0;
 
             CoeUtils.CoepGetType(pParam, out var tc);
-            if (tc != 24)
+            if (tc != CoeUtils.COE_DOUBLE_ARRAY)
             {
                 CoePrint.printf("VEC-Incompatible type {0} in reading parameter {1}\n", tc, CoeUtils.CoepGetName(pParam));
                 return 0;
@@ -1866,7 +1866,7 @@ namespace SelviZa.CycloneModel.Geometry.Exchange
             Int32 ecode;
             switch (tc)
             {
-                case 23:
+                case CoeUtils.COE_FLOAT_ARRAY:
                     {
                         var rc = CoeUtils.CoepGetFloatArray(pParam, out var pFArray);
                         if (rc != 1 || pFArray.Length != 3)
@@ -1880,7 +1880,7 @@ namespace SelviZa.CycloneModel.Geometry.Exchange
                     }
                     break;
 
-                case 24:
+                case CoeUtils.COE_DOUBLE_ARRAY:
                     {
                         var rc = CoeUtils.CoepGetDoubleArray(pParam, out var pDArray);
                         if (rc != 1 || pDArray.Length != 3)
@@ -1922,7 +1922,7 @@ namespace SelviZa.CycloneModel.Geometry.Exchange
             CoeUtils.CoepGetType(pParam, out var tc);
             switch (tc)
             {
-                case 23:
+                case CoeUtils.COE_FLOAT_ARRAY:
                     {
                         var rc = CoeUtils.CoepGetFloatArray(pParam, out var pFArray);
                         // The flat array must be a multiple of three. For example, 9 values give 3
@@ -1939,7 +1939,7 @@ namespace SelviZa.CycloneModel.Geometry.Exchange
                     }
                     return 1;
 
-                case 24:
+                case CoeUtils.COE_DOUBLE_ARRAY:
                     {
                         var rc = CoeUtils.CoepGetDoubleArray(pParam, out var pDArray);
                         if (rc != 1 || pDArray.Length % 3 != 0)
@@ -1978,7 +1978,7 @@ namespace SelviZa.CycloneModel.Geometry.Exchange
             CoeUtils.CoepGetType(pParam, out var tc);
             switch (tc)
             {
-                case 23:
+                case CoeUtils.COE_FLOAT_ARRAY:
                     {
                         var rc = CoeUtils.CoepGetFloatArray(pParam, out var pFArray);
                         // The flat array must be a multiple of two. For example, 8 values give 4
@@ -1995,7 +1995,7 @@ namespace SelviZa.CycloneModel.Geometry.Exchange
                     }
                     return 1;
 
-                case 24:
+                case CoeUtils.COE_DOUBLE_ARRAY:
                     {
                         var rc = CoeUtils.CoepGetDoubleArray(pParam, out var pDArray);
                         if (rc != 1 || pDArray.Length % 2 != 0)
