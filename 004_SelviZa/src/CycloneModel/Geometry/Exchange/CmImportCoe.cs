@@ -1534,7 +1534,6 @@ namespace SelviZa.CycloneModel.Geometry.Exchange
             var triStripSize = ecode == 0 ? 0 : triStripList.Length;
 
             ecode = CoeUtils.CoepGetIntArray(CoeUtils.CoeoGetNamedParam(pObj, "triStripLens", 0), out faceSizeList);
-            var faceSizeSize = ecode == 0 ? 0 : faceSizeList.Length;
 
             CoepGetINT(CoeUtils.CoeoGetNamedParam(pObj, "intensityMapType", 0), out intensityMapType, 1);
             CoepGetINT(CoeUtils.CoeoGetNamedParam(pObj, "intensityMapMask", 0), out intensityMapMask, 2);
