@@ -356,7 +356,6 @@ namespace SelviZa.CycloneModel.GeomFacet
 			// infinite or NaN coordinates.
 			double sinX = Math.Sqrt(1 - cosX * cosX);
 
-			Point3D startPoint = p3; //use defaultpoint: pick on line
 			v = p2 - p3;
 			Vector3D direction = v.UnitVector();
 			v = line.EndPoint - line.StartPoint;
