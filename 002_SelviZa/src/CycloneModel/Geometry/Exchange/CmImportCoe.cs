@@ -385,28 +385,28 @@ namespace SelviZa.CycloneModel.Geometry.Exchange
                 CoeUtils.CoepGetType(pAnnot, out int type);
                 switch (type)
                 {
-                    case 1:    // bool
-                    case 2:    // char
-                    case 3:    // uchar
-                    case 4:    // short
-                    case 5:    // ushort
-                    case 6:    // int
-                    case 7:    // uint
-                    case 8:    // long
-                    case 9:    // ulong
+                    case CoeUtils.COE_BOOL:    // bool
+                    case CoeUtils.COE_CHAR:    // char
+                    case CoeUtils.COE_UCHAR:    // uchar
+                    case CoeUtils.COE_SHORT:    // short
+                    case CoeUtils.COE_USHORT:    // ushort
+                    case CoeUtils.COE_INT:    // int
+                    case CoeUtils.COE_UINT:    // uint
+                    case CoeUtils.COE_LONG:    // long
+                    case CoeUtils.COE_ULONG:    // ulong
                         // All integer types are read through CoepGetINT, so unsigned and long
                         // values are narrowed to int and large values can wrap.
                         CoepGetINT(pAnnot, out int ival, 0);
                         element.AnnotSetValue(pname, ival);
                         break;
 
-                    case 10:   // float
-                    case 11:   // double
+                    case CoeUtils.COE_FLOAT:   // float
+                    case CoeUtils.COE_DOUBLE:   // double
                         CoepGetDBL(pAnnot, out double dval, 0);
                         element.AnnotSetValue(pname, dval);
                         break;
 
-                    case 12:   // string
+                    case CoeUtils.COE_STRING:   // string
                         CoepGetSTR(pAnnot, out string sval, "");
                         element.AnnotSetValue(pname, sval);
                         break;
@@ -1255,55 +1255,55 @@ namespace SelviZa.CycloneModel.Geometry.Exchange
             int rstat;
             switch (pType)
             {
-                case 1:    // bool
+                case CoeUtils.COE_BOOL:    // bool
                     {
                         rstat = CoeUtils.CoepGetBool(pParam, out int val);
                         pVal = val;
                         break;
                     }
-                case 2:
+                case CoeUtils.COE_CHAR:
                     {
                         rstat = CoeUtils.CoepGetChar(pParam, out char val);
                         pVal = val;
                         break;
                     }
-                case 3:    // uchar
+                case CoeUtils.COE_UCHAR:    // uchar
                     {
                         rstat = CoeUtils.CoepGetUchar(pParam, out byte val);
                         pVal = val;
                         break;
                     }
-                case 4:    // short
+                case CoeUtils.COE_SHORT:    // short
                     {
                         rstat = CoeUtils.CoepGetShort(pParam, out short val);
                         pVal = val;
                         break;
                     }
-                case 5:    // uint16
+                case CoeUtils.COE_USHORT:    // uint16
                     {
                         rstat = CoeUtils.CoepGetUshort(pParam, out ushort val);
                         pVal = val;
                         break;
                     }
-                case 6:    // int
+                case CoeUtils.COE_INT:    // int
                     {
                         rstat = CoeUtils.CoepGetInt(pParam, out int val);
                         pVal = val;
                         break;
                     }
-                case 7:    // uint
+                case CoeUtils.COE_UINT:    // uint
                     {
                         rstat = CoeUtils.CoepGetUint(pParam, out uint val);
                         pVal = (int)val;
                         break;
                     }
-                case 8:    // long
+                case CoeUtils.COE_LONG:    // long
                     {
                         rstat = CoeUtils.CoepGetLong(pParam, out int val);
                         pVal = val;
                         break;
                     }
-                case 9:    // ulong
+                case CoeUtils.COE_ULONG:    // ulong
                     {
                         rstat = CoeUtils.CoepGetUlong(pParam, out uint val);
                         pVal = (int)val;
@@ -1335,13 +1335,13 @@ namespace SelviZa.CycloneModel.Geometry.Exchange
             switch (pType)
             {
 
-                case 10:   // float
+                case CoeUtils.COE_FLOAT:   // float
                     {
                         rstat = CoeUtils.CoepGetFloat(pParam, out float val);
                         pVal = val;
                         break;
                     }
-                case 11:   // for double
+                case CoeUtils.COE_DOUBLE:   // for double
                     {
                         rstat = CoeUtils.CoepGetDouble(pParam, out double val);
                         pVal = val;
@@ -1372,7 +1372,7 @@ namespace SelviZa.CycloneModel.Geometry.Exchange
             }
 
             CoeUtils.CoepGetType(pParam, out int pType);
-            if (pType != 24)    // double array
+            if (pType != CoeUtils.COE_DOUBLE_ARRAY)    // double array
             {
                 CoePrint.printf("VEC-Incompatible type {0} in reading parameter {1}\n", pType,
                                             CoeUtils.CoepGetName(pParam));
@@ -1402,7 +1402,7 @@ namespace SelviZa.CycloneModel.Geometry.Exchange
             CoeUtils.CoepGetType(pParam, out int pType);
             switch (pType)
             {
-                case 23: // get Float array, cast to double
+                case CoeUtils.COE_FLOAT_ARRAY: // get Float array, cast to double
                     {
                         int rstat = CoeUtils.CoepGetFloatArray(pParam, out float[] data);
                         if (rstat != 1 || data.Length != 3)
@@ -1416,7 +1416,7 @@ namespace SelviZa.CycloneModel.Geometry.Exchange
                         pVal = new Point3D(data[0], data[1], data[2]);
                         return data.Length <= 3 ? 1 : 0;
                     }  // end of float array
-                case 24: // double array
+                case CoeUtils.COE_DOUBLE_ARRAY: // double array
                     {
                         int rstat = CoeUtils.CoepGetDoubleArray(pParam, out double[] data);
                         if (rstat != 1 || data.Length != 3)
@@ -1452,7 +1452,7 @@ namespace SelviZa.CycloneModel.Geometry.Exchange
             switch (pType)
             {
                 // IMPORTANT: get Float array, cast to double
-                case 23:
+                case CoeUtils.COE_FLOAT_ARRAY:
                     {
                         int rstat = CoeUtils.CoepGetFloatArray(pParam, out float[] points);
                         if (rstat != 1 || points.Length % 3 != 0)
@@ -1471,7 +1471,7 @@ namespace SelviZa.CycloneModel.Geometry.Exchange
 
                         return 1;
                     }  // end of float array
-                case 24:    // double array
+                case CoeUtils.COE_DOUBLE_ARRAY:    // double array
                     {
                         int rstat = CoeUtils.CoepGetDoubleArray(pParam, out double[] points);
                         if (rstat != 1 || points.Length % 3 != 0)
@@ -1510,7 +1510,7 @@ namespace SelviZa.CycloneModel.Geometry.Exchange
             switch (pType)
             {
                 // IMPORTANT: get Float array, cast to double
-                case 23:
+                case CoeUtils.COE_FLOAT_ARRAY:
                     {
                         int rstat = CoeUtils.CoepGetFloatArray(pParam, out float[] points);
                         if (rstat != 1 || points.Length % 2 != 0)
@@ -1529,7 +1529,7 @@ namespace SelviZa.CycloneModel.Geometry.Exchange
 
                         return 1;
                     }  // end of float array
-                case 24:    // double array
+                case CoeUtils.COE_DOUBLE_ARRAY:    // double array
                     {
                         int rstat = CoeUtils.CoepGetDoubleArray(pParam, out double[] points);
                         if (rstat != 1 || points.Length % 2 != 0)
