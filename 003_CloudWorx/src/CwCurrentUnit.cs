@@ -161,49 +161,45 @@ public class CwCurrentUnit
     {
         return Math.Abs(v1 - v2) < tol;
     }
-    /// <summary>
-    /// The case labels repeat the values of the UNIT_ constants. Keep the two in step if a code
-    /// changes.
-    /// </summary>
     private static string GetMeter2Mu(int masterUnit)
     {
         int strid;
         switch (masterUnit)
         {
-            case 1:
+            case UNIT_M:
                 strid = IDS.UnitsM;
                 break;
-            case 2:
+            case UNIT_MM:
                 strid = IDS.UnitsMM;
                 break;
-            case 3:
+            case UNIT_CM:
                 strid = IDS.UnitsCM;
                 break;
-            case 4:
+            case UNIT_IN:
                 strid = IDS.UnitsIN;
                 break;
-            case 5:
+            case UNIT_FT:
                 strid = IDS.UnitsFT;
                 break;
-            case 6:
+            case UNIT_YD:
                 strid = IDS.UnitsYD;
                 break;
-            case 7:
+            case UNIT_INUS:
                 strid = IDS.UnitsINUS;
                 break;
-            case 8:
+            case UNIT_FTUS:
                 strid = IDS.UnitsFTUS;
                 break;
-            case 9:
+            case UNIT_YDUS:
                 strid = IDS.UnitsYDUS;
                 break;
-            case 11:
+            case UNIT_KM:
                 strid = IDS.UnitsKM;
                 break;
-            case 12:
+            case UNIT_MI:
                 strid = IDS.UnitsMI;
                 break;
-            case 13:
+            case UNIT_MIUS:
                 strid = IDS.UnitsMIUS;
                 break;
             default:
