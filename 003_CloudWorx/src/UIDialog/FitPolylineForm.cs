@@ -139,16 +139,15 @@ namespace CloudWorx.UIDialog
             new ValidationHelper<double>(cwEditRmsError, errorProvider1,
                    delegate(string text, out double value)
                    {
-                       // The RMS error is limited to the range 0.00328084 to 3.28084, passed in
-                       // the same unit system as the other lengths. The same bounds feed the error
-                       // text below, so change both together.
-                       return WinFormUtil.TrySetLenghtInRange(text, _units, 0.00328084, 3.28084, out value, true, true);
+                       // The RMS error is limited to 1 mm to 1 m, passed in the same unit system
+                       // as the other lengths.
+                       return WinFormUtil.TrySetLenghtInRange(text, _units, ConstUtil.RmsErrorMin, ConstUtil.RmsErrorMax, out value, true, true);
                    },
                    delegate(double rmsError)
                    {
                        MaximumRMSError = rmsError;
                    },
-                   WinFormUtil.GetValidLengthRangeString(0.00328084, 3.28084, _units));
+                   WinFormUtil.GetValidLengthRangeString(ConstUtil.RmsErrorMin, ConstUtil.RmsErrorMax, _units));
             cwEditRmsError.Text = RevitVerUtil.FormatLength(this._units, MaximumRMSError);
         }
 
