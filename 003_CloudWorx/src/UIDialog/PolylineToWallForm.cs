@@ -68,13 +68,13 @@ namespace CloudWorx.UIDialog
 
         private void Init()
         {
-            // Thickness must parse as positive and be at least 0.08333333333333333, which is 1/12
+            // Thickness must parse as positive and be at least FitWall.MinWallThickness, which is 1/12
             // of a foot, i.e. one inch when the parsed value is in feet. For example, 0.05 (about
             // 0.6 in) is rejected with the minimum-thickness message.
             new ValidationHelper<double>(
                 _WallThickness,
                 errorProvider1,
-                (string text, out double value) => WinFormUtil.TrySetPositive(text, _units, out value) && value >= 0.08333333333333333,
+                (string text, out double value) => WinFormUtil.TrySetPositive(text, _units, out value) && value >= FitWall.MinWallThickness,
                 (double thickness) => { WallThickness = thickness; },
                 ResManager.GetString(Resources.UI_MinWallThicknessMessage));
 

@@ -78,10 +78,10 @@ namespace CloudWorx.UIDialog
                 (string text, out double value) => WinFormUtil.TrySetPositive(text, _data.Units, out value) || !CreateNewType,
                 (value) => { Thickness = value; UpdateTypeName(); }, "Invalid input"
             );
-            // The second validator on the same box adds a lower bound of 0.08333333333333333 in
+            // The second validator on the same box adds a lower bound of FitWall.MinWallThickness in
             // internal units. Both validators pass whenever no new type is being created.
             new ValidationHelper<double>(ThicknessValueTextBox, errorProvider1,
-                (string text, out double value) => (WinFormUtil.TrySetPositive(text, _data.Units, out value) && value >= 0.08333333333333333) || !CreateNewType,
+                (string text, out double value) => (WinFormUtil.TrySetPositive(text, _data.Units, out value) && value >= FitWall.MinWallThickness) || !CreateNewType,
                 (value) => { Thickness = value; UpdateTypeName(); }, ResManager.GetString(Resources.UI_MinWallThicknessMessage)
             );
             new ValidationHelper<string>(NewTypeNameTextBox, errorProvider1,
