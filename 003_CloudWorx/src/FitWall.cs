@@ -30,7 +30,7 @@ namespace CloudWorx
         /// <summary>
         /// Default Revit minimal wall thickness.
         /// </summary>
-        public const double MinWallThickness = (1 / 12.0);
+        public const double MinWallThickness = 1 / 12.0;
 
         /// <summary>
         /// Range in feet that an auto-measured thickness must fall inside to be accepted.
