@@ -413,52 +413,50 @@ namespace SelviZa.CycloneModel.Geometry.Exchange
         /// </summary>
         private int InternalAddEntity(CmGeometricObj element)
         {
-            IntPtr cfObject = IntPtr.Zero;
-
             if (element == null)
                 return -1;
             if (element is CmArc3d)
-                return AddArc(cfObject, (CmArc3d)element);
+                return AddArc(IntPtr.Zero, (CmArc3d)element);
             if (element is CmEllipticArc3d)
-                return AddEllipse(cfObject, (CmEllipticArc3d)element);
+                return AddEllipse(IntPtr.Zero, (CmEllipticArc3d)element);
             if (element is CmLine3d)
-                return AddLine3d(cfObject, (CmLine3d)element);
+                return AddLine3d(IntPtr.Zero, (CmLine3d)element);
             if (element is CmPlanarPolyline)
-                return AddPlanarPolyline(cfObject, (CmPlanarPolyline)element);
+                return AddPlanarPolyline(IntPtr.Zero, (CmPlanarPolyline)element);
             if (element is CmPolyline3d)
-                return AddPolyline3d(cfObject, (CmPolyline3d)element);
+                return AddPolyline3d(IntPtr.Zero, (CmPolyline3d)element);
             if (element is CmVertex)
-                return AddVertex3d(cfObject, (CmVertex)element);
+                return AddVertex3d(IntPtr.Zero, (CmVertex)element);
             if (element is CmCone)
-                return AddCone(cfObject, (CmCone)element);
+                return AddCone(IntPtr.Zero, (CmCone)element);
             if (element is CmCylinder)
-                return AddCylinder(cfObject, (CmCylinder)element);
+                return AddCylinder(IntPtr.Zero, (CmCylinder)element);
             if (element is CmElbow)
-                return AddElbow(cfObject, (CmElbow)element);
+                return AddElbow(IntPtr.Zero, (CmElbow)element);
             if (element is CmFlange)
-                return AddFlange(cfObject, (CmFlange)element);
+                return AddFlange(IntPtr.Zero, (CmFlange)element);
             if (element is CmReducer)
-                return AddReducer(cfObject, (CmReducer)element);
+                return AddReducer(IntPtr.Zero, (CmReducer)element);
             if (element is CmTee)
-                return AddTee(cfObject, (CmTee)element);
+                return AddTee(IntPtr.Zero, (CmTee)element);
             if (element is CmValve)
-                return AddValve(cfObject, (CmValve)element);
+                return AddValve(IntPtr.Zero, (CmValve)element);
             if (element is CmPlanarPolylineExtrusion)
-                return AddPlanarPolylineExtrusion(cfObject, (CmPlanarPolylineExtrusion)element);
+                return AddPlanarPolylineExtrusion(IntPtr.Zero, (CmPlanarPolylineExtrusion)element);
             if (element is CmPlanarPatch)
-                return AddPlanarPatch(cfObject, (CmPlanarPatch)element);
+                return AddPlanarPatch(IntPtr.Zero, (CmPlanarPatch)element);
             if (element is CmRectangularBox)
-                return AddRectangularBox(cfObject, (CmRectangularBox)element);
+                return AddRectangularBox(IntPtr.Zero, (CmRectangularBox)element);
             if (element is CmSphere)
-                return AddSphere(cfObject, (CmSphere)element);
+                return AddSphere(IntPtr.Zero, (CmSphere)element);
             if (element is CmStdShapeExtrusion)
-                return AddStdShapeExtrusion(cfObject, (CmStdShapeExtrusion)element);
+                return AddStdShapeExtrusion(IntPtr.Zero, (CmStdShapeExtrusion)element);
             if (element is CmTorus)
-                return AddTorus(cfObject, (CmTorus)element);
+                return AddTorus(IntPtr.Zero, (CmTorus)element);
             if (element is CmTriangularMesh)
-                return AddTriMesh(cfObject, (CmTriangularMesh)element);
+                return AddTriMesh(IntPtr.Zero, (CmTriangularMesh)element);
             else
-                return AddUnknownElement(cfObject, element);
+                return AddUnknownElement(IntPtr.Zero, element);
         }
 
         private int AddArc(IntPtr cfObject, CmArc3d element)
