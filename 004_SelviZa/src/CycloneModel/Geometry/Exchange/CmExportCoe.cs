@@ -415,46 +415,46 @@ namespace SelviZa.CycloneModel.Geometry.Exchange
         {
             if (element == null)
                 return -1;
-            if (element is CmArc3d)
-                return AddArc(IntPtr.Zero, (CmArc3d)element);
-            if (element is CmEllipticArc3d)
-                return AddEllipse(IntPtr.Zero, (CmEllipticArc3d)element);
-            if (element is CmLine3d)
-                return AddLine3d(IntPtr.Zero, (CmLine3d)element);
-            if (element is CmPlanarPolyline)
-                return AddPlanarPolyline(IntPtr.Zero, (CmPlanarPolyline)element);
-            if (element is CmPolyline3d)
-                return AddPolyline3d(IntPtr.Zero, (CmPolyline3d)element);
-            if (element is CmVertex)
-                return AddVertex3d(IntPtr.Zero, (CmVertex)element);
-            if (element is CmCone)
-                return AddCone(IntPtr.Zero, (CmCone)element);
-            if (element is CmCylinder)
-                return AddCylinder(IntPtr.Zero, (CmCylinder)element);
-            if (element is CmElbow)
-                return AddElbow(IntPtr.Zero, (CmElbow)element);
-            if (element is CmFlange)
-                return AddFlange(IntPtr.Zero, (CmFlange)element);
-            if (element is CmReducer)
-                return AddReducer(IntPtr.Zero, (CmReducer)element);
-            if (element is CmTee)
-                return AddTee(IntPtr.Zero, (CmTee)element);
-            if (element is CmValve)
-                return AddValve(IntPtr.Zero, (CmValve)element);
-            if (element is CmPlanarPolylineExtrusion)
-                return AddPlanarPolylineExtrusion(IntPtr.Zero, (CmPlanarPolylineExtrusion)element);
-            if (element is CmPlanarPatch)
-                return AddPlanarPatch(IntPtr.Zero, (CmPlanarPatch)element);
-            if (element is CmRectangularBox)
-                return AddRectangularBox(IntPtr.Zero, (CmRectangularBox)element);
-            if (element is CmSphere)
-                return AddSphere(IntPtr.Zero, (CmSphere)element);
-            if (element is CmStdShapeExtrusion)
-                return AddStdShapeExtrusion(IntPtr.Zero, (CmStdShapeExtrusion)element);
-            if (element is CmTorus)
-                return AddTorus(IntPtr.Zero, (CmTorus)element);
-            if (element is CmTriangularMesh)
-                return AddTriMesh(IntPtr.Zero, (CmTriangularMesh)element);
+            if (element is CmArc3d arc)
+                return AddArc(IntPtr.Zero, arc);
+            if (element is CmEllipticArc3d ellipse)
+                return AddEllipse(IntPtr.Zero, ellipse);
+            if (element is CmLine3d line)
+                return AddLine3d(IntPtr.Zero, line);
+            if (element is CmPlanarPolyline planarPolyline)
+                return AddPlanarPolyline(IntPtr.Zero, planarPolyline);
+            if (element is CmPolyline3d polyline)
+                return AddPolyline3d(IntPtr.Zero, polyline);
+            if (element is CmVertex vertex)
+                return AddVertex3d(IntPtr.Zero, vertex);
+            if (element is CmCone cone)
+                return AddCone(IntPtr.Zero, cone);
+            if (element is CmCylinder cylinder)
+                return AddCylinder(IntPtr.Zero, cylinder);
+            if (element is CmElbow elbow)
+                return AddElbow(IntPtr.Zero, elbow);
+            if (element is CmFlange flange)
+                return AddFlange(IntPtr.Zero, flange);
+            if (element is CmReducer reducer)
+                return AddReducer(IntPtr.Zero, reducer);
+            if (element is CmTee tee)
+                return AddTee(IntPtr.Zero, tee);
+            if (element is CmValve valve)
+                return AddValve(IntPtr.Zero, valve);
+            if (element is CmPlanarPolylineExtrusion extrusion)
+                return AddPlanarPolylineExtrusion(IntPtr.Zero, extrusion);
+            if (element is CmPlanarPatch patch)
+                return AddPlanarPatch(IntPtr.Zero, patch);
+            if (element is CmRectangularBox box)
+                return AddRectangularBox(IntPtr.Zero, box);
+            if (element is CmSphere sphere)
+                return AddSphere(IntPtr.Zero, sphere);
+            if (element is CmStdShapeExtrusion stdShape)
+                return AddStdShapeExtrusion(IntPtr.Zero, stdShape);
+            if (element is CmTorus torus)
+                return AddTorus(IntPtr.Zero, torus);
+            if (element is CmTriangularMesh mesh)
+                return AddTriMesh(IntPtr.Zero, mesh);
             else
                 return AddUnknownElement(IntPtr.Zero, element);
         }
