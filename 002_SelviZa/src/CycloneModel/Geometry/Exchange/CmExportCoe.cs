@@ -459,58 +459,56 @@ namespace SelviZa.CycloneModel.Geometry.Exchange
         /// </summary>
         private int InternalAddEntity(CmGeometricObj element)
         {
-            IntPtr cfObj = IntPtr.Zero;
-
             if (element == null)
                 return -1;
 
             if (element is CmArc3d elmn)
-                return (AddArc(cfObj, elmn));
+                return AddArc(IntPtr.Zero, elmn);
             if (element is CmEllipticArc3d elmnEllipticArc3d)
-                return (AddEllipse(cfObj, elmnEllipticArc3d));
+                return AddEllipse(IntPtr.Zero, elmnEllipticArc3d);
             if (element is CmLine3d elm5)
-                return (AddLine3d(cfObj, elm5));
+                return AddLine3d(IntPtr.Zero, elm5);
             if (element is CmPlanarPolyline elm8)
-                return (AddPlanarPolyline(cfObj, elm8));
+                return AddPlanarPolyline(IntPtr.Zero, elm8);
             if (element is CmPolyline3d elm11)
-                return (AddPolyline3d(cfObj, elm11));
+                return AddPolyline3d(IntPtr.Zero, elm11);
             if (element is CmVertex elm12)
-                return (AddVertex3d(cfObj, elm12));
+                return AddVertex3d(IntPtr.Zero, elm12);
 
             if (element is CmCone elm21)
-                return (AddCone(cfObj, elm21));
+                return AddCone(IntPtr.Zero, elm21);
             if (element is CmCylinder elm22)
-                return (AddCylinder(cfObj, elm22));
+                return AddCylinder(IntPtr.Zero, elm22);
             if (element is CmElbow elm23)
-                return (AddElbow(cfObj, elm23));
+                return AddElbow(IntPtr.Zero, elm23);
             if (element is CmFlange elm24)
-                return (AddFlange(cfObj, elm24));
+                return AddFlange(IntPtr.Zero, elm24);
             if (element is CmReducer elm25)
-                return (AddReducer(cfObj, elm25));
+                return AddReducer(IntPtr.Zero, elm25);
             if (element is CmTee elm26)
-                return (AddTee(cfObj, elm26));
+                return AddTee(IntPtr.Zero, elm26);
             if (element is CmValve elm27)
-                return (AddValve(cfObj, elm27));
+                return AddValve(IntPtr.Zero, elm27);
 
             if (element is CmPlanarPolylineExtrusion elm30)
-                return (AddPlanarPolylineExtrusion(cfObj, elm30));
+                return AddPlanarPolylineExtrusion(IntPtr.Zero, elm30);
 
             if (element is CmPlanarPatch elm35)
-                return (AddPlanarPatch(cfObj, elm35));
+                return AddPlanarPatch(IntPtr.Zero, elm35);
             if (element is CmRectangularBox elm36)
-                return (AddRectangularBox(cfObj, elm36));
+                return AddRectangularBox(IntPtr.Zero, elm36);
             if (element is CmSphere elm37)
-                return (AddSphere(cfObj, elm37));
+                return AddSphere(IntPtr.Zero, elm37);
             if (element is CmStdShapeExtrusion elm38)
-                return (AddStdShapeExtrusion(cfObj, elm38));
+                return AddStdShapeExtrusion(IntPtr.Zero, elm38);
             if (element is CmTorus elm39)
-                return (AddTorus(cfObj, elm39));
+                return AddTorus(IntPtr.Zero, elm39);
             if (element is CmTriangularMesh elm40)
-                return (AddTriMesh(cfObj, elm40));
+                return AddTriMesh(IntPtr.Zero, elm40);
 
             // Any other element is exported as its range box. It returns -1 if no box can be
             // obtained.
-            return AddUnknownElement(cfObj, element);
+            return AddUnknownElement(IntPtr.Zero, element);
         }
 
         /// <summary>
