@@ -462,49 +462,49 @@ namespace SelviZa.CycloneModel.Geometry.Exchange
             if (element == null)
                 return -1;
 
-            if (element is CmArc3d elmn)
-                return AddArc(IntPtr.Zero, elmn);
-            if (element is CmEllipticArc3d elmnEllipticArc3d)
-                return AddEllipse(IntPtr.Zero, elmnEllipticArc3d);
-            if (element is CmLine3d elm5)
-                return AddLine3d(IntPtr.Zero, elm5);
-            if (element is CmPlanarPolyline elm8)
-                return AddPlanarPolyline(IntPtr.Zero, elm8);
-            if (element is CmPolyline3d elm11)
-                return AddPolyline3d(IntPtr.Zero, elm11);
-            if (element is CmVertex elm12)
-                return AddVertex3d(IntPtr.Zero, elm12);
+            if (element is CmArc3d arc)
+                return AddArc(IntPtr.Zero, arc);
+            if (element is CmEllipticArc3d ellipse)
+                return AddEllipse(IntPtr.Zero, ellipse);
+            if (element is CmLine3d line)
+                return AddLine3d(IntPtr.Zero, line);
+            if (element is CmPlanarPolyline planarPolyline)
+                return AddPlanarPolyline(IntPtr.Zero, planarPolyline);
+            if (element is CmPolyline3d polyline)
+                return AddPolyline3d(IntPtr.Zero, polyline);
+            if (element is CmVertex vertex)
+                return AddVertex3d(IntPtr.Zero, vertex);
 
-            if (element is CmCone elm21)
-                return AddCone(IntPtr.Zero, elm21);
-            if (element is CmCylinder elm22)
-                return AddCylinder(IntPtr.Zero, elm22);
-            if (element is CmElbow elm23)
-                return AddElbow(IntPtr.Zero, elm23);
-            if (element is CmFlange elm24)
-                return AddFlange(IntPtr.Zero, elm24);
-            if (element is CmReducer elm25)
-                return AddReducer(IntPtr.Zero, elm25);
-            if (element is CmTee elm26)
-                return AddTee(IntPtr.Zero, elm26);
-            if (element is CmValve elm27)
-                return AddValve(IntPtr.Zero, elm27);
+            if (element is CmCone cone)
+                return AddCone(IntPtr.Zero, cone);
+            if (element is CmCylinder cylinder)
+                return AddCylinder(IntPtr.Zero, cylinder);
+            if (element is CmElbow elbow)
+                return AddElbow(IntPtr.Zero, elbow);
+            if (element is CmFlange flange)
+                return AddFlange(IntPtr.Zero, flange);
+            if (element is CmReducer reducer)
+                return AddReducer(IntPtr.Zero, reducer);
+            if (element is CmTee tee)
+                return AddTee(IntPtr.Zero, tee);
+            if (element is CmValve valve)
+                return AddValve(IntPtr.Zero, valve);
 
-            if (element is CmPlanarPolylineExtrusion elm30)
-                return AddPlanarPolylineExtrusion(IntPtr.Zero, elm30);
+            if (element is CmPlanarPolylineExtrusion extrusion)
+                return AddPlanarPolylineExtrusion(IntPtr.Zero, extrusion);
 
-            if (element is CmPlanarPatch elm35)
-                return AddPlanarPatch(IntPtr.Zero, elm35);
-            if (element is CmRectangularBox elm36)
-                return AddRectangularBox(IntPtr.Zero, elm36);
-            if (element is CmSphere elm37)
-                return AddSphere(IntPtr.Zero, elm37);
-            if (element is CmStdShapeExtrusion elm38)
-                return AddStdShapeExtrusion(IntPtr.Zero, elm38);
-            if (element is CmTorus elm39)
-                return AddTorus(IntPtr.Zero, elm39);
-            if (element is CmTriangularMesh elm40)
-                return AddTriMesh(IntPtr.Zero, elm40);
+            if (element is CmPlanarPatch patch)
+                return AddPlanarPatch(IntPtr.Zero, patch);
+            if (element is CmRectangularBox box)
+                return AddRectangularBox(IntPtr.Zero, box);
+            if (element is CmSphere sphere)
+                return AddSphere(IntPtr.Zero, sphere);
+            if (element is CmStdShapeExtrusion stdShape)
+                return AddStdShapeExtrusion(IntPtr.Zero, stdShape);
+            if (element is CmTorus torus)
+                return AddTorus(IntPtr.Zero, torus);
+            if (element is CmTriangularMesh mesh)
+                return AddTriMesh(IntPtr.Zero, mesh);
 
             // Any other element is exported as its range box. It returns -1 if no box can be
             // obtained.
