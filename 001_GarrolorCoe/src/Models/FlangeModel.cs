@@ -93,8 +93,8 @@ namespace Garrolor.Coe.Models
 
                     // A fixed -90 degree turn about X is appended to the measured rotation; the
                     // import path applies the inverse turn about Y before the pose rotation.
-                    var qzo = new LA.Quaternion(XYZ.BasisX.ToVector3D(), -Math.PI / 2);
-                    CoePose *= qzo;
+                    var minusQuarterTurnAboutX = new LA.Quaternion(XYZ.BasisX.ToVector3D(), -Math.PI / 2);
+                    CoePose *= minusQuarterTurnAboutX;
                     st.RollBack();
                 }
 
