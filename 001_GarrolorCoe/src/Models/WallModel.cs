@@ -34,11 +34,11 @@ namespace Garrolor.Coe.Models
                     double maxArea = 0.0;
                     foreach (var reference in references)
                     {
-                        var geomt = elem.Document.GetElement(reference).GetGeometryObjectFromReference(reference) as Face;
-                        if (geomt.Area > maxArea)
+                        var candidateFace = elem.Document.GetElement(reference).GetGeometryObjectFromReference(reference) as Face;
+                        if (candidateFace.Area > maxArea)
                         {
-                            maxArea = geomt.Area;
-                            face = geomt;
+                            maxArea = candidateFace.Area;
+                            face = candidateFace;
                         }
                     }
 
