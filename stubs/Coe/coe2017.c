@@ -2,7 +2,7 @@
  * Stand-in for the native COE file library Coe2017.DLL (built here as libCoe2017.so).
  *
  * It is not the real library: it implements only the entry points that
- * SelviZa.Coexchange.CoeUtils declares and the code calls (004_SelviZa, 001_GarrolorCoe),
+ * SelviZa.Coexchange.CoeUtils declares and the code calls (SelviZa, Garrolor.Coe),
  * with a file format of its own that its writer and reader share.
  *
  * Model: an object has a type name and an ordered list of parameters (duplicate names

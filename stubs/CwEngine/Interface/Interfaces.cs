@@ -1,6 +1,6 @@
 // Stand-in for the interfaces of the point-cloud engine's COM type library
 // (SelviZa.CloudWorx.Interface), as plain managed interfaces: the members the add-in uses, and
-// empty interfaces for those that only name a coclass of 004_SelviZa/src/CloudWorx/CoClass.
+// empty interfaces for those that only name a coclass of SelviZa/src/CloudWorx/CoClass.
 using System;
 
 namespace SelviZa.CloudWorx.Interface

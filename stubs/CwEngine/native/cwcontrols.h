@@ -1,7 +1,7 @@
 /*
  * Stand-in for the point-cloud engine's native library CwControls.2022.dll (built here as
  * libCwControls.so; CloudWorx.dll.config maps the name). Shared C declarations of the structs
- * that cross the P/Invoke boundary; the C# twins live in 003_CloudWorx/src/SelviZa/CloudWorx.
+ * that cross the P/Invoke boundary; the C# twins live in CloudWorx/src/SelviZa/CloudWorx.
  * All structs are sequential with natural alignment; C# bool = 4-byte int; Unicode strings are
  * UTF-16 (uint16_t), Ansi strings are char* (UTF-8 under Mono).
  */

@@ -1,5 +1,5 @@
 /* Stand-in for the engine's string resources (CwUtil_RscGetString): one text per id of
- * 003_CloudWorx/src/SelviZa/CloudWorx/IDS.cs, the identifier's name (unit ids give "suffix,name").
+ * CloudWorx/src/SelviZa/CloudWorx/IDS.cs, the identifier's name (unit ids give "suffix,name").
  * Generated from IDS.cs; sorted by id for bsearch. */
 #include "cwinternal.h"
 
