@@ -69,6 +69,18 @@ namespace CloudWorx.Tests
             return printed.ToString();
         }
 
+        // Elements the test draws itself, in one transaction.
+        protected T Draw<T>(Func<T> create)
+        {
+            using (var t = new Transaction(_document, "test"))
+            {
+                t.Start();
+                T element = create();
+                t.Commit();
+                return element;
+            }
+        }
+
         // The control of that name on a dialog, as a test sets it up or presses it.
         protected static T Find<T>(Form dialog, string name) where T : Control => (T)dialog.Controls.Find(name, true).Single();
 

@@ -63,15 +63,7 @@ namespace CloudWorx.Tests
         [Fact]
         public void LinesToWallsPutsAWallOnTheRightOfEachPickedLine()
         {
-            var lines = new ModelCurve[2];
-            using (var t = new Transaction(_document, "lines"))
-            {
-                t.Start();
-                SketchPlane plane = SketchPlane.Create(_document, Plane.CreateByNormalAndOrigin(XYZ.BasisZ, XYZ.Zero));
-                lines[0] = _document.Create.NewModelCurve(Line.CreateBound(new XYZ(0, 0, 0), new XYZ(0, 10, 0)), plane);
-                lines[1] = _document.Create.NewModelCurve(Line.CreateBound(new XYZ(0, 10, 0), new XYZ(10, 10, 0)), plane);
-                t.Commit();
-            }
+            var lines = new[] { OnGround(Line.CreateBound(new XYZ(0, 0, 0), new XYZ(0, 10, 0))), OnGround(Line.CreateBound(new XYZ(0, 10, 0), new XYZ(10, 10, 0))) };
 
             // Both lines are picked, then Esc (the empty queue) ends the selection.
             Assert.Equal(Result.Succeeded, Run(new LinesToWallsTool(), lines[0].Id, lines[1].Id));
@@ -87,14 +79,7 @@ namespace CloudWorx.Tests
         [Fact]
         public void LinesToWallsOnTheLeftKeepsTheWallsLocationLineOnThePickedLine()
         {
-            ModelCurve line;
-            using (var t = new Transaction(_document, "line"))
-            {
-                t.Start();
-                SketchPlane plane = SketchPlane.Create(_document, Plane.CreateByNormalAndOrigin(XYZ.BasisZ, XYZ.Zero));
-                line = _document.Create.NewModelCurve(Line.CreateBound(new XYZ(0, 0, 0), new XYZ(0, 10, 0)), plane);
-                t.Commit();
-            }
+            ModelCurve line = OnGround(Line.CreateBound(new XYZ(0, 0, 0), new XYZ(0, 10, 0)));
 
             // Location "Left": the body is left of the line and its face on the line is the location line.
             _onDialog = form => { if (form is UIDialog.PolylineToWallForm) Find<ComboBox>(form, "_WallLocationCombo").SelectedIndex = 1; };
@@ -110,14 +95,7 @@ namespace CloudWorx.Tests
         [Fact]
         public void LinesToWallsOnAnEllipticalArcFollowsThePickedQuarter()
         {
-            ModelCurve arc;
-            using (var t = new Transaction(_document, "arc"))
-            {
-                t.Start();
-                SketchPlane plane = SketchPlane.Create(_document, Plane.CreateByNormalAndOrigin(XYZ.BasisZ, XYZ.Zero));
-                arc = _document.Create.NewModelCurve(Ellipse.CreateCurve(new XYZ(5, 5, 0), 4, 2, XYZ.BasisX, XYZ.BasisY, Math.PI / 2, Math.PI), plane);
-                t.Commit();
-            }
+            ModelCurve arc = OnGround(Ellipse.CreateCurve(new XYZ(5, 5, 0), 4, 2, XYZ.BasisX, XYZ.BasisY, Math.PI / 2, Math.PI));
 
             // Location "Centerline": the wall runs along the quarter from (5, 7) to (1, 5).
             _onDialog = form => { if (form is UIDialog.PolylineToWallForm) Find<ComboBox>(form, "_WallLocationCombo").SelectedIndex = 0; };
@@ -126,6 +104,10 @@ namespace CloudWorx.Tests
             Curve location = ((LocationCurve)All<Wall>().Single().Location).Curve;
             Assert.Equal(new[] { 5.0, 7, 1, 5 }, new[] { location.GetEndPoint(0), location.GetEndPoint(1) }.SelectMany(p => new[] { p.X, p.Y }).Select(v => Math.Round(v, 6)));
         }
+
+        // A model curve drawn on the ground plane z=0.
+        private ModelCurve OnGround(Curve curve) =>
+            Draw(() => _document.Create.NewModelCurve(curve, SketchPlane.Create(_document, Plane.CreateByNormalAndOrigin(XYZ.BasisZ, XYZ.Zero))));
 
         private static IEnumerable<double> Plan(BoundingBoxXYZ box) => new[] { box.Min.X, box.Min.Y, box.Max.X, box.Max.Y }.Select(v => Math.Round(v, 6));
 

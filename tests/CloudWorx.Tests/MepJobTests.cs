@@ -60,18 +60,6 @@ namespace CloudWorx.Tests
             Assert.True(new XYZ(8, 5, 5).IsAlmostEqualTo(((LocationPoint)elbow.Location).Point, 0.05), ((LocationPoint)elbow.Location).Point.ToString());
         }
 
-        // Elements the test draws itself, in one transaction.
-        private T Draw<T>(Func<T> create)
-        {
-            using (var t = new Transaction(_document, "test"))
-            {
-                t.Start();
-                T element = create();
-                t.Commit();
-                return element;
-            }
-        }
-
         [Fact]
         public void ConnectSystemsSplitsAnInsulatedPipeKeepingItsInsulationTypeAndRefusesAFittingsInsulation()
         {
