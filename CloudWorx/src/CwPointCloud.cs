@@ -44,27 +44,14 @@ namespace CloudWorx
 			// Returns null, so the host gets no iterator, while the cloud named by this file is
 			// not live at runtime.
 			if(!PointCloudInstanceMaintain.IsRuntime(this.GetName()))return null;
-			if (_cwPointIterator == null) {
-				_cwPointIterator = new CwPointCloudIterator(this, rFilter, viewId);
-			}
-			else {
-				// A separate iterator object is handed out, so freeing an iterator handed out
-				// earlier does not end this read pass.
-				_cwPointIterator = new CwPointCloudIterator(this, rFilter, viewId);
-			}
+			// A separate iterator object is handed out each time, so freeing an iterator handed
+			// out earlier does not end this read pass.
+			_cwPointIterator = new CwPointCloudIterator(this, rFilter, viewId);
 			return _cwPointIterator;
 		}
 		public IPointSetIterator CreatePointSetIterator(PointCloudFilter rFilter,  ElementId viewId) {
 			if(!PointCloudInstanceMaintain.IsRuntime(this.GetName()))return null;
-			if(_cwPointIterator == null) 
-            {
-				_cwPointIterator = new CwPointCloudIterator(this, rFilter, viewId);
-			}
-			else
-			{
-				_cwPointIterator = new CwPointCloudIterator(this, rFilter, viewId);
-			}
-			
+			_cwPointIterator = new CwPointCloudIterator(this, rFilter, viewId);
 			return _cwPointIterator;
 		}
 		// Return the bounds of the point cloud's BoundingBoxIntersectsFilter.
