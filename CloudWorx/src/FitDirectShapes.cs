@@ -314,7 +314,6 @@ namespace CloudWorx
 
                 if (isSweep)
                 {
-                    Point3D vtStart = new Point3D(start.X, start.Y, start.Z);
                     Vector3D extrusionVectorCW;
                     {
                         Vector3D extrusionVtne;
@@ -322,8 +321,7 @@ namespace CloudWorx
                         var perp = XYZ.BasisZ - extrusionVector * extrusionVector.Z;
                         if (perp.GetLength() < 1e-9)
                             perp = XYZ.BasisX;
-                        perp = perp.Normalize();
-                        extrusionVtne = new Point3D(start.X + perp.X, start.Y + perp.Y, start.Z + perp.Z) - vtStart;
+                        extrusionVtne = new Vector3D(perp.X, perp.Y, perp.Z);
 
                         // normalize
                         extrusionVtne = extrusionVtne.UnitVector();
