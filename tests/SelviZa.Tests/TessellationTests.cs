@@ -122,6 +122,22 @@ namespace SelviZa.Tests
         }
 
         [Fact]
+        public void CapBoxesFollowCapChangesAndMoves()
+        {
+            var cylinder = new CappedCylinder(CmCappableSurface.CapType.None);
+            Assert.True(cylinder.GetBoundingBox(out CmBbox3d open));
+            Assert.Equal(2.0, open.MaxCorner.Z, 9);
+            cylinder.Cap1 = CmCappableSurface.CapType.SemiElliptic;
+            Assert.True(cylinder.GetBoundingBox(out CmBbox3d capped));
+            Assert.Equal(2.5, capped.MaxCorner.Z, 9);
+
+            CmSurface cap = cylinder.Cap(1);
+            cap.TransformBy(new CmTransform(new Vector3D(5, 0, 0)));
+            Assert.True(cap.GetBoundingBox(out CmBbox3d moved));
+            Assert.True(moved.MinCorner.EqualsWithinAbsoluteTolerance(new Point3D(4, -1, 2), 1e-9), moved.MinCorner.ToString());
+        }
+
+        [Fact]
         public void SteelSectionsExtrudeToTheirSize()
         {
             foreach (string name in new[] { "SteelWideFlange", "SteelTee", "SteelChannel", "SteelRectangularTube", "SteelAngle", "SteelBar" })

@@ -12,8 +12,9 @@ namespace SelviZa.CycloneModel.Geometry
 	{
 		#region Properties
 
-		public CapType Cap0 { get { return _Cap0; } set { _Cap0 = value; } }
-		public CapType Cap1 { get { return _Cap1; } set { _Cap1 = value; } }
+		// Setting a cap drops the cached bounding box, which holds the caps.
+		public CapType Cap0 { get { return _Cap0; } set { _Cap0 = value; _BoundingBox = null; } }
+		public CapType Cap1 { get { return _Cap1; } set { _Cap1 = value; _BoundingBox = null; } }
 		/// <summary>
 		/// Solid only when both ends carry some cap.
 		/// </summary>
@@ -86,9 +87,9 @@ namespace SelviZa.CycloneModel.Geometry
 			if (!IsValidCapIndex(capInd))
 				throw new ArgumentException();
 			if (capInd == 0)
-				_Cap0 = capType;
+				Cap0 = capType;
 			else
-				_Cap1 = capType;
+				Cap1 = capType;
 		}
 
 		protected bool HasDefaultCapAt(int capInd)

@@ -54,11 +54,13 @@ namespace SelviZa.CycloneModel.Geometry
 
         #region public methods
         /// <summary>
-        /// Disk transform.
+        /// Disk transform; the stored plane moves with the disk.
         /// </summary>
         public override void TransformBy(CmTransform transform)
         {
             base.TransformBy(transform);
+            _PlaneWBasis.GetBasis(out Vector3D u, out _);
+            _PlaneWBasis = new CmPlaneWBasis(transform * _PlaneWBasis.PlaneOrigin, transform * _PlaneWBasis.Normal, transform * u);
         }
 
         public override bool GetSignedDistanceToSurface(ref Point3D rPoint, out double rDistance, double distSqrCutoff)

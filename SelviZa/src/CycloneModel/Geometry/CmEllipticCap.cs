@@ -89,6 +89,17 @@ namespace SelviZa.CycloneModel.Geometry
         }
 
 
+        /// <summary>
+        /// Moves the stored plane with the cap and scales the height with the radii.
+        /// </summary>
+        public override void TransformBy(CmTransform transform)
+        {
+            base.TransformBy(transform);
+            _PlaneWBasis.GetBasis(out Vector3D u, out _);
+            _PlaneWBasis = new CmPlaneWBasis(transform * _PlaneWBasis.PlaneOrigin, transform * _PlaneWBasis.Normal, transform * u);
+            _Height *= transform.Scale;
+        }
+
         ///<summary>
         /// Returns the signed distance between the cap and the point rPoint.
         ///</summary>
