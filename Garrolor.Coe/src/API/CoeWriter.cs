@@ -36,15 +36,15 @@ namespace Garrolor.Coe.API
                 if (wrt != 0)
                 {
                     // Modelspace holds all the drawing elements (an area in which elements are placed)
-                    nint ms = CoeUtils.CoeoCreateNamed("ModelSpace");
+                    nint ms = transaction.CreateAndTrack("ModelSpace");
                     CoeUtils.CoeoAddOrReplaceParam(ms, CoeUtils.CoepCreateFromString("name", "Revit Export"));
 
                     // Create a layer manager
-                    nint layerMgr = CoeUtils.CoeoCreateNamed("LayerMgr");
+                    nint layerMgr = transaction.CreateAndTrack("LayerMgr");
                     CoeUtils.CoepCreateFromUint("layerMgr", layerMgr.GetHashCode().ToUint());
 
                     // Create the line from its start and end points
-                    nint line3d = CoeUtils.CoeoCreateNamed("Line3d");
+                    nint line3d = transaction.CreateAndTrack("Line3d");
                     nint startP = CoeUtils.CoepCreateFromDoubleArray("startPoint", startPoint.ToDoubleArray(), 3);   // Assign the x,y,z coords to the start point
                     CoeUtils.CoeoAddOrReplaceParam(line3d, startP);
                     nint endP = CoeUtils.CoepCreateFromDoubleArray("endPoint", endPoint.ToDoubleArray(), 3);   // Assign the x,y,z coords to the end point
