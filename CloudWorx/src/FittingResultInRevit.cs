@@ -265,7 +265,8 @@ namespace CloudWorx
                         {
                             throw new Exception("failed to commit transaction [" + trans.GetName() + "]");
                         }
-                        /* if we use inches, we haven't an inch_tolerance parameter - return pipe in that case*/
+                        // A size added for this pipe (inches) is not checked: the pipe is made again below, now
+                        // that the size exists, as FittingPipeInRevit does.
                         if (false == inches)
                         {
                             double param = pipe.get_Parameter(BuiltInParameter.RBS_PIPE_DIAMETER_PARAM).AsDouble();
