@@ -47,6 +47,14 @@ namespace SelviZa.CycloneModel.Core
                 _XAxis = inPlane.UnitVector();
         }
 
+        /// <summary>
+        /// The plane moved by the transform, its first axis turned with it.
+        /// </summary>
+        public CmPlaneWBasis TransformedBy(CmTransform transform)
+        {
+            return new CmPlaneWBasis(transform * _Origin, transform * _Normal, transform * _XAxis);
+        }
+
         public void GetBasis(out Vector3D u, out Vector3D v)
         {
             u = _XAxis;

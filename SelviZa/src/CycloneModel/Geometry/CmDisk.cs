@@ -59,8 +59,7 @@ namespace SelviZa.CycloneModel.Geometry
         public override void TransformBy(CmTransform transform)
         {
             base.TransformBy(transform);
-            _PlaneWBasis.GetBasis(out Vector3D u, out _);
-            _PlaneWBasis = new CmPlaneWBasis(transform * _PlaneWBasis.PlaneOrigin, transform * _PlaneWBasis.Normal, transform * u);
+            _PlaneWBasis = _PlaneWBasis.TransformedBy(transform);
         }
 
         public override bool GetSignedDistanceToSurface(ref Point3D rPoint, out double rDistance, double distSqrCutoff)

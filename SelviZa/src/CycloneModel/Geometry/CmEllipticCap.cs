@@ -95,8 +95,7 @@ namespace SelviZa.CycloneModel.Geometry
         public override void TransformBy(CmTransform transform)
         {
             base.TransformBy(transform);
-            _PlaneWBasis.GetBasis(out Vector3D u, out _);
-            _PlaneWBasis = new CmPlaneWBasis(transform * _PlaneWBasis.PlaneOrigin, transform * _PlaneWBasis.Normal, transform * u);
+            _PlaneWBasis = _PlaneWBasis.TransformedBy(transform);
             _Height *= transform.Scale;
         }
 
